@@ -1,0 +1,124 @@
+// Stand-in for Unity's ParticleSystem (UnityEngine), for running the game's scripts headless on .NET.
+// Particles are plain records in a list: emitted by Emit or by the emission rate while playing, aged each frame, removed when their lifetime runs out.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+
+	internal enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+
+	public sealed class ParticleSystem : Component {
+		public struct Particle {
+			internal float remaining, startLifetimeValue, size;
+			internal Color color;
+			internal Vector3 position, rotation3D;
+			public float lifetime { get { return remaining; } set { remaining = value; } }
+			internal float startLifetime { get { return startLifetimeValue; } set { startLifetimeValue = value; } }
+		}
+
+		public struct MinMaxCurve {
+			internal ParticleSystemCurveMode mode;
+			internal float min, max;
+			public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; min = 0f; max = constant; }
+			public float constantMin { internal get { return min; } set { min = value; } }
+			public float constantMax { get { return max; } set { max = value; } }
+			internal float Value { get { return mode == ParticleSystemCurveMode.TwoConstants ? (min + max) * 0.5f : max; } }
+		}
+
+		// A handle on the system: its setters write through to it.
+		public struct EmissionModule {
+			internal ParticleSystem system;
+			internal EmissionModule(ParticleSystem system) { this.system = system; }
+			public bool enabled { internal get { return system.emissionEnabled; } set { system.emissionEnabled = value; } }
+			public MinMaxCurve rate { get { return system.emissionRate; } set { system.emissionRate = value; } }
+		}
+
+		internal readonly List<Particle> particles = new List<Particle>();
+		internal bool playing, paused, loop = true, playOnAwake, awakePlayed, emissionEnabled = true;
+		internal float duration = 5f, systemTime, lifetime = 5f, size = 1f, emitAccumulator;
+		internal Color colour = Color.white;
+		internal Vector3 rotation3D;
+		internal int max = 1000, emittedCount, playCount, stopCount;
+		internal MinMaxCurve emissionRate = new MinMaxCurve(10f);
+
+		internal ParticleSystem() { }
+
+		public bool isPlaying { get { return playing; } }
+		internal bool isPaused { get { return paused; } }
+		internal bool isAlive { get { return playing || particles.Count > 0; } }
+		internal int particleCount { get { return particles.Count; } }
+		public int maxParticles { get { return max; } internal set { max = value; } }
+		public float startLifetime { get { return lifetime; } set { lifetime = value; } }
+		public float startSize { internal get { return size; } set { size = value; } }
+		public Color startColor { internal get { return colour; } set { colour = value; } }
+		public Vector3 startRotation3D { internal get { return rotation3D; } set { rotation3D = value; } }
+		public float time { internal get { return systemTime; } set { systemTime = value; } }
+		public EmissionModule emission { get { return new EmissionModule(this); } }
+
+		// Play, Stop and Simulate act on the child systems too, as Unity's defaults do.
+		IEnumerable<ParticleSystem> SelfAndChildren() {
+			return transform.SelfAndDescendants().Select(t => t.gameObject.GetComponent<ParticleSystem>()).Where(p => p != null).ToList();
+		}
+
+		public void Play() { foreach (var p in SelfAndChildren()) p.PlayOne(); }
+		void PlayOne() {
+			if (!playing && !paused) { systemTime = 0f; emitAccumulator = 0f; }
+			playing = true; paused = false; playCount++;
+		}
+
+		public void Stop() { foreach (var p in SelfAndChildren()) { p.playing = false; p.paused = false; p.stopCount++; } }
+
+		// Fast-forwards by t seconds from the start, then pauses.
+		public void Simulate(float t) {
+			foreach (var p in SelfAndChildren()) {
+				p.particles.Clear(); p.systemTime = 0f; p.emitAccumulator = 0f;
+				p.playing = true;
+				p.Advance(t);
+				p.playing = false; p.paused = true;
+			}
+		}
+
+		public void Emit(int count) {
+			for (int i = 0; i < count && particles.Count < max; i++) {
+				particles.Add(new Particle { remaining = lifetime, startLifetimeValue = lifetime, size = size, color = colour, position = transform.position, rotation3D = rotation3D });
+				emittedCount++;
+			}
+		}
+
+		public int GetParticles(Particle[] particles) {
+			if (particles == null) return 0;
+			int n = Math.Min(particles.Length, this.particles.Count);
+			for (int i = 0; i < n; i++) particles[i] = this.particles[i];
+			return n;
+		}
+
+		public void SetParticles(Particle[] particles, int size) {
+			this.particles.Clear();
+			if (particles == null) return;
+			for (int i = 0; i < Math.Min(size, particles.Length) && i < max; i++) this.particles.Add(particles[i]);
+		}
+
+		internal override void EngineUpdate() {
+			if (playOnAwake && !awakePlayed) { awakePlayed = true; Play(); }
+			if (!paused) Advance(Time.deltaTime);
+		}
+
+		internal void Advance(float dt) {
+			for (int i = particles.Count - 1; i >= 0; i--) {
+				var p = particles[i];
+				p.remaining -= dt;
+				if (p.remaining <= 0f) particles.RemoveAt(i); else particles[i] = p;
+			}
+			if (!playing) return;
+			systemTime += dt;
+			if (emissionEnabled) {
+				emitAccumulator += Math.Max(0f, emissionRate.Value) * dt;
+				int n = (int)emitAccumulator;
+				if (n > 0) { emitAccumulator -= n; Emit(n); }
+			}
+			if (!loop && systemTime >= duration) { systemTime = duration; playing = false; }
+			else if (loop && duration > 0f && systemTime >= duration) systemTime %= duration;
+		}
+	}
+}
