@@ -49,6 +49,7 @@ namespace UnityEngine {
 			waitingFor = null; atEndOfFrame = false;
 			bool more;
 			try { more = routine.MoveNext(); }
+			catch (System.Exception e) { Engine.ReportException(e); more = false; }
 			finally { running = false; }
 			if (done) return;
 			if (!more) { Stop(); return; }

@@ -17,10 +17,19 @@ namespace UnityEngine {
 		internal static string pendingScene;
 		internal static event Action Frame;
 
+		// Everything of the previous run counts as destroyed, so static references to it read as null.
 		internal static void Reset() {
+			foreach (var go in objects) { foreach (var c in go.components) c.destroyed = true; go.destroyed = true; }
 			objects = new List<GameObject>();
 			toDestroy = new List<Object>();
-			frame = 0; pendingScene = null;
+			frame = 0; pendingScene = null; exceptions.Clear();
+		}
+
+		// As in Unity, an exception in a script is logged and the frame goes on.
+		internal static readonly List<Exception> exceptions = new List<Exception>();
+		internal static void ReportException(Exception e) {
+			exceptions.Add(e);
+			Debug.Log("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 		}
 
 		internal static void Register(GameObject go) { objects.Add(go); }

@@ -45,6 +45,7 @@ namespace UnityEngine {
 		public static void ClickButton(string text) { GUI.clicks.Add(text); }
 		public static IList<string> DrawnGui { get { return GUI.lastFrame; } }
 		public static IList<string> Log { get { return Debug.lines; } }
+		public static IList<Exception> Exceptions { get { return Engine.exceptions; } }
 
 		public static void SetScreen(int width, int height) { Screen.w = width; Screen.h = height; }
 		// A box of navmesh area: NavMesh.SamplePosition inside it (or nearest within its maxDistance) gives areaMask as hit.mask.

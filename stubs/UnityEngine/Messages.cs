@@ -46,8 +46,8 @@ namespace UnityEngine {
 				if (result is IEnumerator && c is MonoBehaviour) return ((MonoBehaviour)c).StartCoroutine((IEnumerator)result);
 				return result;
 			} catch (TargetInvocationException e) {
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				throw;
+				Engine.ReportException(e.InnerException);
+				return null;
 			}
 		}
 

@@ -13,7 +13,8 @@ namespace UnityEngine {
 		internal bool isEnabled = true;
 		internal Material[] mats = new Material[0];
 
-		internal Renderer() { }
+		// A new renderer shows a blank placeholder material until the host gives it another.
+		internal Renderer() { mats = new[] { Material.Make("Default-Material") }; }
 
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 
