@@ -64,7 +64,7 @@ public class WorldMusicManager : MonoBehaviour {
 			activeMusicType = toMusicType;
 
 			// The current source is faded to 0 first; LerpVolume stops it once the fade reaches 0.
-			StartCoroutine (LerpVolume (audioSource[mainAudioSource], 0));
+			FadeSource (audioSource[mainAudioSource], 0);
 
 			// fade out current
 			if (currentMusicType == MusicType.shipMusic && toMusicType != MusicType.shipMusic) {
@@ -86,9 +86,8 @@ public class WorldMusicManager : MonoBehaviour {
 				AudioSource nextAudioSource = audioSource[GetNextAudioSourceIndex()];
 				nextAudioSource.clip = toMusicClip;
 				
-				// The outgoing source is passed as an extra argument, but LerpVolume does not use
-				// it; only the new source's fade is driven here.
-				StartCoroutine (LerpVolume (nextAudioSource, 1, audioSource[mainAudioSource], startAtRandomTime));
+				// Replaces a fade-out still running on this source, which would otherwise stop it.
+				FadeSource (nextAudioSource, 1, startAtRandomTime);
 				
 				// The main index only advances for clip-based music, so ship or egg music leaves
 				// the previous source as main. With 2 sources the index alternates 0,1,0,1.
@@ -100,6 +99,16 @@ public class WorldMusicManager : MonoBehaviour {
 		}
 	}
 	
+
+	// Each source's running fade; a new fade on the source stops the old one.
+	private Dictionary<AudioSource, Coroutine> sourceFades = new Dictionary<AudioSource, Coroutine>();
+
+	void FadeSource (AudioSource source, float targetVolume, bool randomStartTime = false) {
+		if (sourceFades.ContainsKey(source)) {
+			StopCoroutine(sourceFades[source]);
+		}
+		sourceFades[source] = StartCoroutine (LerpVolume (source, targetVolume, null, randomStartTime));
+	}
 
 	int GetNextAudioSourceIndex () {
 		// Wraps around the array, e.g. with 3 sources index 2 becomes 0. An empty array would make

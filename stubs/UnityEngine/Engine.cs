@@ -17,8 +17,10 @@ namespace UnityEngine {
 		internal static string pendingScene;
 		internal static event Action Frame;
 
-		// Everything of the previous run counts as destroyed, so static references to it read as null.
+		// Everything of the previous run counts as destroyed, so static references to it read as null. As when a player
+		// quits, its enabled behaviours get OnDisable first (so static events drop their handlers).
 		internal static void Reset() {
+			foreach (var mb in Live<MonoBehaviour>().ToList()) if (mb.enabled && mb.awoken) Messages.Call(mb, "OnDisable");
 			foreach (var go in objects) { foreach (var c in go.components) c.destroyed = true; go.destroyed = true; }
 			objects = new List<GameObject>();
 			toDestroy = new List<Object>();
