@@ -16,7 +16,7 @@ static class Program {
 	}
 
 	// The splash scene, wired as the scene file would wire it; the root is activated once wired, so Awake sees the fields.
-	static void BuildSplash() {
+	internal static void BuildSplash() {
 		var root = new GameObject("Splash");
 		root.SetActive(false);
 		var cameraObject = new GameObject("Main Camera");
@@ -41,7 +41,7 @@ static class Program {
 		root.SetActive(true);
 	}
 
-	static void BuildStartMenu(TranslateStartMenuText.Language language) {
+	internal static void BuildStartMenu(TranslateStartMenuText.Language language) {
 		var root = new GameObject("StartMenu");
 		root.SetActive(false);
 		Add<TargetFPS>(root);
@@ -86,12 +86,12 @@ static class Program {
 		HeadlessHost.LoadScene("Splash");
 
 		var splash = UnityEngine.Object.FindObjectsOfType<CompanyLogosMenu>().First();
-		float lastDev = -1, lastPub = -1;
+		float lastDev = -1, lastPub = -1, lastOverlay = -1;
 		bool started = HeadlessHost.RunUntil(() => {
 			if (splash) {
-				float dev = Round(splash.devCanvasGroup.alpha), pub = Round(splash.pubCanvasGroup.alpha);
-				if (dev != lastDev || pub != lastPub) Console.WriteLine($"t={Time.time:0.00}s developer logo {dev:0.0}, publisher logo {pub:0.0}, overlay {splash.cameraFadeScript.fadeGUI.color.a:0.0}");
-				lastDev = dev; lastPub = pub;
+				float dev = Round(splash.devCanvasGroup.alpha), pub = Round(splash.pubCanvasGroup.alpha), overlay = Round(splash.cameraFadeScript.fadeGUI.color.a);
+				if (dev != lastDev || pub != lastPub || overlay != lastOverlay) Console.WriteLine($"t={Time.time:0.00}s developer logo {dev:0.0}, publisher logo {pub:0.0}, black overlay {overlay:0.0}");
+				lastDev = dev; lastPub = pub; lastOverlay = overlay;
 			}
 			return HeadlessHost.LoadedScenes.Contains("StartMenu");
 		}, 30f);
