@@ -31,7 +31,7 @@ public abstract class GameTest : IDisposable {
 		HeadlessHost.Exceptions.Clear();
 	}
 
-	protected static GameObject Obj(string name, Vector3 position = default(Vector3), Transform parent = null, bool active = true) {
+	internal static GameObject Obj(string name, Vector3 position = default(Vector3), Transform parent = null, bool active = true) {
 		var go = new GameObject(name);
 		if (!active) go.SetActive(false);
 		if (parent != null) go.transform.SetParent(parent, false);
@@ -39,7 +39,7 @@ public abstract class GameTest : IDisposable {
 		return go;
 	}
 
-	protected static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
+	internal static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 
 	/// <summary>A collider on its own object: a body the host moves around (the player, a carried object).</summary>
 	protected static BoxCollider Body(string name, string tag, Vector3 position, Vector3 size = default(Vector3)) {
@@ -50,7 +50,7 @@ public abstract class GameTest : IDisposable {
 	}
 
 	/// <summary>An Animation holding clips of the given names, each one second long unless given as "name:length".</summary>
-	protected static Animation Anim(GameObject go, params string[] clips) {
+	internal static Animation Anim(GameObject go, params string[] clips) {
 		var animation = Add<Animation>(go);
 		foreach (var clip in clips) {
 			var parts = clip.Split(':');
@@ -60,7 +60,7 @@ public abstract class GameTest : IDisposable {
 	}
 
 	/// <summary>SoundManager as the world scene holds it: one 3D and one 2D template source.</summary>
-	protected static SoundManager Sounds() {
+	internal static SoundManager Sounds() {
 		var go = Obj("SoundManager", active: false);
 		var sounds = Add<SoundManager>(go);
 		sounds.std3DSource = Add<AudioSource>(Obj("Std3D", parent: go.transform));

@@ -1,0 +1,222 @@
+using UnityEngine;
+using static GameTest;
+
+/// <summary>
+/// The player (NavPlayer) as the world scene wires it: the player with its agent, animation, head look, hair and
+/// release collider, the follow target with LookTarget, the camera group with main and GUI cameras, the world and
+/// in-game GUI, the 3D cursor, the scene singletons it calls (SoundManager, LerpManager, SteamAchievementsManager,
+/// GroundRayCheckHelper) and a large ground on CollisionGround whose top is at y = 0.
+/// Not wired (item and story tests add them): stickItemScript, protopackScript, seedBagScript, endGamePuzzleLink.
+/// </summary>
+public sealed class PlayerRig {
+	public NavPlayer player;
+	public GameObject playerObject;
+	public NavMeshAgent agent;
+	public Animation animation;
+	public Transform followTarget, lookTarget, carryMix, releaseCollider, carryObjectsGroup, putdownTail;
+	public HeadLookController headLook;
+	public JiggleBone hair;
+	public PlayerSoundFX soundFx;
+	public PlayerTarget playerTarget;
+	public CarryObjectPlaceChecker placeChecker;
+	public PlayerInfoHolder infoHolder;
+	public NavGroundTypeChecker groundTypeChecker;
+	public GameCamera gameCamera;
+	public Camera mainCamera, guiCamera;
+	public WorldGUI worldGui;
+	public ShowSelectionGUI selectionGui;
+	public GroundHitGUI groundHitGui;
+	public InGameGUI inGameGui;
+	public MouseCursor3D cursor;
+	public SoundManager sounds;
+	public BoxCollider ground;
+
+	/// <summary>Every clip NavPlayer (and CrashingShip through PlayAnimation) plays, one second long.</summary>
+	public static readonly string[] Clips = {
+		"Idle", "Run_copy", "LadderLoop_copy", "ProtopackJump_copy", "CarryObjectIdle", "NoDropCarryObject", "PickupCarryObject",
+		"DropCarryObject", "StandingButtonPress", "CrashStartIdle", "CrashExit", "WakeUp", "ItemIdle", "TakeOutItem", "PutAwayItem",
+		"Swing1Item", "Swing2Item", "FullSwingItem", "LadderBottomStart", "LadderTopEnd", "DoNothing", "TalkWave", "TurnAround",
+		"LookBack", "ProtopackTestJump", "CollectStick", "CollectSeedBag", "SeedBagUnloadEnter", "SeedBagUnloadExit" };
+
+	public static int Layer(string name) { return LayerMask.NameToLayer(name); }
+
+	/// <summary>The layers a click or tap can hit.</summary>
+	public static int InputLayers {
+		get {
+			return (1 << Layer("CollisionGround")) | (1 << Layer("MoveHere(Object)")) | (1 << Layer("MoveHere(ExactPos)"))
+				| (1 << Layer("DropAtLocation")) | (1 << Layer("LadderCollider"));
+		}
+	}
+
+	public static PlayerRig Build(Vector3 position) {
+		var rig = new PlayerRig();
+		rig.sounds = Sounds();
+		Add<LerpManager>(Obj("LerpManager"));
+		Add<SteamAchievementsManager>(Obj("SteamAchievementsManager"));
+		var rayHelper = Add<GroundRayCheckHelper>(Obj("GroundRayCheckHelper", active: false));
+		rayHelper.carryObjectRayLayerMask = 1 << Layer("CollisionGround");
+		rayHelper.edgeLineCastLayerMask = 1 << Layer("Default");
+		rayHelper.gameObject.SetActive(true);
+
+		var groundObject = Obj("Ground", new Vector3(0, -0.5f, 0));
+		groundObject.layer = Layer("CollisionGround");
+		rig.ground = Add<BoxCollider>(groundObject);
+		rig.ground.size = new Vector3(2000, 1, 2000);
+
+		// The follow target the agent walks to, with the head-look target above it.
+		var follow = Obj("FollowTarget", active: false);
+		rig.followTarget = follow.transform;
+		rig.lookTarget = Obj("LookTarget", new Vector3(0, 1.5f, 0), follow.transform).transform;
+
+		var go = rig.playerObject = Obj("Player", active: false);
+		go.tag = "Player";
+		var body = Add<CapsuleCollider>(go);
+		body.center = new Vector3(0, 1, 0);
+		body.height = 2;
+		rig.agent = Add<NavMeshAgent>(go);
+		rig.soundFx = Add<PlayerSoundFX>(go);
+		var model = Obj("Model", parent: go.transform);
+		rig.animation = Anim(model, Clips);
+		rig.carryMix = Obj("Spine", new Vector3(0, 1, 0), model.transform).transform;
+		var neck = Obj("Neck", new Vector3(0, 1.5f, 0), rig.carryMix);
+		var head = Obj("Head", new Vector3(0, 1.7f, 0), neck.transform);
+		rig.hair = Add<JiggleBone>(Obj("Hair", new Vector3(0, 1.9f, 0), head.transform));
+		rig.headLook = Add<HeadLookController>(model);
+		rig.headLook.rootNode = go.transform;
+		rig.headLook.targetObject = rig.lookTarget;
+		rig.headLook.segments = new[] {
+			new BendingSegment { firstTransform = rig.carryMix, lastTransform = rig.carryMix, maxBendingAngle = 30 },
+			new BendingSegment { firstTransform = neck.transform, lastTransform = head.transform, maxBendingAngle = 80 } };
+		rig.headLook.nonAffectedJoints = new NonAffectedJoints[0];
+		// Shown while carrying; tapping it puts the carried object down.
+		var release = Obj("ReleaseCollider", new Vector3(0, 0.5f, 1), go.transform, active: false);
+		release.layer = Layer("LadderCollider");
+		Add<BoxCollider>(release).size = new Vector3(1.5f, 1, 1.5f);
+		rig.releaseCollider = release.transform;
+		var checker = Obj("PlaceChecker", parent: go.transform);
+		rig.placeChecker = Add<CarryObjectPlaceChecker>(checker);
+		rig.placeChecker.rayTransform = Obj("Ray", new Vector3(0, 2, 0), checker.transform).transform;
+		rig.placeChecker.rayLayerMask = 1 << Layer("DropAtLocation");
+		rig.groundTypeChecker = Add<NavGroundTypeChecker>(go);
+		rig.groundTypeChecker.playerTransform = go.transform;
+		rig.carryObjectsGroup = Obj("CarryObjects").transform;
+		var tail = Obj("PlayerPutdownPosTail", active: false);
+		rig.putdownTail = tail.transform;
+		Add<PlayerPutdownPosTail>(tail).player = go.transform;
+		var info = Obj("PlayerInfoHolder", active: false);
+		rig.infoHolder = Add<PlayerInfoHolder>(info);
+
+		// The follow flyer that shows where the player is heading.
+		var flyerGroup = Obj("PlayerTarget", active: false);
+		rig.playerTarget = Add<PlayerTarget>(flyerGroup);
+		rig.playerTarget.followTarget = follow.transform;
+		rig.playerTarget.playerObject = go;
+		rig.playerTarget.followFlyer = Obj("FollowFlyer", parent: flyerGroup.transform);
+		rig.playerTarget.followSphereTransform = Obj("FollowSphere", parent: rig.playerTarget.followFlyer.transform).transform;
+		rig.playerTarget.trailRenderer = Add<TrailRenderer>(Obj("Trail", parent: rig.playerTarget.followFlyer.transform));
+		rig.playerTarget.flyerTrailObjectRenderer = rig.playerTarget.trailRenderer;
+		rig.playerTarget.stencilLightRenderer = Add<Renderer>(Obj("StencilLight", parent: flyerGroup.transform));
+
+		// The GUI camera looks at the screen-space GUI, far below the world.
+		var guiCam = Obj("GUICamera", active: false);
+		rig.guiCamera = Add<Camera>(guiCam);
+		rig.guiCamera.orthographic = true;
+		var swipe = Obj("SwipeCatcher", new Vector3(8, 0, 10), guiCam.transform);
+		Add<BoxCollider>(swipe).size = new Vector3(2, 10, 1);
+		var letterboxTop = Obj("LetterboxTop", parent: guiCam.transform);
+		var letterboxBottom = Obj("LetterboxBottom", parent: guiCam.transform);
+		var cursorGo = Obj("MouseCursor3D", parent: guiCam.transform);
+		rig.cursor = Add<MouseCursor3D>(cursorGo);
+		rig.cursor.mouseCamera = rig.guiCamera;
+		rig.cursor.mousePositionGroup = Obj("MousePosition", parent: cursorGo.transform).transform;
+		rig.cursor.mouseTiltScaleGroup = Obj("TiltScale", parent: rig.cursor.mousePositionGroup).transform;
+		rig.cursor.clickGroup = Obj("Click", parent: rig.cursor.mouseTiltScaleGroup).transform;
+		rig.cursor.cursorRenderer = Add<Renderer>(rig.cursor.clickGroup.gameObject);
+		rig.cursor.clickRotAnimCurve = new AnimationCurve();
+		rig.cursor.clickPosAnimCurve = new AnimationCurve();
+		var inGame = Obj("InGameGUI", parent: guiCam.transform);
+		rig.inGameGui = Add<InGameGUI>(inGame);
+		rig.inGameGui.guiElements = Obj("GuiElements", parent: inGame.transform).transform;
+		rig.inGameGui.itemButtonGroupTransform = Obj("ItemButtonGroup", parent: inGame.transform, active: false).transform;
+		rig.inGameGui.allMenuScreens = new Transform[0];
+
+		// The camera group follows the player; the main camera looks down on it from 45 degrees.
+		var group = Obj("PlayerCameraGroup", active: false);
+		rig.gameCamera = Add<GameCamera>(group);
+		var rotationGroup = Obj("CameraTransformGroup", parent: group.transform);
+		var mainCam = Obj("MainCamera", parent: rotationGroup.transform);
+		mainCam.tag = "MainCamera";
+		mainCam.transform.localPosition = new Vector3(0, 50, -50);
+		mainCam.transform.localRotation = Quaternion.Euler(45, 0, 0);
+		rig.mainCamera = Add<Camera>(mainCam);
+		rig.mainCamera.orthographic = true;
+		rig.mainCamera.orthographicSize = 20;
+		rig.gameCamera.playerObject = go;
+		rig.gameCamera.followTargetObject = follow;
+		rig.gameCamera.CameraTransformGroup = rotationGroup;
+		rig.gameCamera.CameraTransformTarget = Obj("CameraTransformTarget", parent: group.transform);
+		rig.gameCamera.cinematicTransformTarget = Obj("CinematicTarget").transform;
+		rig.gameCamera.mainCamera = rig.mainCamera;
+		rig.gameCamera.GUICamera = rig.guiCamera;
+		rig.gameCamera.SwipeCatchObject = swipe;
+		rig.gameCamera.GUILetterboxTop = letterboxTop;
+		rig.gameCamera.GUILetterboxBottom = letterboxBottom;
+		rig.gameCamera.inGameGuiScrip = rig.inGameGui;
+		rig.gameCamera.mouseCursor3dScript = rig.cursor;
+		rig.gameCamera.worldAudioListener = Obj("WorldAudioListener", parent: group.transform).transform;
+
+		// Selection rings, drop rings, the drop-object marker and the ground-hit puff.
+		var worldGuiGo = Obj("WorldGUI", active: false);
+		rig.worldGui = Add<WorldGUI>(worldGuiGo);
+		rig.selectionGui = Add<ShowSelectionGUI>(Obj("SelectionGUI", parent: worldGuiGo.transform));
+		rig.selectionGui.selectionGuiAnimationObject = Anim(Obj("SelectionRing", parent: rig.selectionGui.transform), "Select");
+		rig.selectionGui.dropGuiAnimationObject = Anim(Obj("DropRing", parent: rig.selectionGui.transform), "Select");
+		rig.selectionGui.dropObjectAnimationObject = Anim(Obj("DropObjectMarker", parent: rig.selectionGui.transform, active: false), "Active", "Deactivate", "ActiveAction");
+		rig.groundHitGui = Add<GroundHitGUI>(Obj("GroundHitGUI", parent: worldGuiGo.transform));
+		rig.groundHitGui.smokePS = Add<ParticleSystem>(Obj("Smoke", parent: rig.groundHitGui.transform));
+		rig.worldGui.selectionCircleGUIScript = rig.selectionGui;
+		rig.worldGui.groundHitGUIScript = rig.groundHitGui;
+
+		var p = rig.player = Add<NavPlayer>(go);
+		p.playerAnimation = rig.animation;
+		p.followTargetTransform = follow.transform;
+		p.headLookScript = rig.headLook;
+		p.mainCamera = rig.mainCamera;
+		p.GUICamera = rig.guiCamera;
+		p.playerCameraGroup = group.transform;
+		p.inputCompatibleLayerMask = InputLayers;
+		p.carryMixTransform = rig.carryMix;
+		p.releaseColliderTransform = rig.releaseCollider;
+		p.carryObjectsGroup = rig.carryObjectsGroup;
+		p.placeCheckerScript = rig.placeChecker;
+		p.hairJiggleBoneScript = rig.hair;
+		p.playerTargetScript = rig.playerTarget;
+		p.soundFxScript = rig.soundFx;
+		p.worldGuiScrip = rig.worldGui;
+		p.inGameGuiScrip = rig.inGameGui;
+		p.PlayerPutdownPosTail = rig.putdownTail;
+		p.ignoreTransformOnGroundRayCheck = go.transform;
+		p.playerInfoHolderScript = rig.infoHolder;
+		rig.placeChecker.navPlayerScript = p;
+		rig.groundTypeChecker.navPlayerScript = p;
+		rig.infoHolder.navPlayerScript = p;
+		rig.inGameGui.navPlayerScript = p;
+		rig.inGameGui.gameCameraScript = rig.gameCamera;
+		rig.inGameGui.mouseCursor3dScript = rig.cursor;
+
+		// Built at the origin, then the player's parts are moved to where it stands.
+		foreach (var root in new[] { follow, go, tail, group }) root.transform.position = position;
+		guiCam.transform.position = new Vector3(0, -500, 0);
+		foreach (var root in new[] { follow, go, tail, info, flyerGroup, guiCam, group, worldGuiGo }) root.SetActive(true);
+		return rig;
+	}
+
+	/// <summary>Clicks a world point as the player does: the mouse over it on the main camera, pressed for a frame and released.</summary>
+	public void Click(Vector3 worldPoint) {
+		HeadlessHost.MousePosition = mainCamera.WorldToScreenPoint(worldPoint);
+		HeadlessHost.PressMouse(0);
+		HeadlessHost.Step();
+		HeadlessHost.ReleaseMouse(0);
+		HeadlessHost.Step();
+	}
+}
