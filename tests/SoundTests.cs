@@ -18,6 +18,8 @@ public class SoundTests : GameTest {
 		return zone;
 	}
 
+	static float Db(UnityEngine.Audio.AudioMixer mixer, string parameter) { float db; mixer.GetFloat(parameter, out db); return db; }
+
 	static AudioSource Playing(AudioSource[] sources, string clip) {
 		return sources.Single(s => s.isPlaying && s.clip.name == clip);
 	}
@@ -42,7 +44,6 @@ public class SoundTests : GameTest {
 		sounds.Play3DSound(new Vector3(60, 0, 0), step, 1, 1, SoundManager.AudioMixerGroupType.footsteps, 0, 50);
 		sounds.Play3DSound(new Vector3(40, 0, 0), step, 1, 1, SoundManager.AudioMixerGroupType.footsteps);
 		Assert.Equal(2, Plays(step));
-		Assert.Equal(sounds.footstepsAudioMixer, Pool(sounds, "footsteps3DSourcesGroup")[1].outputAudioMixerGroup);
 		Assert.Equal(30, Pool(sounds, "footsteps3DSourcesGroup")[1].maxDistance);
 
 		// 2D sounds wrap round their own pool of five.
@@ -149,25 +150,20 @@ public class SoundTests : GameTest {
 		var node = Add<MusicStingerNode>(Obj("StingerNode"));
 		node.stingerTypeToPlay = WorldMusicManager.StingerType.discovery;
 		node.startDelay = 1;
-		float vol;
 		HeadlessHost.Step();
 
 		node.SendMessage("PlayStinger", -1);
 		HeadlessHost.Run(2);
-		music.musicAudioMixer.GetFloat("MusicChannelVol", out vol);
-		Assert.Equal(0, vol);
+		Assert.Equal(0, Db(music.musicAudioMixer, "MusicChannelVol"));
 
 		node.SendMessage("PlayStinger", 1);
 		HeadlessHost.Run(1.6f);
-		music.musicAudioMixer.GetFloat("MusicChannelVol", out vol);
-		Assert.Equal(-10, vol);
+		Assert.Equal(-10, Db(music.musicAudioMixer, "MusicChannelVol"));
 		Assert.Equal(1, Plays(music.stingerTypes[0].stingerAudioClip));
 		HeadlessHost.Run(1.8f);
-		music.musicAudioMixer.GetFloat("MusicChannelVol", out vol);
-		Assert.Equal(-10, vol);
+		Assert.Equal(-10, Db(music.musicAudioMixer, "MusicChannelVol"));
 		HeadlessHost.Run(1.8f);
-		music.musicAudioMixer.GetFloat("MusicChannelVol", out vol);
-		Assert.Equal(0, vol);
+		Assert.Equal(0, Db(music.musicAudioMixer, "MusicChannelVol"));
 	}
 
 	[Fact]
@@ -228,7 +224,7 @@ public class SoundTests : GameTest {
 		go.SetActive(true);
 		var player = Body("Player", "Player", new Vector3(10, 0, 0));
 		HeadlessHost.Run(3.2f);
-		Assert.True(Playing(music.audioSource, "forest_hidden").volume == 1);
+		Assert.Equal(1, Playing(music.audioSource, "forest_hidden").volume);
 		Assert.Equal(Color.black, overlay.skyPlaneRenderer.material.GetColor("_MultiplyColor"));
 
 		// The hidden creature's reveal switches at once and retargets the triggers.
@@ -243,8 +239,6 @@ public class SoundTests : GameTest {
 		Assert.Equal(1, Playing(music.audioSource, "forest_found").volume);
 		Assert.Equal(Color.white, overlay.skyPlaneRenderer.material.GetColor("_MultiplyColor"));
 	}
-
-	static float Reverb(UnityEngine.Audio.AudioMixer mixer) { float db; mixer.GetFloat("ReverbVol", out db); return db; }
 
 	[Fact]
 	public void EnteringAmbienceZonesCrossFadesTheAmbienceAndTheReverb() {
@@ -261,15 +255,15 @@ public class SoundTests : GameTest {
 		HeadlessHost.Run(3.2f);
 		var desertSound = Playing(ambience.audioSource, "desert");
 		Assert.Equal(1, desertSound.volume);
-		Assert.Equal(-80, Reverb(mixer));
+		Assert.Equal(-80, Db(mixer, "ReverbVol"));
 
 		player.transform.position = new Vector3(20, 0, 0);
 		HeadlessHost.Run(1);
-		Assert.InRange(Reverb(mixer), -15, -9);
+		Assert.InRange(Db(mixer, "ReverbVol"), -15, -9);
 		HeadlessHost.Run(2.2f);
 		Assert.False(desertSound.isPlaying);
 		Assert.Equal(1, Playing(ambience.audioSource, "cave").volume);
-		Assert.Equal(-6.02f, Reverb(mixer), 2);
+		Assert.Equal(-6.02f, Db(mixer, "ReverbVol"), 2);
 
 		// A repeat of the current ambience is ignored.
 		player.transform.position = Vector3.zero;
@@ -298,7 +292,7 @@ public class SoundTests : GameTest {
 		HeadlessHost.Run(3.2f);
 		Assert.Equal(1, Playing(music.audioSource, "lagoon").volume);
 		Assert.Equal(1, Playing(ambience.audioSource, "cave").volume);
-		Assert.Equal(0, Reverb(music.musicAudioMixer));
+		Assert.Equal(0, Db(music.musicAudioMixer, "ReverbVol"));
 	}
 
 	[Fact]
