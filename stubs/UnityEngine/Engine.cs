@@ -19,6 +19,8 @@ namespace UnityEngine {
 
 		// Everything of the previous run counts as destroyed, so static references to it read as null.
 		internal static void Reset() {
+			// The run ends as a quitting player does: enabled behaviours get OnDisable (UniqueId leaves SaveLoadManager's static events).
+			foreach (var mb in Live<MonoBehaviour>().ToList()) if (mb.isActiveAndEnabled && mb.awoken) Messages.Call(mb, "OnDisable");
 			foreach (var go in objects) { foreach (var c in go.components) c.destroyed = true; go.destroyed = true; }
 			objects = new List<GameObject>();
 			toDestroy = new List<Object>();

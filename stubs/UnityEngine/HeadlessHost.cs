@@ -17,6 +17,7 @@ namespace UnityEngine {
 			Resources.assets.Clear(); SceneManager.builders.Clear(); SceneManager.buildScenes.Clear(); SceneManager.loaded.Clear();
 			Debug.lines.Clear(); Shader.Reset(); AudioSource.Reset(); Random.Seed(1); Physics.Reset(); NavMesh.Reset();
 			Screen.w = 1280; Screen.h = 720; Screen.full = false; SystemInfo.type = DeviceType.Desktop; Cursor.visible = true;
+			QualitySettings.vSync = 1; QualitySettings.antiAliasing = 0; Application.frameRate = -1;
 			if (dataFolder != null) Application.dataFolder = dataFolder;
 		}
 
