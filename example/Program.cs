@@ -45,6 +45,12 @@ static class Program {
 		var root = new GameObject("StartMenu");
 		root.SetActive(false);
 		Add<TargetFPS>(root);
+		// The stored settings (GameSettings.txt in the data folder) are applied at start; the language manager is kept.
+		Add<AudioMixerManager>(root).audioMixer = HeadlessHost.Mixer("Mixer");
+		Add<LoadStoredGraphicsSettings>(root);
+		Add<LoadStoredSoundSettings>(root);
+		Add<LoadStoredLanguageSettings>(root);
+		Add<KeepLanguageManagerBetweenScenes>(root);
 		var version = Add<UiVersionNumber>(root);
 		version.text = Label("Version", root.transform);
 
@@ -100,6 +106,14 @@ static class Program {
 		HeadlessHost.Step();
 		Console.WriteLine($"t={Time.time:0.00}s start menu up ({language}):");
 		foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>()) Console.WriteLine($"  {text.name}: {text.text}");
+		HeadlessHost.Run(1f);
+		float music, fx;
+		var mixer = AudioMixerManager.instance.audioMixer;
+		mixer.GetFloat("masterMusicVolume", out music);
+		mixer.GetFloat("masterFxVolume", out fx);
+		Console.WriteLine($"t={Time.time:0.00}s settings applied: resolution {Screen.width} x {Screen.height}{(Screen.fullScreen ? " fullscreen" : "")}, " +
+			$"anti-aliasing {QualitySettings.antiAliasing}, vSync {QualitySettings.vSyncCount}, music {music:0} dB, fx {fx:0} dB, " +
+			$"language {SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode}");
 		return 0;
 	}
 
