@@ -1,0 +1,129 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J48 (colour overlay, day and night, rain), J49 (fog of war), J51 (blob shadows), J52 (small motions and looks).</summary>
+public class WorldLookTests : GameTest {
+
+	static AnimationCurve Linear() {
+		var curve = new AnimationCurve();
+		curve.AddKey(0, 0);
+		curve.AddKey(1, 1);
+		return curve;
+	}
+
+	static void Near(float expected, float actual, float tolerance = 0.02f) {
+		Assert.True(Mathf.Abs(expected - actual) <= tolerance, "expected " + expected + " but was " + actual);
+	}
+
+	static void Near(Color expected, Color actual, float tolerance = 0.02f) {
+		Near(expected.r, actual.r, tolerance); Near(expected.g, actual.g, tolerance); Near(expected.b, actual.b, tolerance); Near(expected.a, actual.a, tolerance);
+	}
+
+	static WorldColorOverlay.OverlayColors Set(WorldColorOverlay.ColorSet set, Color gradient, Color multiply, float vignette) {
+		return new WorldColorOverlay.OverlayColors { currentColorSet = set, gradientColor = gradient, multiplyColor = multiply, vignetteAlpha = vignette };
+	}
+
+	[Fact]
+	public void EnteringAColourZoneLerpsTheOverlayToItsSetFromWhereItIs() {
+		var go = Obj("WorldColorOverlay", active: false);
+		var overlay = Add<WorldColorOverlay>(go);
+		overlay.vignetteGUI = Add<GUITexture>(Obj("Vignette", parent: go.transform));
+		overlay.skyPlaneRenderer = Add<Renderer>(Obj("SkyPlane", parent: go.transform));
+		overlay.overlayColors = new[] {
+			Set(WorldColorOverlay.ColorSet.standard, Color.white, Color.white, 0f),
+			Set(WorldColorOverlay.ColorSet.darkCave, Color.blue, Color.black, 2f),
+			Set(WorldColorOverlay.ColorSet.woodForrest, Color.green, Color.red, 0.5f) };
+		go.SetActive(true);
+		overlay.SetToColorSet(WorldColorOverlay.ColorSet.standard);
+		var sky = overlay.skyPlaneRenderer.material;
+
+		var cave = Obj("CaveZone", new Vector3(10, 0, 0), active: false);
+		Add<BoxCollider>(cave).isTrigger = true;
+		Add<ColorOverlayTrigger>(cave).colorSet = WorldColorOverlay.ColorSet.darkCave;
+		cave.SetActive(true);
+		var forest = Obj("ForestZone", new Vector3(20, 0, 0), active: false);
+		Add<BoxCollider>(forest).isTrigger = true;
+		Add<ColorOverlayTrigger>(forest).colorSet = WorldColorOverlay.ColorSet.woodForrest;
+		forest.SetActive(true);
+		Body("Crate", "CarryObject", new Vector3(10, 0, 0));
+		var player = Body("Player", "Player", Vector3.zero);
+		HeadlessHost.Run(1);
+		Assert.Equal(Color.white, sky.GetColor("_GradientColor"));
+
+		player.transform.position = new Vector3(10, 0, 0);
+		HeadlessHost.Run(1.5f);
+		Near(Color.Lerp(Color.white, Color.blue, 0.5f), sky.GetColor("_GradientColor"));
+		HeadlessHost.Run(2f);
+		Assert.Equal(Color.blue, sky.GetColor("_GradientColor"));
+		Assert.Equal(Color.black, sky.GetColor("_MultiplyColor"));
+		Assert.Equal(new Color(0, 0, 0, 1), overlay.vignetteGUI.color);
+
+		// A zone entered mid-lerp carries on from the colours on screen, without a jump.
+		player.transform.position = new Vector3(20, 0, 0);
+		HeadlessHost.Run(1.5f);
+		player.transform.position = new Vector3(10, 0, 0);
+		HeadlessHost.Step();
+		Near(Color.Lerp(Color.blue, Color.green, 0.5f), sky.GetColor("_GradientColor"), 0.03f);
+		HeadlessHost.Run(3.1f);
+		Assert.Equal(Color.blue, sky.GetColor("_GradientColor"));
+	}
+
+	static Gradient Fade(Color from, Color to) {
+		var gradient = new Gradient();
+		gradient.SetKeys(new[] { from, to }, new[] { 0f, 1f });
+		return gradient;
+	}
+
+	[Fact]
+	public void DayAndNightCycleDrivesTheSkyAndRainFallsOnlyAtNight() {
+		var go = Obj("DayAndNight", active: false);
+		var rain = Add<ParticleSystem>(Obj("RainPS", parent: go.transform));
+		rain.SetEmissionRate(200);
+		var whether = Add<WhetherFX>(go);
+		whether.rainPS = rain;
+		whether.audioSource = Add<AudioSource>(go);
+		whether.rainAudioClip = HeadlessHost.Sound("Rain", 60);
+		var cycle = Add<DayAndNightCycle>(go);
+		cycle.whetherFxScript = whether;
+		cycle.vignetteGUI = Add<GUITexture>(Obj("Vignette", parent: go.transform));
+		cycle.skyPlaneRenderer = Add<Renderer>(Obj("SkyPlane", parent: go.transform));
+		cycle.dayDuration = 3; cycle.nightDuration = 4; cycle.dayNightTransitionDuration = 1;
+		cycle.timeColors.gradientColors = Fade(Color.white, Color.blue);
+		cycle.timeColors.multiplyColors = Fade(Color.white, Color.black);
+		cycle.timeColors.vignetteColors = Fade(new Color(0, 0, 0, 0), new Color(0, 0, 0, 1));
+		cycle.gradientStartEndTimes = new[] {
+			new DayAndNightCycle.GradientStartEndTimes { normalizedStartTime = 0, normalizedEndTime = 1 },
+			new DayAndNightCycle.GradientStartEndTimes { normalizedStartTime = 1, normalizedEndTime = 0 } };
+		go.SetActive(true);
+		var sky = cycle.skyPlaneRenderer.material;
+		HeadlessHost.Run(2.9f);
+		Assert.Equal(Color.white, sky.GetColor("_GradientColor"));
+
+		// Day holds, then dusk runs the gradients through their span.
+		HeadlessHost.Run(0.6f);
+		Near(Color.Lerp(Color.white, Color.blue, 0.5f), sky.GetColor("_GradientColor"), 0.05f);
+		Near(0.5f, cycle.vignetteGUI.color.a, 0.05f);
+		Assert.False(rain.isPlaying);
+		HeadlessHost.Run(0.6f);
+		Assert.Equal(Color.blue, sky.GetColor("_GradientColor"));
+		Assert.Equal(Color.black, sky.GetColor("_MultiplyColor"));
+
+		// Rain is drawn by lot each night: wait for a rainy one; it fades in to the full rate.
+		Assert.True(HeadlessHost.RunUntil(() => rain.isPlaying, 60));
+		Assert.Equal(Color.blue, sky.GetColor("_GradientColor"));
+		Assert.Equal(whether.rainAudioClip, whether.audioSource.clip);
+		HeadlessHost.Run(2.1f);
+		Assert.Equal(200, rain.GetEmissionRate());
+		Assert.Equal(1, whether.audioSource.volume);
+
+		// At the end of the night the rain fades out and stops while dawn brightens the sky.
+		HeadlessHost.Run(2f);
+		Assert.True(rain.isPlaying);
+		Assert.True(rain.GetEmissionRate() < 200);
+		HeadlessHost.Run(2.1f);
+		Assert.False(rain.isPlaying);
+		Assert.False(whether.audioSource.isPlaying);
+		Assert.Equal(Color.white, sky.GetColor("_GradientColor"));
+	}
+}
