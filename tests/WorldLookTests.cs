@@ -126,4 +126,62 @@ public class WorldLookTests : GameTest {
 		Assert.False(whether.audioSource.isPlaying);
 		Assert.Equal(Color.white, sky.GetColor("_GradientColor"));
 	}
+
+	static FogOfWar Fog() {
+		var go = Obj("FogOfWar", active: false);
+		var fog = Add<FogOfWar>(go);
+		fog.renderTextureCamera = Add<Camera>(Obj("FowCamera", new Vector3(0, 50, 0), go.transform));
+		fog.gameCameraGroup = Obj("CameraGroup", new Vector3(3, 20, 4)).transform;
+		fog.fowDrawObject = Obj("FowDraw", parent: go.transform, active: false).transform;
+		fog.fowWorldPlane = Obj("FowPlane", new Vector3(40, 0, 60), go.transform).transform;
+		fog.fowWorldPlane.localScale = new Vector3(200, 1, 200);
+		fog.renderTexture = new RenderTexture(128, 128, 0);
+		fog.loadFOW = Obj("LoadFow", parent: go.transform).transform;
+		Add<Renderer>(fog.loadFOW.gameObject);
+		var id = Add<UniqueId>(go);
+		id.uniqueId = "FogOfWar";
+		id.currentSaveType = UniqueId.saveType.ObjectScript;
+		id.listernerObject = go;
+		go.SetActive(true);
+		return fog;
+	}
+
+	[Fact]
+	public void FogOfWarRevealFollowsTheCameraAndItsTextureComesBackAfterARestart() {
+		var fog = Fog();
+		var cover = fog.loadFOW.GetComponent<Renderer>();
+		HeadlessHost.Step();
+		Assert.Equal(100, fog.renderTextureCamera.orthographicSize);
+		Assert.Equal(new Vector3(40, 50, 60), fog.renderTextureCamera.transform.position);
+		Assert.Equal(new Vector3(40, 5, 60), fog.loadFOW.position);
+		Assert.True(cover.enabled);
+		Assert.Same(Texture2D.whiteTexture, cover.material.GetTexture("_MainTex"));
+		Assert.False(fog.fowDrawObject.gameObject.activeSelf);
+		HeadlessHost.Step(2);
+		Assert.False(cover.enabled);
+		Assert.True(fog.fowDrawObject.gameObject.activeSelf);
+		Assert.Equal(new Vector3(3, 10, 4), fog.fowDrawObject.position);
+		fog.gameCameraGroup.position = new Vector3(-7, 20, 9);
+		HeadlessHost.Step();
+		Assert.Equal(new Vector3(-7, 10, 9), fog.fowDrawObject.position);
+
+		// What the reveal drew into the render texture is stored at a save, as InGameGUI.SaveGame does.
+		fog.renderTexture.Pixels[20 * 128 + 10] = Color.white;
+		fog.StoreFowTexture();
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+
+		HeadlessHost.Reset(dataFolder);
+		fog = Fog();
+		cover = fog.loadFOW.GetComponent<Renderer>();
+		HeadlessHost.Step();
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		Assert.Contains("<color=lime>load render texture pixels</color>", HeadlessHost.Log);
+		var shown = (Texture2D)cover.material.GetTexture("_MainTex");
+		Assert.Equal(Color.white, shown.GetPixel(10, 20));
+		Assert.Equal(Color.black, shown.GetPixel(11, 20));
+		Assert.True(cover.enabled);
+		HeadlessHost.Step(2);
+		Assert.False(cover.enabled);
+		Assert.Same(shown, cover.material.GetTexture("_MainTex"));
+	}
 }
