@@ -20,6 +20,10 @@ public class WorldLookTests : GameTest {
 		Near(expected.r, actual.r, tolerance); Near(expected.g, actual.g, tolerance); Near(expected.b, actual.b, tolerance); Near(expected.a, actual.a, tolerance);
 	}
 
+	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.001f) {
+		Assert.True(Vector3.Distance(expected, actual) <= tolerance, "expected " + expected + " but was " + actual);
+	}
+
 	static WorldColorOverlay.OverlayColors Set(WorldColorOverlay.ColorSet set, Color gradient, Color multiply, float vignette) {
 		return new WorldColorOverlay.OverlayColors { currentColorSet = set, gradientColor = gradient, multiplyColor = multiply, vignetteAlpha = vignette };
 	}
@@ -183,5 +187,86 @@ public class WorldLookTests : GameTest {
 		HeadlessHost.Step(2);
 		Assert.False(cover.enabled);
 		Assert.Same(shown, cover.material.GetTexture("_MainTex"));
+	}
+
+	static BlobStencilShadowsSciptableObject ShadowData() {
+		var data = HeadlessHost.ScriptableAsset<BlobStencilShadowsSciptableObject>();
+		data.sphereShadowGameObject = Obj("SphereShadow", new Vector3(0, -50, 0));
+		Add<Renderer>(data.sphereShadowGameObject);
+		data.boxShadowGameObject = Obj("BoxShadow", new Vector3(0, -50, 0));
+		Add<Renderer>(data.boxShadowGameObject);
+		data.shadowColor = new Color(0, 0, 0, 0.6f);
+		data.distanceAnimationCurve = Linear();
+		data.shadowLayerMask = 1 << 10;
+		data.maxShadowDistance = 10;
+		return data;
+	}
+
+	[Fact]
+	public void BlobShadowSitsOnTheGroundShrinkingAndFadingWithHeightAndFadesWhenTold() {
+		var ground = Body("Ground", "Untagged", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+		ground.gameObject.layer = 10;
+		Body("Leaf", "Untagged", new Vector3(0, 1, 0));
+		var go = Obj("Spore", new Vector3(0, 2, 0), active: false);
+		go.transform.rotation = Quaternion.Euler(20, 30, 0);
+		var blob = Add<BlobStencilShadow>(go);
+		blob.shadowSciptableObjectData = ShadowData();
+		blob.shadowOffsetY = 0.05f;
+		blob.shadowSize = 2;
+		go.SetActive(true);
+		var shadow = go.transform.GetChild(0);
+		var material = shadow.GetComponent<Renderer>().material;
+		Assert.Equal(1, material.GetInt("_StencilRef"));
+		HeadlessHost.Step();
+		Near(new Vector3(0, 0.05f, 0), shadow.position);
+		Near(30, shadow.eulerAngles.y, 0.01f);
+		Near(0, shadow.eulerAngles.x, 0.01f);
+		Near(1.6f, material.GetVector("_Scale").x);
+		Near(new Color(0, 0, 0, 0.48f), material.color);
+
+		go.transform.position = new Vector3(5, 7, 0);
+		HeadlessHost.Step();
+		Near(new Vector3(5, 0.05f, 0), shadow.position);
+		Near(0.6f, material.GetVector("_Scale").x);
+		Near(new Color(0, 0, 0, 0.18f), material.color);
+		go.transform.position = new Vector3(5, 12, 0);
+		HeadlessHost.Step();
+		Assert.Equal(Vector4.zero, material.GetVector("_Scale"));
+
+		// Faded out, it stays clear whatever the height until it is faded in again.
+		go.transform.position = new Vector3(5, 2, 0);
+		blob.FadeShadow(false, 1f);
+		HeadlessHost.Run(1.1f);
+		Assert.Equal(0, material.color.a);
+		go.transform.position = new Vector3(5, 1, 0);
+		HeadlessHost.Run(0.5f);
+		Assert.Equal(0, material.color.a);
+		blob.FadeShadow(true, 0.5f);
+		HeadlessHost.Run(0.6f);
+		Near(new Color(0, 0, 0, 0.54f), material.color);
+		go.transform.position = new Vector3(5, 2, 0);
+		HeadlessHost.Step();
+		Near(new Color(0, 0, 0, 0.48f), material.color);
+	}
+
+	[Fact]
+	public void SimpleBlobShadowIsPlacedOnceAtItsPivot() {
+		var go = Obj("Rock", new Vector3(4, 3, 2), active: false);
+		var blob = Add<SimpleBlobStencilShadow>(go);
+		blob.shadowSciptableObjectData = ShadowData();
+		blob.currentShadowShape = SimpleBlobStencilShadow.shadowShape.box;
+		blob.shadowSize = 3;
+		blob.shadowAlpha = 0.3f;
+		blob.isStatic = true;
+		go.SetActive(true);
+		HeadlessHost.Step(2);
+		var shadow = go.transform.GetChild(0);
+		Assert.StartsWith("BoxShadow", shadow.name);
+		Assert.Equal(new Vector3(4, 3, 2), shadow.position);
+		Assert.Equal(new Vector3(3, 3, 3), shadow.localScale);
+		Assert.True(shadow.gameObject.isStatic);
+		var material = shadow.GetComponent<Renderer>().material;
+		Assert.Equal(new Color(0, 0, 0, 0.3f), material.color);
+		Assert.Equal(1, material.GetInt("_StencilRef"));
 	}
 }
