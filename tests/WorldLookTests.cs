@@ -269,4 +269,160 @@ public class WorldLookTests : GameTest {
 		Assert.Equal(new Color(0, 0, 0, 0.3f), material.color);
 		Assert.Equal(1, material.GetInt("_StencilRef"));
 	}
+
+	[Fact]
+	public void SinObjectsSwingMoveAndPulseAboutTheirRest() {
+		var mover = Add<SinMoveObject>(Obj("Bob", new Vector3(5, 0, 5)));
+		mover.moveDistance = 2;
+		mover.moveSpeed = Mathf.PI / 2;
+		var swinger = Add<SinRotateObject>(Obj("Swing"));
+		swinger.moveSpeed = Mathf.PI / 2;
+		var pulser = Add<SinScaleObject>(Obj("Pulse"));
+		pulser.maxSize = 1.5f;
+		pulser.speed = Mathf.PI / 2;
+		HeadlessHost.Run(1);
+		Near(new Vector3(0, 2, 0), mover.transform.localPosition, 0.01f);
+		Near(45, swinger.transform.localEulerAngles.y, 0.1f);
+		Near(1.5f, pulser.transform.localScale.x, 0.01f);
+		HeadlessHost.Run(1);
+		Near(1.25f, pulser.transform.localScale.y, 0.01f);
+		HeadlessHost.Run(1);
+		Near(new Vector3(0, -2, 0), mover.transform.localPosition, 0.01f);
+		Near(315, swinger.transform.localEulerAngles.y, 0.1f);
+		Near(1, pulser.transform.localScale.z, 0.01f);
+	}
+
+	[Fact]
+	public void RotatorsTurnAtTheirSpeed() {
+		var absolute = Obj("Fan", active: false);
+		absolute.transform.rotation = Quaternion.Euler(0, 30, 0);
+		Add<RotateObjectInAxis>(absolute).speedInAxis = new Vector3(0, 90, 0);
+		absolute.SetActive(true);
+		var relative = Add<RotateObjects>(Obj("Wheel"));
+		relative.transform.rotation = Quaternion.Euler(0, 30, 0);
+		HeadlessHost.Run(1);
+		Near(90, absolute.transform.eulerAngles.y, 0.1f);
+		Near(120, relative.transform.eulerAngles.y, 0.1f);
+	}
+
+	[Fact]
+	public void ScrollingUVsScrollTheChosenMaterialWhileShown() {
+		var go = Obj("River", active: false);
+		var renderer = Add<Renderer>(go);
+		renderer.materials = new[] { HeadlessHost.MaterialAsset("Bed"), HeadlessHost.MaterialAsset("Water") };
+		var scroll = Add<ScrollingUVs>(go);
+		scroll.materialIndex = 1;
+		scroll.uvAnimationRate = new Vector2(0.25f, -0.5f);
+		go.SetActive(true);
+		HeadlessHost.Run(3.2f);
+		Near(0.8f, renderer.materials[1].GetTextureOffset("_MainTex").x, 0.001f);
+		Near(-0.6f, renderer.materials[1].GetTextureOffset("_MainTex").y, 0.001f);
+		Assert.Equal(new Vector2(0, 0), renderer.materials[0].GetTextureOffset("_MainTex"));
+		renderer.enabled = false;
+		HeadlessHost.Run(0.5f);
+		Near(0.8f, renderer.materials[1].GetTextureOffset("_MainTex").x, 0.001f);
+	}
+
+	[Fact]
+	public void GradientVertexColoursQueuesAndShaderLightsAreSetUp() {
+		var go = Obj("Crystal", active: false);
+		var shared = HeadlessHost.MeshAsset("Crystal", new[] { new Vector3(0, 0, 0), new Vector3(1, 0.5f, 0), new Vector3(0, 1, 1) });
+		Add<MeshFilter>(go).sharedMesh = shared;
+		var gradient = Add<SetGradientVertexColors>(go);
+		gradient.bottomGradienColor = Color.black;
+		gradient.topGradienColor = Color.white;
+		var renderer = Add<Renderer>(go);
+		renderer.materials = new[] { HeadlessHost.MaterialAsset("Outer"), HeadlessHost.MaterialAsset("Inner") };
+		Add<SetRenderQueue>(go).queue = 3100;
+		go.SetActive(true);
+		Assert.Equal(new[] { Color.black, Color.Lerp(Color.black, Color.white, 0.5f), Color.white }, go.GetComponent<MeshFilter>().mesh.colors);
+		Assert.Empty(shared.colors);
+		HeadlessHost.Step();
+		Assert.Equal(3100, renderer.materials[0].renderQueue);
+		Assert.Equal(2000, renderer.materials[1].renderQueue);
+
+		var layered = Obj("Layered", active: false);
+		var layeredRenderer = Add<Renderer>(layered);
+		layeredRenderer.materials = new[] { HeadlessHost.MaterialAsset("A"), HeadlessHost.MaterialAsset("B") };
+		Add<SetRenderQueue>(layered).queues = new[] { 3001, 3002, 3003 };
+		layered.SetActive(true);
+		HeadlessHost.Step();
+		Assert.Equal(new[] { 3001, 3002 }, layeredRenderer.sharedMaterials.Select(m => m.renderQueue));
+
+		var lamp = Add<ShaderLight>(Obj("Lamp", new Vector3(1, 2, 3)));
+		lamp.transform.localScale = new Vector3(4, 4, 4);
+		HeadlessHost.Step();
+		Assert.Equal(new Vector4(1, 2, 3, 0), Shader.GetGlobalVector("_Lamp_pos"));
+		Assert.Equal(5, Shader.GetGlobalFloat("_Lamp_falloff"));
+		Assert.Equal(4, Shader.GetGlobalFloat("_Lamp_radius"));
+		lamp.transform.position = new Vector3(7, 0, 0);
+		HeadlessHost.Step();
+		Assert.Equal(new Vector4(7, 0, 0, 0), Shader.GetGlobalVector("_Lamp_pos"));
+	}
+
+	static void Curve(Transform group, string name, params Vector3[] points) {
+		var curve = Obj(name, parent: group);
+		Add<BezierCurve>(curve);
+		foreach (var point in points) Obj("Point", point, curve.transform);
+	}
+
+	[Fact]
+	public void WindTrailBlowsAlongADifferentCurveEachTime() {
+		var go = Obj("Wind", active: false);
+		var wind = Add<BezierWindTrail>(go);
+		var trail = Add<TrailRenderer>(Obj("Trail", parent: go.transform));
+		trail.time = 2;
+		trail.startWidth = 0.5f;
+		var material = trail.material;
+		wind.trailTransform = trail.transform;
+		wind.bezierCurveGroup = Obj("Curves", parent: go.transform, active: false).transform;
+		Curve(wind.bezierCurveGroup, "AlongX", new Vector3(0, 5, 0), new Vector3(15, 5, 0), new Vector3(30, 5, 0));
+		Curve(wind.bezierCurveGroup, "AlongZ", new Vector3(0, 5, 0), new Vector3(0, 5, 15), new Vector3(0, 5, 30));
+		wind.scaleAnimationCurve = Linear();
+		go.SetActive(true);
+		Assert.True(wind.bezierCurveGroup.gameObject.activeSelf);
+		Assert.NotSame(material, trail.material);
+
+		var axes = new System.Collections.Generic.List<bool>();
+		for (int run = 0; run < 3; run++) {
+			Assert.True(HeadlessHost.RunUntil(() => trail.transform.position.y == 5 && trail.transform.position.x + trail.transform.position.z < 1, 3.1f));
+			Assert.Equal(2, trail.time);
+			HeadlessHost.Run(1);
+			var p = trail.transform.position;
+			Near(15, p.x + p.z, 0.5f);
+			Near(0.25f, trail.startWidth, 0.02f);
+			axes.Add(p.x > p.z);
+			Assert.True(HeadlessHost.RunUntil(() => trail.time == 0, 1.1f));
+			p = trail.transform.position;
+			Near(30, p.x + p.z, 0.01f);
+			Near(0.5f, trail.startWidth, 0.001f);
+		}
+		Assert.NotEqual(axes[0], axes[1]);
+		Assert.NotEqual(axes[1], axes[2]);
+	}
+
+	[Fact]
+	public void LerpManagerEasesValuesToTheirTargets() {
+		var managers = Obj("Managers", active: false);
+		Add<LerpManager>(managers);
+		var instances = Add<InstancesParent>(managers);
+		managers.SetActive(true);
+		Assert.Same(instances, InstancesParent.instance);
+		var bar = Obj("LetterboxTop").transform;
+		var body = Obj("Body").transform;
+		var grass = Obj("Grass").transform;
+		var lerp = LerpManager.instance;
+		lerp.LerpVector3(bar, Vector3.zero, new Vector3(0, 10, 0), 0.8f, 1, lerp.LerpLocalPosition);
+		lerp.LerpRotation(body, Quaternion.identity, Quaternion.Euler(0, 90, 0), 1f, 2, lerp.LerpWorldRotation);
+		lerp.LerpVector3(grass, Vector3.one, Vector3.zero, 1f, LerpManager.LoopType.once, lerp.LerpLocalScale);
+		HeadlessHost.Run(0.2f);
+		// Ease in-out starts behind a linear lerp, ease-in ahead of it, once is linear.
+		Assert.InRange(bar.localPosition.y, 1f, 2.2f);
+		Assert.InRange(body.eulerAngles.y, 22f, 30f);
+		Near(0.8f, grass.localScale.x, 0.03f);
+		HeadlessHost.Run(0.9f);
+		Assert.Equal(new Vector3(0, 10, 0), bar.localPosition);
+		Assert.Equal(Quaternion.Euler(0, 90, 0), body.rotation);
+		Assert.Equal(Vector3.zero, grass.localScale);
+	}
 }
