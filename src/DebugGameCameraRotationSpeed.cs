@@ -71,10 +71,11 @@ public class DebugGameCameraRotationSpeed : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only the camera is reset here, the current values keep their old numbers, so the next step
-    /// continues from them rather than from the defaults.
+    /// The current values are reset with the camera, so the next step continues from the defaults.
     /// </summary>
     private void SetToDefault () {
+        currentRotSpeed = defaultRotSpeed;
+        currentZoomSpeed = defaultZoomSpeed;
         gameCameraScript.cameraRotationLerpSpeed = defaultRotSpeed;
         gameCameraScript.cameraZoomLerpSpeed = defaultZoomSpeed;
     }

@@ -22,6 +22,10 @@ public class DebugPlayerStartPos : MonoBehaviour {
         cameraGroup.transform.parent = cameraObjectsGroup;
         cameraGroup.transform.localPosition = Vector3.zero;
         cameraGroup.transform.localRotation = Quaternion.identity;
+
+        if( debugMode ){
+            StartCoroutine( WarpCourutine() );
+        }
     }
 
 
