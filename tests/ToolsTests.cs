@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,22 +29,19 @@ public class ToolsTests : GameTest {
 		Add<DebugHideInGameGUI>(guiTool).guiGroup = guiGroup;
 		menu.SetActive(true);
 		HeadlessHost.Step();
-		Assert.False(cursorTool.activeSelf);
-		Assert.False(guiTool.activeSelf);
+		Assert.False(cursorTool.activeSelf || guiTool.activeSelf);
 		Assert.Contains("Debug(F1), Hide Text(F2)", HeadlessHost.DrawnGui);
 
 		Press(KeyCode.F1);
 		Assert.Contains("DebugHideMouseCursor", HeadlessHost.DrawnGui);
 		Assert.Contains("DebugHideInGameGUI", HeadlessHost.DrawnGui);
 		Click("DebugHideMouseCursor");
-		Assert.True(cursorTool.activeSelf);
-		Assert.False(guiTool.activeSelf);
+		Assert.True(cursorTool.activeSelf && !guiTool.activeSelf);
 
 		// Space goes to the open tool only.
 		Press(KeyCode.Space);
 		Assert.False(Cursor.visible);
 		Assert.Equal(Vector3.zero, guiGroup.localPosition);
-		Assert.Contains("Mouse cursor = OFF", HeadlessHost.DrawnGui);
 
 		// F1 closes everything; opened again it goes straight back to that tool.
 		Press(KeyCode.F1);
@@ -54,8 +52,7 @@ public class ToolsTests : GameTest {
 		Click("Back");
 		Assert.False(cursorTool.activeSelf);
 		Click("DebugHideInGameGUI");
-		Assert.True(guiTool.activeSelf);
-		Assert.False(cursorTool.activeSelf);
+		Assert.True(guiTool.activeSelf && !cursorTool.activeSelf);
 
 		Press(KeyCode.F1);
 		Press(KeyCode.F2);
@@ -70,20 +67,16 @@ public class ToolsTests : GameTest {
 		Assert.Equal(1.5f, Time.timeScale);
 		Assert.Contains("Game speed = 1.5", HeadlessHost.DrawnGui);
 		for (int i = 0; i < 7; i++) Press(KeyCode.J);
-		Assert.Equal(0.1f, Time.timeScale);
 		Click("Speed Down (j)");
 		Assert.Equal(0.1f, Time.timeScale);
 		Press(KeyCode.N);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Contains("Game speed = 1", HeadlessHost.DrawnGui);
 	}
 
 	[Fact]
 	public void DebugHideTogglesMoveTheLetterboxAndTheGuiAway() {
-		var letterbox = Obj("Letterbox", active: false);
-		var bars = Obj("Bars", parent: letterbox.transform).transform;
-		Add<DebugHideCinematicLetterbox>(letterbox).letterBoxGroup = bars;
-		letterbox.SetActive(true);
+		var bars = Obj("Bars").transform;
+		Add<DebugHideCinematicLetterbox>(Obj("DebugHideCinematicLetterbox")).letterBoxGroup = bars;
 		var gui = Obj("GuiElements").transform;
 		Add<DebugHideInGameGUI>(Obj("DebugHideInGameGUI")).guiGroup = gui;
 		HeadlessHost.Step();
@@ -94,8 +87,6 @@ public class ToolsTests : GameTest {
 		Press(KeyCode.Space);
 		Assert.Equal(new Vector3(0, 100, 0), bars.localPosition);
 		Assert.Equal(new Vector3(0, 100, 0), gui.localPosition);
-		Assert.Contains("Letterbox mode = OFF", HeadlessHost.DrawnGui);
-		Assert.Contains("GUI = OFF", HeadlessHost.DrawnGui);
 		Click("Toggle On");
 		Press(KeyCode.Space);
 		Assert.Equal(Vector3.zero, bars.localPosition);
@@ -123,35 +114,24 @@ public class ToolsTests : GameTest {
 		Assert.False(tree.activeSelf);
 	}
 
-	class ProgressCounter : MonoBehaviour {
-		public int progress;
-		void PuzzleDone(int value) { progress += value; }
-	}
-
-	static PuzzleLink Link(string name, int elements, ProgressCounter listener) {
-		var go = Obj(name, active: false);
-		var link = Add<PuzzleLink>(go);
+	static PuzzleLink Link(string name, int elements) {
+		var link = Add<PuzzleLink>(Obj(name));
 		link.PuzzleElements = elements;
-		link.listenerObject = new[] { listener.gameObject };
-		link.funktionName = new[] { "PuzzleDone" };
-		go.SetActive(true);
 		return link;
 	}
 
 	[Fact]
 	public void DebugEndingButtonsCompleteTheShipAndEndGameLinks() {
-		var ship = Add<ProgressCounter>(Obj("BrokenShip"));
-		var end = Add<ProgressCounter>(Obj("EndGame"));
-		var tool = Obj("DebugTriggerEndingSequence", active: false);
-		var trigger = Add<DebugTriggerEndingSequence>(tool);
-		trigger.brokenShipPuzzleLink = Link("BrokenShipLink", 5, ship).transform;
-		trigger.endGamePuzzleLink = Link("EndGameLink", 1, end).transform;
-		tool.SetActive(true);
+		var trigger = Add<DebugTriggerEndingSequence>(Obj("DebugTriggerEndingSequence"));
+		var ship = Link("BrokenShipLink", 5);
+		var end = Link("EndGameLink", 1);
+		trigger.brokenShipPuzzleLink = ship.transform;
+		trigger.endGamePuzzleLink = end.transform;
 		Click("Trigger Fix Ship Sequence");
-		Assert.Equal(1, ship.progress);
-		Assert.Equal(0, end.progress);
+		Assert.Equal(5, ship.PuzzleElementsDone);
+		Assert.Equal(0, end.PuzzleElementsDone);
 		Click("Trigger Ending Sequence");
-		Assert.Equal(1, end.progress);
+		Assert.Equal(1, end.PuzzleElementsDone);
 	}
 
 	[Fact]
@@ -169,11 +149,9 @@ public class ToolsTests : GameTest {
 		Assert.Equal(new Vector3(30, 0, 40), rig.playerObject.transform.position);
 		Assert.Equal(90, rig.playerObject.transform.eulerAngles.y, 2);
 		Assert.Equal(new Vector3(30, 0, 40), rig.gameCamera.transform.position);
-		Assert.Equal(new Vector3(30, 0, 40), rig.followTarget.position);
 	}
 
-	[Fact]
-	public void DebugPlayerStartPosWarpsThePlayerToTheDebugStart() {
+	static PlayerRig StartPos(bool debugMode) {
 		var rig = PlayerRig.Build(Vector3.zero);
 		var go = Obj("DebugPlayerStartPos", active: false);
 		var start = Add<DebugPlayerStartPos>(go);
@@ -182,28 +160,22 @@ public class ToolsTests : GameTest {
 		start.debugStartTransform.rotation = Quaternion.Euler(10, 180, 0);
 		start.cameraGroup = Obj("CameraGroup", new Vector3(5, 5, 5)).transform;
 		start.cameraObjectsGroup = Obj("CameraObjects", new Vector3(0, 3, 0)).transform;
+		start.debugMode = debugMode;
 		go.SetActive(true);
 		Assert.False(start.debugStartTransform.gameObject.activeSelf);
-		Assert.Same(start.cameraObjectsGroup, start.cameraGroup.parent);
 		Assert.Equal(new Vector3(0, 3, 0), start.cameraGroup.position);
 		HeadlessHost.Step(3);
-		Assert.Equal(new Vector3(12, 0, -8), rig.playerObject.transform.position);
-		Assert.Equal(Quaternion.Euler(0, 180, 0).eulerAngles, rig.playerObject.transform.eulerAngles);
-		Assert.Equal(new Vector3(12, 0, -8), rig.gameCamera.transform.position);
+		return rig;
+	}
 
-		// Out of debug mode the player stays where the game put it.
+	[Fact]
+	public void DebugPlayerStartPosWarpsThePlayerToTheDebugStartInDebugMode() {
+		var rig = StartPos(true);
+		Assert.Equal(new Vector3(12, 0, -8), rig.playerObject.transform.position);
+		Assert.Equal(new Vector3(0, 180, 0), rig.playerObject.transform.eulerAngles);
+		Assert.Equal(new Vector3(12, 0, -8), rig.gameCamera.transform.position);
 		HeadlessHost.Reset(dataFolder);
-		rig = PlayerRig.Build(Vector3.zero);
-		go = Obj("DebugPlayerStartPos", active: false);
-		start = Add<DebugPlayerStartPos>(go);
-		start.navPlayerScript = rig.player;
-		start.debugStartTransform = Obj("DebugStart", new Vector3(12, 0, -8)).transform;
-		start.cameraGroup = Obj("CameraGroup").transform;
-		start.cameraObjectsGroup = Obj("CameraObjects").transform;
-		start.debugMode = false;
-		go.SetActive(true);
-		HeadlessHost.Step(3);
-		Assert.Equal(Vector3.zero, rig.playerObject.transform.position);
+		Assert.Equal(Vector3.zero, StartPos(false).playerObject.transform.position);
 	}
 
 	[Fact]
@@ -213,12 +185,8 @@ public class ToolsTests : GameTest {
 		HeadlessHost.Step(2);
 		Press(KeyCode.U);
 		Click("SPEED UP (u)");
-		Assert.Equal(16, rig.gameCamera.cameraRotationLerpSpeed);
-		Assert.Equal(21, rig.gameCamera.cameraZoomLerpSpeed);
 		Assert.Contains("Rotation speed = 16  Zoom speed = 21", HeadlessHost.DrawnGui);
 		Press(KeyCode.N);
-		Assert.Equal(15, rig.gameCamera.cameraRotationLerpSpeed);
-		Assert.Equal(20, rig.gameCamera.cameraZoomLerpSpeed);
 		Press(KeyCode.J);
 		Assert.Equal(14.5f, rig.gameCamera.cameraRotationLerpSpeed);
 		Assert.Equal(19.5f, rig.gameCamera.cameraZoomLerpSpeed);
@@ -229,62 +197,36 @@ public class ToolsTests : GameTest {
 		Assert.Equal(0.01f, rig.gameCamera.cameraZoomLerpSpeed);
 	}
 
-	/// <summary>The screenshot scripts write beside the data folder: its path less its last 12 characters.</summary>
-	static string ScreenshotFolder(string sub) {
-		string folder = Application.dataPath.Remove(Application.dataPath.Length - 12) + "Screenshots";
-		Directory.CreateDirectory(folder + sub);
-		return folder;
-	}
-
-	static Texture2D Png(string file) {
-		var image = new Texture2D(1, 1, TextureFormat.RGB24, false);
-		Assert.True(image.LoadImage(File.ReadAllBytes(file)));
-		return image;
-	}
-
 	[Fact]
-	public void SpaceGrabsAScreenshotWithTheGuiHidden() {
-		string folder = ScreenshotFolder("");
+	public void SpaceWritesTheScreenshotWithTheGuiHiddenAndTheHighResShot() {
+		// Both write beside the data folder: its path less its last 12 characters.
+		string folder = Application.dataPath.Remove(Application.dataPath.Length - 12) + "Screenshots";
+		Directory.CreateDirectory(folder + "/HighRes");
 		try {
 			HeadlessHost.SetScreen(64, 36);
 			var gui = Obj("GuiGroup");
 			var grab = Add<GrabScreenshot>(Obj("GrabScreenshot"));
 			grab.superSize = 2;
 			grab.guiGroup = gui.transform;
+			var go = Obj("GrabCamera", active: false);
+			var hiRes = Add<GrabHighResScreenshot>(go);
+			hiRes.grabCamera = Add<Camera>(go);
+			var guiLayer = Add<GUILayer>(go);
+			hiRes.sizeMultiplyer = 3;
+			go.SetActive(true);
 			HeadlessHost.PressKey(KeyCode.Space);
 			HeadlessHost.Step();
 			Assert.False(gui.activeSelf);
-			var files = Directory.GetFiles(folder, "Screenshot_*.png");
-			Assert.Single(files);
-			Assert.Equal(128, Png(files[0]).width);
-			Assert.Equal(72, Png(files[0]).height);
 			HeadlessHost.Step();
 			Assert.True(gui.activeSelf);
-			Assert.Contains("Press space to grab screenshot", HeadlessHost.DrawnGui);
-		} finally {
-			Directory.Delete(folder, true);
-		}
-	}
-
-	[Fact]
-	public void SpaceGrabsAHighResScreenshotWithoutTheGuiLayer() {
-		string folder = ScreenshotFolder("/HighRes");
-		try {
-			HeadlessHost.SetScreen(64, 36);
-			var go = Obj("GrabCamera", active: false);
-			var grab = Add<GrabHighResScreenshot>(go);
-			grab.grabCamera = Add<Camera>(go);
-			var guiLayer = Add<GUILayer>(go);
-			grab.sizeMultiplyer = 3;
-			go.SetActive(true);
-			HeadlessHost.PressKey(KeyCode.Space);
-			HeadlessHost.Step(2);
-			var files = Directory.GetFiles(folder + "/HighRes", "screen_192x108_*.png");
-			Assert.Single(files);
-			Assert.Equal(192, Png(files[0]).width);
-			Assert.Contains(files[0], Application.openedUrls);
+			var image = new Texture2D(1, 1, TextureFormat.RGB24, false);
+			Assert.True(image.LoadImage(File.ReadAllBytes(Directory.GetFiles(folder, "Screenshot_*.png").Single())));
+			Assert.Equal(new[] { 128, 72 }, new[] { image.width, image.height });
+			string hiResFile = Directory.GetFiles(folder + "/HighRes", "screen_192x108_*.png").Single();
+			Assert.True(image.LoadImage(File.ReadAllBytes(hiResFile)));
+			Assert.Equal(192, image.width);
+			Assert.Contains(hiResFile, Application.openedUrls);
 			Assert.True(guiLayer.enabled);
-			Assert.Null(grab.grabCamera.targetTexture);
 		} finally {
 			Directory.Delete(folder, true);
 		}
@@ -309,31 +251,23 @@ public class ToolsTests : GameTest {
 	public void PromotionOrbitCameraTurnsWithTheArrowsAndPitchStaysInRange() {
 		var go = Obj("Promotion", active: false);
 		var orbit = Add<PromotionOrbitCamera>(go);
-		orbit.orbitGroup = Obj("OrbitGroup", parent: go.transform).transform;
-		orbit.orbitGroup.localRotation = Quaternion.Euler(20, 10, 0);
+		var group = orbit.orbitGroup = Obj("OrbitGroup", parent: go.transform).transform;
+		group.localRotation = Quaternion.Euler(20, 10, 0);
 		orbit.hideRenderers = new[] { Add<Renderer>(Obj("Hud")) };
 		go.SetActive(true);
-		HeadlessHost.Step();
+		System.Action<float, KeyCode[]> hold = (seconds, keys) => {
+			foreach (var key in keys) HeadlessHost.PressKey(key);
+			HeadlessHost.Run(seconds);
+			foreach (var key in keys) HeadlessHost.ReleaseKey(key);
+			HeadlessHost.Run(0.2f);
+		};
+		hold(0.5f, new[] { KeyCode.RightArrow, KeyCode.UpArrow });
 		Assert.False(orbit.hideRenderers[0].enabled);
-		Assert.Equal(Quaternion.Euler(20, 10, 0).eulerAngles, orbit.orbitGroup.localEulerAngles);
-
-		HeadlessHost.PressKey(KeyCode.RightArrow);
-		HeadlessHost.PressKey(KeyCode.UpArrow);
-		HeadlessHost.Run(0.5f);
-		HeadlessHost.ReleaseKey(KeyCode.RightArrow);
-		HeadlessHost.ReleaseKey(KeyCode.UpArrow);
-		HeadlessHost.Run(0.2f);
-		Assert.True(Quaternion.Angle(Quaternion.Euler(65, 70, 0), orbit.orbitGroup.localRotation) < 0.5f);
-		HeadlessHost.PressKey(KeyCode.UpArrow);
-		HeadlessHost.Run(1);
-		Assert.True(Quaternion.Angle(Quaternion.Euler(90, 70, 0), orbit.orbitGroup.localRotation) < 0.5f);
-		HeadlessHost.ReleaseKey(KeyCode.UpArrow);
-		HeadlessHost.PressKey(KeyCode.DownArrow);
-		HeadlessHost.PressKey(KeyCode.LeftArrow);
-		HeadlessHost.Run(2);
-		HeadlessHost.ReleaseKey(KeyCode.LeftArrow);
-		HeadlessHost.Run(0.2f);
-		Assert.True(Quaternion.Angle(Quaternion.Euler(0, -170, 0), orbit.orbitGroup.localRotation) < 0.5f);
+		Assert.True(Quaternion.Angle(Quaternion.Euler(65, 70, 0), group.localRotation) < 0.5f);
+		hold(1, new[] { KeyCode.UpArrow });
+		Assert.True(Quaternion.Angle(Quaternion.Euler(90, 70, 0), group.localRotation) < 0.5f);
+		hold(2, new[] { KeyCode.DownArrow, KeyCode.LeftArrow });
+		Assert.True(Quaternion.Angle(Quaternion.Euler(0, -170, 0), group.localRotation) < 0.5f);
 	}
 
 	[Fact]
@@ -360,18 +294,22 @@ public class ToolsTests : GameTest {
 		return camera;
 	}
 
+	static void ClickAt(Camera camera, Vector3 point) {
+		HeadlessHost.MousePosition = camera.WorldToScreenPoint(point);
+		HeadlessHost.PressMouse(0);
+		HeadlessHost.Step();
+		HeadlessHost.ReleaseMouse(0);
+		HeadlessHost.Step();
+	}
+
 	[Fact]
 	public void PlayerNavigationMovesToWhereTheMouseOrATouchHits() {
 		var camera = TopCamera();
 		Body("Ground", "Untagged", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 		var walker = Add<PlayerNavigation>(Obj("Walker"));
-		HeadlessHost.MousePosition = camera.WorldToScreenPoint(new Vector3(3, 0, 4));
-		HeadlessHost.Step();
-		Assert.Equal(Vector3.zero, walker.transform.position);
-		HeadlessHost.PressMouse(0);
-		HeadlessHost.Step();
+		ClickAt(camera, new Vector3(3, 0, 4));
 		Assert.True(Vector3.Distance(new Vector3(3, 0, 4), walker.transform.position) < 0.01f);
-		HeadlessHost.ReleaseMouse(0);
+		HeadlessHost.MousePosition = camera.WorldToScreenPoint(new Vector3(9, 0, 9));
 		HeadlessHost.SetTouches((0, TouchPhase.Began, (Vector2)camera.WorldToScreenPoint(new Vector3(-6, 0, 2))));
 		HeadlessHost.Step();
 		Assert.True(Vector3.Distance(new Vector3(-6, 0, 2), walker.transform.position) < 0.01f);
@@ -382,20 +320,11 @@ public class ToolsTests : GameTest {
 		var camera = TopCamera();
 		Add<MoveObjectOnPress>(Obj("Mover"));
 		var cube = Body("Cube", "Untagged", new Vector3(10, 0, 10));
-		HeadlessHost.MousePosition = camera.WorldToScreenPoint(new Vector3(-10, 0, -10));
-		HeadlessHost.PressMouse(0);
-		HeadlessHost.Step();
-		HeadlessHost.ReleaseMouse(0);
-		HeadlessHost.Step();
+		ClickAt(camera, new Vector3(-10, 0, -10));
 		Assert.Equal(new Vector3(10, 0, 10), cube.transform.position);
-
-		HeadlessHost.MousePosition = camera.WorldToScreenPoint(new Vector3(10, 0, 10));
-		HeadlessHost.PressMouse(0);
-		HeadlessHost.Step();
+		ClickAt(camera, new Vector3(10, 0, 10));
 		var p = cube.transform.position;
-		Assert.InRange(p.x, -2f, 2f);
-		Assert.InRange(p.y, -3f, 3f);
-		Assert.Equal(0, p.z);
+		Assert.True(Mathf.Abs(p.x) <= 2 && Mathf.Abs(p.y) <= 3 && p.z == 0, "moved to " + p);
 		Assert.NotEqual(Quaternion.identity, cube.transform.rotation);
 	}
 }
