@@ -1,0 +1,109 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>J36-J41 (issue 13): fruit tree and frog, gas-tank raft, water-tower crane, propeller cube, mimic creatures, carry crab.</summary>
+public class PuzzleTwoTests : GameTest {
+
+	[Fact]
+	public void WateredTreeDropsItsFruitWhenHitAndTheFrogEatsItAndOpensThePath() {
+		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
+		var told = PuzzleTwoRig.NewListener();
+		var (tree, frog, fruit, feed) = PuzzleTwoRig.FrogScene(rig, told.gameObject);
+		PuzzleTwoRig.StartScene();
+
+		// A dry tree only shakes when hit.
+		tree.SendMessage("Damage", 1);
+		Assert.True(tree.treeAnimation.IsPlaying("DrySmack"));
+		HeadlessHost.Run(1);
+		Assert.Empty(told.heard);
+
+		// Watered (the pot's water lands at its roots), it grows a fruit that ripens white.
+		tree.SendMessage("GroundWaterTrigger", 1);
+		Assert.True(tree.treeAnimation.IsPlaying("AppleTreeGrow"));
+		HeadlessHost.Run(3.2f);
+		Assert.Equal(Color.white, tree.appleRenderer.material.color);
+
+		// Hit, it drops the fruit onto its landing spot, where it can be picked up.
+		tree.SendMessage("Damage", 1);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		HeadlessHost.Run(2);
+		Assert.Equal(tree.fruitDropLandTransform.position, fruit.position);
+		Assert.True(fruit.GetComponent<Collider>().enabled);
+		Assert.False(tree.appleAnimation.gameObject.activeSelf);
+
+		// The frog grows angrier, and its growl louder, as the player walks up.
+		var angry = frog.frogObject.GetComponent<Animation>()["AngryIdle"];
+		Assert.Equal(0, angry.weight);
+		rig.Click(new Vector3(2, 0, 8));
+		Assert.True(HeadlessHost.RunUntil(() => Vector3.Distance(rig.playerObject.transform.position, new Vector3(2, 0, 8)) < 0.05f, 8));
+		HeadlessHost.Step();
+		Assert.InRange(angry.weight, 0.85f, 0.95f);
+		Assert.Equal(angry.weight, frog.growlAudioSource.volume);
+
+		// The fruit put down on its spot: the frog eats it, tells its listeners and opens the path.
+		fruit.position = feed.transform.position;
+		HeadlessHost.Step(2);
+		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress 1" }, told.heard);
+		HeadlessHost.Run(5.2f);
+		Assert.False(frog.frogObject.activeSelf);
+		Assert.True(frog.lidObject.activeSelf);
+		Assert.False(frog.navObstacle.enabled);
+		Assert.False(fruit.gameObject.activeSelf);
+		Assert.Equal(0, angry.weight);
+
+		// Both saved: a new run shows the bare tree and the fed frog.
+		PuzzleTwoRig.SaveAndRestart(dataFolder);
+		rig = PlayerRig.Build(new Vector3(0, 0, 7));
+		(tree, frog, fruit, feed) = PuzzleTwoRig.FrogScene(rig, PuzzleTwoRig.NewListener().gameObject);
+		PuzzleTwoRig.StartScene();
+		Assert.False(tree.appleAnimation.gameObject.activeSelf);
+		Assert.False(tree.dropLocationPlaceBlocker.gameObject.activeSelf);
+		Assert.Equal(1, tree.treeAnimation["AppleTreeSmackDrop2"].normalizedTime);
+		Assert.False(frog.frogObject.activeSelf);
+		Assert.True(frog.lidObject.activeSelf);
+		Assert.False(frog.growlAudioSource.isPlaying);
+	}
+	[Fact]
+	public void RaftWithTheTankOnBoardFloatsAcrossWhenThePlayerStepsOn() {
+		Sounds();
+		var told = PuzzleTwoRig.NewListener();
+		var raft = PuzzleTwoRig.Raft(Obj("CarryObjects").transform, told.gameObject);
+		PuzzleTwoRig.StartScene();
+		Assert.True(raft.raftStartCollisionGround.gameObject.activeSelf);
+		Assert.False(raft.raftEndCollisionGround.gameObject.activeSelf);
+		Assert.True(raft.bubblesPS.isPlaying);
+
+		// The tank put on board, the player steps on: the raft sets off with the tank riding along.
+		raft.gasTankCarryObject.position = new Vector3(0, 0, 1.5f);
+		HeadlessHost.Step(2);
+		var player = Body("Player", "Player", new Vector3(0, 0, -1.5f));
+		HeadlessHost.Step(2);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		Assert.Equal(raft.raftGroup, raft.gasTankCarryObject.parent);
+		Assert.False(raft.gasTankCarryObject.GetComponent<Collider>().enabled);
+		Assert.True(raft.raftShadowColliderTransform.gameObject.activeSelf);
+		Assert.False(raft.raftStartCollisionGround.gameObject.activeSelf);
+		Assert.True(raft.raftEndCollisionGround.gameObject.activeSelf);
+
+		// After a 3 s wait it floats the 40 m across in 50 s, then lets the tank go.
+		HeadlessHost.Run(5);
+		Assert.True(raft.bubblesAudioSource.isPlaying);
+		HeadlessHost.Run(23);
+		Assert.InRange(raft.raftGroup.position.z, 19, 21);
+		HeadlessHost.Run(25.1f);
+		Assert.Equal(new Vector3(0, 0, 40), raft.raftGroup.position);
+		Assert.Equal(90, raft.raftGroup.eulerAngles.y, 3);
+		Assert.Equal(raft.carryObjectsGroup, raft.gasTankCarryObject.parent);
+		Assert.True(raft.gasTankCarryObject.GetComponent<Collider>().enabled);
+		Assert.False(raft.raftShadowColliderTransform.gameObject.activeSelf);
+		Assert.False(raft.bubblesAudioSource.isPlaying);
+
+		// Saved: a new run finds the raft across.
+		PuzzleTwoRig.SaveAndRestart(dataFolder);
+		raft = PuzzleTwoRig.Raft(Obj("CarryObjects").transform, PuzzleTwoRig.NewListener().gameObject);
+		PuzzleTwoRig.StartScene();
+		Assert.Equal(new Vector3(0, 0, 40), raft.raftGroup.position);
+		Assert.True(raft.raftEndCollisionGround.gameObject.activeSelf);
+		Assert.False(raft.raftStartCollisionGround.gameObject.activeSelf);
+	}
+}

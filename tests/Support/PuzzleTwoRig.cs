@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using UnityEngine;
+using static GameTest;
+
+/// <summary>
+/// Issue 13's puzzles as the world scene wires them (placeholder art, clips with lengths), each saved through a UniqueId;
+/// a listener that records what it is told; the scene start's load and a save across a restart.
+/// </summary>
+public static class PuzzleTwoRig {
+
+	public sealed class Listener : MonoBehaviour {
+		public readonly List<string> heard = new List<string>();
+		void PuzzleProgress(int value) { heard.Add("PuzzleProgress " + value); }
+	}
+
+	public static Listener NewListener() { return Add<Listener>(Obj("Listener")); }
+
+	public static AnimationCurve Linear() {
+		var curve = new AnimationCurve();
+		curve.AddKey(0, 0);
+		curve.AddKey(1, 1);
+		return curve;
+	}
+
+	static AudioClip Clip(string name) { return HeadlessHost.Sound(name, 1); }
+	static Transform Part(string name, Transform parent, Vector3 position, bool active = true) { return Obj(name, position, parent, active).transform; }
+	static T Part<T>(string name, Transform parent, Vector3 position = default(Vector3)) where T : Component { return Add<T>(Obj(name, position, parent)); }
+
+	/// <summary>Marks go's scripts as saved under id, as the editor's id tool leaves a UniqueId.</summary>
+	static void Saved(GameObject go, string id) {
+		var unique = Add<UniqueId>(go);
+		unique.uniqueId = id;
+		unique.currentSaveType = UniqueId.saveType.ObjectScript;
+		unique.listernerObject = go;
+	}
+
+	/// <summary>The world scene's first frame loads the slot; with none saved OnDeserialized still comes.</summary>
+	public static void StartScene() {
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		HeadlessHost.Step();
+	}
+
+	/// <summary>Saves the slot and starts a new run on the same save folder (the caller builds the scene again).</summary>
+	public static void SaveAndRestart(string dataFolder) {
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+		HeadlessHost.Reset(dataFolder);
+	}
+
+	/// <summary>A trigger pad that tells listener's funktion, only for the carry object with that ID when one is given.</summary>
+	public static FloorButton Pad(GameObject listener, string funktion, Vector3 position, string id = null, Transform parent = null) {
+		var go = Obj("Pad " + funktion, position, parent, active: false);
+		var box = Add<BoxCollider>(go);
+		box.isTrigger = true;
+		box.size = new Vector3(2, 1, 2);
+		var pad = Add<FloorButton>(go);
+		pad.listenerObject = listener;
+		pad.funktionName = funktion;
+		pad.listenForObjectID = id != null;
+		pad.listenForID = id;
+		go.SetActive(true);
+		return pad;
+	}
+
+	/// <summary>A carry object as the world places them: tagged CarryObject, a unit box and its ObjectID.</summary>
+	public static Transform CarryObject(string id, Vector3 position, Transform parent) {
+		var go = Obj(id, position, parent, active: false);
+		go.tag = "CarryObject";
+		Add<BoxCollider>(go);
+		Add<ObjectID>(go).objectID = id;
+		go.SetActive(true);
+		return go.transform;
+	}
+
+	// J36: the fruit tree at (10, 0, 0), its fruit (a carry object landing at (12, 0, 0)) and the frog at (0, 0, 10) with the
+	// drop spot beside it (at (-3, 0, 8)) that feeds it the fruit.
+	public static (FrogFruitTreePuzzle tree, FrogMonster frog, Transform fruit, FloorButton feed) FrogScene(PlayerRig rig, GameObject listener) {
+		var fruit = CarryObject("Fruit", new Vector3(10, 3, 0), rig.carryObjectsGroup);
+		var go = Obj("FruitTree", new Vector3(10, 0, 0), active: false);
+		var tree = Add<FrogFruitTreePuzzle>(go);
+		tree.treeAnimation = Anim(Obj("Tree", parent: go.transform), "DryIdle", "AppleTreeGrow:2", "AppleTreeSmackDrop1:0.5", "AppleTreeSmackDrop2:0.5", "DrySmack", "GreenSmack");
+		var apple = Obj("Apple", new Vector3(10, 3, 0), go.transform);
+		tree.appleAnimation = Anim(apple, "DryIdle", "TreeAppleGrow:2");
+		tree.appleRenderer = Add<Renderer>(apple);
+		tree.fruitDropLandTransform = Part("FruitLand", go.transform, new Vector3(12, 0, 0));
+		tree.fruitCarryObjectTransform = fruit;
+		tree.fallAnimationCurve = Linear();
+		tree.dropLocationPlaceBlocker = Part("PlaceBlocker", go.transform, new Vector3(12, 0, 0));
+		tree.listenerObject = new[] { listener };
+		tree.funktionName = new[] { "PuzzleProgress" };
+		tree.dropFruitSound = Clip("DropFruit");
+		Saved(go, "fruit-tree");
+		go.SetActive(true);
+
+		var at = new Vector3(0, 0, 10);
+		var frogGo = Obj("Frog", at, active: false);
+		Add<BoxCollider>(frogGo).size = new Vector3(3, 2, 3);
+		var frog = Add<FrogMonster>(frogGo);
+		frog.frogObject = Obj("FrogModel", at, frogGo.transform);
+		Anim(frog.frogObject, "Idle", "AngryIdle", "AngryHit", "Eat:5", "CreditsLook");
+		Add<HeadLookController>(frog.frogObject);
+		frog.thoungJoint = Obj("Tongue", at + Vector3.up, frog.frogObject.transform);
+		frog.lidObject = Obj("Lid", at, frogGo.transform, active: false);
+		frog.navObstacle = Part<NavMeshObstacle>("NavObstacle", frogGo.transform, at);
+		frog.frogFruitObject = fruit.gameObject;
+		frog.frogFruitTargetPos = Part("Mouth", frogGo.transform, at + Vector3.up);
+		frog.frogFruitFinnishedPos = Part("FruitEaten", frogGo.transform, at + new Vector3(0, -1, 0));
+		frog.playerTransform = rig.playerObject.transform;
+		frog.navPlayerScript = rig.player;
+		frog.growlAudioSource = Add<AudioSource>(frogGo);
+		frog.growlAudioSource.clip = HeadlessHost.Sound("Growl", 600);
+		frog.hitSound = Clip("FrogHit");
+		frog.groakSounds = new[] { Clip("Groak") };
+		frog.eatSound = Clip("Eat");
+		frog.listenerObject = new[] { listener };
+		frog.funktionName = new[] { "PuzzleProgress" };
+		Saved(frogGo, "frog");
+		frogGo.SetActive(true);
+		return (tree, frog, fruit, Pad(frogGo, "Eat", new Vector3(-3, 0, 8), "Fruit"));
+	}
+	// J37: the raft at the origin floating to (0, 0, 40), turned a quarter, with the tank's spot (a pad listening for the gas
+	// tank, at (0, 0, 1.5)) and the step-on trigger (at (0, 0, -1.5)) on board; the tank waits ashore at (6, 0, 0).
+	public static GasTankRaftPuzzle Raft(Transform carryObjectsGroup, GameObject listener) {
+		var go = Obj("GasTankRaftPuzzle", active: false);
+		var raft = Add<GasTankRaftPuzzle>(go);
+		raft.carryObjectsGroup = carryObjectsGroup;
+		raft.gasTankCarryObject = CarryObject("GasTank", new Vector3(6, 0, 0), carryObjectsGroup);
+		raft.raftGroup = Part("Raft", go.transform, Vector3.zero);
+		raft.raftStartTransform = Part("RaftStart", go.transform, Vector3.zero);
+		raft.raftEndTransform = Part("RaftEnd", go.transform, new Vector3(0, 0, 40));
+		raft.raftEndTransform.rotation = Quaternion.Euler(0, 90, 0);
+		raft.raftStartCollisionGround = Part("StartGround", go.transform, Vector3.zero);
+		raft.raftEndCollisionGround = Part("EndGround", go.transform, new Vector3(0, 0, 40));
+		raft.floatAnimationCurve = Linear();
+		raft.raftShadowColliderTransform = Part("ShadowCollider", raft.raftGroup, Vector3.zero, active: false);
+		raft.puzzleDoneMessageReciever = listener.transform;
+		raft.puzzleDoneMessage = "PuzzleProgress";
+		raft.bubblesPS = Part<ParticleSystem>("Bubbles", go.transform);
+		raft.loosingSound = Clip("Loosing");
+		raft.bubblesAudioSource = Add<AudioSource>(go);
+		raft.bubblesAudioSource.clip = HeadlessHost.Sound("Bubbles", 600);
+		Pad(go, "RaftHasTank", new Vector3(0, 0, 1.5f), "GasTank", raft.raftGroup);
+		var step = Obj("StepOnTrigger", new Vector3(0, 0, -1.5f), raft.raftGroup);
+		var box = Add<BoxCollider>(step);
+		box.isTrigger = true;
+		box.size = new Vector3(2, 1, 2);
+		var trigger = Add<OnCollisionTrigger>(step);
+		trigger.listenerObject = new[] { go };
+		trigger.funktionName = new[] { "TriggerEntered" };
+		Saved(go, "gas-tank-raft");
+		go.SetActive(true);
+		return raft;
+	}
+}
