@@ -106,4 +106,78 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(raft.raftEndCollisionGround.gameObject.activeSelf);
 		Assert.False(raft.raftStartCollisionGround.gameObject.activeSelf);
 	}
+	static float Yaw(Transform t) { return Mathf.Round(t.localEulerAngles.y); }
+
+	[Fact]
+	public void CranePanelCyclesItsStatesAndTheCallTurnsCraneAndBridgeToIt() {
+		Sounds();
+		var crane = PuzzleTwoRig.Crane();
+		var panel = crane.rightWaterTowerCranePanelScript;
+		PuzzleTwoRig.StartScene();
+		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf && crane.rightBridgeNavStop.gameObject.activeSelf);
+
+		// Each press (the panel's standing button) moves it on: bridge 0, crane to the other side, bridge 90, and round.
+		panel.SendMessage("ButtonInput", 1);
+		panel.SendMessage("ButtonInput", 1);
+		HeadlessHost.Run(1.1f);
+		Assert.Equal(2, panel.panelState);
+		Assert.Equal(180, Yaw(panel.craneRotGroup));
+		panel.SendMessage("ButtonInput", 1);
+		HeadlessHost.Run(1.1f);
+		Assert.Equal(90, Yaw(panel.bridgeRotGroup));
+
+		// Called from the right: the crane turns right and the bridge to 90, which opens the right bridge end.
+		crane.SendMessage("CallCraneButtonAction", 1);
+		HeadlessHost.Run(0.6f);
+		Assert.True(crane.craneAnimation.IsPlaying("RotateCraneRight_copy"));
+		Assert.True(crane.craneAudioSource.isPlaying);
+		Assert.True(crane.rightBridgeNavStop.gameObject.activeSelf);
+		HeadlessHost.Run(3);
+		Assert.Equal(90, Yaw(crane.craneBridgeTransform));
+		Assert.Equal(90, Yaw(crane.craneBridgeWaterTransform));
+		Assert.False(crane.rightBridgeNavStop.gameObject.activeSelf);
+		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf);
+
+		// Saved: a new run shows the panel's models, the crane right and the bridge open to the right.
+		PuzzleTwoRig.SaveAndRestart(dataFolder);
+		Sounds();
+		crane = PuzzleTwoRig.Crane();
+		PuzzleTwoRig.StartScene();
+		panel = crane.rightWaterTowerCranePanelScript;
+		Assert.Equal(0, panel.panelState);
+		Assert.Equal(180, Yaw(panel.craneRotGroup));
+		Assert.Equal(90, Yaw(panel.bridgeRotGroup));
+		Assert.Equal(1, crane.craneAnimation["RotateCraneRight_copy"].normalizedTime);
+		Assert.Equal(90, Yaw(crane.craneBridgeTransform));
+		Assert.False(crane.rightBridgeNavStop.gameObject.activeSelf);
+		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void CraneIgnoresCallsWhileTurningAndOpensTheLeftEndOnlyWithCraneLeftAndBridgeAtZero() {
+		Sounds();
+		var crane = PuzzleTwoRig.Crane();
+		PuzzleTwoRig.StartScene();
+		var right = crane.rightWaterTowerCranePanelScript;
+		right.SendMessage("ButtonInput", 1);
+		right.SendMessage("ButtonInput", 1);
+		crane.SendMessage("CallCraneButtonAction", 1);
+		HeadlessHost.Run(1);
+
+		// Crane right with the bridge at 0 opens neither end; a call while the crane turns is not heard.
+		right.SendMessage("ButtonInput", 1);
+		crane.SendMessage("CallCraneButtonAction", 1);
+		HeadlessHost.Run(4);
+		Assert.Equal(0, Yaw(crane.craneBridgeTransform));
+		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf && crane.rightBridgeNavStop.gameObject.activeSelf);
+
+		// Called from the left (any other value), whose panel wants the crane left and the bridge at 0: the left end opens.
+		crane.leftWaterTowerCranePanelScript.SendMessage("ButtonInput", 1);
+		crane.SendMessage("CallCraneButtonAction", 2);
+		HeadlessHost.Run(0.6f);
+		Assert.True(crane.craneAnimation.IsPlaying("RotateCraneLeft_copy"));
+		HeadlessHost.Run(3);
+		Assert.False(crane.leftBridgeNavStop.gameObject.activeSelf);
+		Assert.True(crane.rightBridgeNavStop.gameObject.activeSelf);
+	}
 }

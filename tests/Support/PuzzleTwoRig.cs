@@ -150,4 +150,34 @@ public static class PuzzleTwoRig {
 		go.SetActive(true);
 		return raft;
 	}
+	// J38: the crane with its bridge (and the bridge's reflection on the water), the nav stops at both bridge ends, and a
+	// panel on each side whose model crane and bridge show the panel's state; the crane's turns take 2 s.
+	public static WaterTowerCranePuzzle Crane() {
+		var go = Obj("WaterTowerCranePuzzle", active: false);
+		var crane = Add<WaterTowerCranePuzzle>(go);
+		crane.craneAnimation = Anim(Obj("Crane", parent: go.transform), "RotateCraneRight_copy:2", "RotateCraneLeft_copy:2");
+		crane.craneBridgeTransform = Part("Bridge", go.transform, Vector3.zero);
+		crane.craneBridgeWaterTransform = Part("BridgeReflection", go.transform, Vector3.zero);
+		crane.leftBridgeNavStop = Part("LeftNavStop", go.transform, new Vector3(-5, 0, 0));
+		crane.rightBridgeNavStop = Part("RightNavStop", go.transform, new Vector3(5, 0, 0));
+		crane.craneAudioSource = Add<AudioSource>(go);
+		crane.craneAudioSource.clip = Clip("CraneTurn");
+		crane.bridgeTurnSound = Clip("BridgeTurn");
+		crane.leftWaterTowerCranePanelScript = Panel("LeftPanel", new Vector3(-10, 0, 0));
+		crane.rightWaterTowerCranePanelScript = Panel("RightPanel", new Vector3(10, 0, 0));
+		Saved(go, "water-tower-crane");
+		go.SetActive(true);
+		return crane;
+	}
+
+	static WaterTowerCranePanel Panel(string name, Vector3 position) {
+		var go = Obj(name, position, active: false);
+		var panel = Add<WaterTowerCranePanel>(go);
+		panel.craneRotGroup = Part("ModelCrane", go.transform, position);
+		panel.bridgeRotGroup = Part("ModelBridge", go.transform, position);
+		panel.turnSound = Clip("PanelTurn");
+		Saved(go, name);
+		go.SetActive(true);
+		return panel;
+	}
 }
