@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -179,5 +180,81 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Run(3);
 		Assert.False(crane.leftBridgeNavStop.gameObject.activeSelf);
 		Assert.True(crane.rightBridgeNavStop.gameObject.activeSelf);
+	}
+	static bool Near(Transform t, Vector3 point) { return Vector3.Distance(t.position, point) < 0.1f; }
+
+	[Fact]
+	public void PropellerCubeSwimsItsRoundAndPlatformTwoOpenedInItsWindowFlingsItAshore() {
+		Sounds();
+		var told = PuzzleTwoRig.NewListener();
+		var cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, told.gameObject);
+		PuzzleTwoRig.StartScene();
+		var swimmer = cube.underwaterCube;
+		Assert.False(cube.propellerCarryCube.GetComponent<Collider>().enabled);
+		Assert.True(cube.audioSource1.isPlaying);
+
+		// It swims from waypoint to waypoint at 3 m/s.
+		HeadlessHost.Run(1);
+		Assert.True(Near(swimmer, new Vector3(3, -1, 0)));
+
+		// Platform 1 goes up with its button, its ground and links with it, and down again.
+		var platform = cube.platformScript1;
+		cube.SendMessage("WaterPlatformButton", 1);
+		Assert.True(platform.animationObject.IsPlaying("PlatformUp"));
+		Assert.True(platform.collisionGround.gameObject.activeSelf);
+		Assert.True(platform.offMeshLinks[0].activated);
+		Assert.True(platform.upPsSystems[0].isPlaying);
+		cube.SendMessage("WaterPlatformButton", 1);
+		Assert.True(platform.animationObject.IsPlaying("PlatformDown"));
+		Assert.False(platform.collisionGround.gameObject.activeSelf);
+		Assert.False(platform.offMeshLinks[0].activated);
+		Assert.Equal(new[] { "PlatformUp", "PlatformDown" }, HeadlessHost.PlayedSounds.Select(c => c.name).Where(n => n.StartsWith("Platform")));
+
+		// Platform 2 opened just as the cube leaves waypoint 2: it flies out onto the bush ashore.
+		Assert.True(HeadlessHost.RunUntil(() => Near(swimmer, PuzzleTwoRig.SwimPoints[2]), 4));
+		HeadlessHost.Run(0.5f);
+		cube.SendMessage("WaterPlatformButton", 2);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		Assert.False(swimmer.gameObject.activeSelf);
+		Assert.True(cube.propellerCarryCube.GetComponent<Collider>().enabled);
+		Assert.True(cube.propellerCarryCubeAudioSource.isPlaying);
+		Assert.False(cube.audioSource1.isPlaying);
+		HeadlessHost.Run(0.5f);
+		Assert.True(cube.propellerCarryCube.position.y > 1);
+		HeadlessHost.Run(0.6f);
+		Assert.Equal(cube.landSpotTransform.position, cube.propellerCarryCube.position);
+		Assert.True(cube.landOnBush.IsPlaying("LandOn"));
+
+		// Saved: a new run finds it ashore and platform 2 up, set up without a sound.
+		PuzzleTwoRig.SaveAndRestart(dataFolder);
+		Sounds();
+		cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, PuzzleTwoRig.NewListener().gameObject);
+		PuzzleTwoRig.StartScene();
+		Assert.False(cube.underwaterCube.gameObject.activeSelf);
+		Assert.Equal(1, cube.landOnBush["LandOn"].normalizedTime);
+		Assert.True(cube.propellerCarryCubeAudioSource.isPlaying);
+		Assert.True(cube.platformScript2.collisionGround.gameObject.activeSelf);
+		Assert.False(cube.platformScript1.collisionGround.gameObject.activeSelf);
+		Assert.DoesNotContain(HeadlessHost.PlayedSounds, c => c.name.StartsWith("Platform"));
+	}
+
+	[Fact]
+	public void PlatformTwoOpenedOutsideTheWindowLeavesTheCubeSwimmingAndSendsItRoundTheDetour() {
+		Sounds();
+		var told = PuzzleTwoRig.NewListener();
+		var cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, told.gameObject);
+		PuzzleTwoRig.StartScene();
+		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[2]), 5));
+		HeadlessHost.Run(2);
+		cube.SendMessage("WaterPlatformButton", 2);
+		Assert.True(cube.platformScript2.collisionGround.gameObject.activeSelf);
+		Assert.Empty(told.heard);
+		Assert.True(cube.isSwimming);
+
+		// Next round, with platform 2 up, the cube goes from waypoint 1 round the detour point to waypoint 4.
+		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[1]), 10));
+		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, cube.detourPoint.position), 2));
+		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[4]), 3));
+		Assert.Empty(told.heard);
 	}
 }

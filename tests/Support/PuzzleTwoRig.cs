@@ -180,4 +180,52 @@ public static class PuzzleTwoRig {
 		go.SetActive(true);
 		return panel;
 	}
+	/// <summary>J39's waypoints: a 6 m square at water depth 1 and a fifth point; the detour point sits inside the square.</summary>
+	public static readonly Vector3[] SwimPoints = { new Vector3(0, -1, 0), new Vector3(6, -1, 0), new Vector3(6, -1, 6), new Vector3(0, -1, 6), new Vector3(-3, -1, 3) };
+
+	// J39: the underwater cube with its propeller, its two water platforms, and the carry cube it becomes, flung onto the
+	// bush ashore at (12, 0, 3).
+	public static PropellerCubePuzzle PropellerCube(Transform carryObjectsGroup, GameObject listener) {
+		var go = Obj("PropellerCubePuzzle", active: false);
+		var cube = Add<PropellerCubePuzzle>(go);
+		cube.underwaterCube = Part("UnderwaterCube", go.transform, new Vector3(0, -1, 0));
+		cube.propellerJoint = Part("Propeller", cube.underwaterCube, new Vector3(0, -1, -0.5f));
+		cube.swimWaypoints = System.Array.ConvertAll(SwimPoints, p => Part("Waypoint", go.transform, p));
+		cube.detourPoint = Part("DetourPoint", go.transform, new Vector3(3, -1, 3));
+		cube.landSpotTransform = Part("LandSpot", go.transform, new Vector3(12, 0, 3));
+		cube.propellerCarryCube = CarryObject("PropellerCube", new Vector3(12, 0, 3), carryObjectsGroup);
+		cube.propellerCarryCubeAudioSource = Add<AudioSource>(cube.propellerCarryCube.gameObject);
+		cube.propellerCarryCubeAudioSource.clip = HeadlessHost.Sound("PropellerIdle", 600);
+		cube.propellerCarryCubeRotGroup = Part("RotGroup", cube.propellerCarryCube, new Vector3(12, 0, 3));
+		cube.propellerCarryCubeFlyPS = Part<ParticleSystem>("FlyPS", cube.propellerCarryCube);
+		cube.landOnBush = Anim(Obj("Bush", new Vector3(12, 0, 3), go.transform), "LandOn");
+		cube.landOnBushPS = Part<ParticleSystem>("BushPS", go.transform);
+		cube.flipJumpAnimationCurve = Linear();
+		cube.flyOutSound = Clip("FlyOut");
+		cube.audioSource1 = Add<AudioSource>(cube.underwaterCube.gameObject);
+		cube.audioSource1.clip = HeadlessHost.Sound("PropellerSwim", 600);
+		cube.platformScript1 = Platform("Platform1", go.transform, new Vector3(-4, 0, 0));
+		cube.platformScript2 = Platform("Platform2", go.transform, new Vector3(4, 0, 8));
+		cube.listenerObject = new[] { listener };
+		cube.funktionName = new[] { "PuzzleProgress" };
+		Saved(go, "propeller-cube");
+		go.SetActive(true);
+		return cube;
+	}
+
+	static PropellerCubeWaterPlatform Platform(string name, Transform parent, Vector3 position) {
+		var platform = Part<PropellerCubeWaterPlatform>(name, parent, position);
+		platform.collisionGround = Part("CollisionGround", platform.transform, position);
+		var link = Part<OffMeshLink>("Link", platform.transform, position);
+		link.startTransform = Part("LinkStart", link.transform, position + new Vector3(0, 0, -2));
+		link.endTransform = Part("LinkEnd", link.transform, position);
+		platform.offMeshLinks = new[] { link };
+		platform.animationObject = Anim(Obj("PlatformModel", position, platform.transform), "PlatformUp", "PlatformDown");
+		platform.upPsSystems = new[] { Part<ParticleSystem>("UpPS", platform.transform) };
+		platform.downPsSystems = new[] { Part<ParticleSystem>("DownPS", platform.transform) };
+		platform.upSound = Clip("PlatformUp");
+		platform.downSound = Clip("PlatformDown");
+		platform.audioSource1 = Add<AudioSource>(platform.gameObject);
+		return platform;
+	}
 }
