@@ -257,4 +257,64 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[4]), 3));
 		Assert.Empty(told.heard);
 	}
+	static string[] Played(string prefix) { return HeadlessHost.PlayedSounds.Select(c => c.name).Where(n => n.StartsWith(prefix)).ToArray(); }
+
+	[Fact]
+	public void MimicKeepsAwayTillThePadsAreHeldThenHidesAndHitItHandsOverTheProtopack() {
+		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
+		var forest = PuzzleTwoRig.HiddenForest();
+		var told = PuzzleTwoRig.NewListener();
+		var (mimic, hidden) = PuzzleTwoRig.MimicScene(rig, told.gameObject);
+		PuzzleTwoRig.StartScene();
+		Assert.False(hidden.creatureTransform.gameObject.activeSelf);
+
+		// The player walks into its area onto one pad: the creature keeps to the opposite side, onto the other pad.
+		rig.Click(new Vector3(-4, 0, -4));
+		Assert.True(HeadlessHost.RunUntil(() => mimic.puzzleDone, 5));
+		Assert.True(Vector3.Distance(mimic.creatureTransform.position, new Vector3(4, 0, 4)) < 2);
+		Assert.Equal(new[] { "MimicPad1", "MimicPad2" }, Played("MimicPad"));
+
+		// Solved: the ladder opens, the creature runs off and hides, and its hidden self shows up.
+		Assert.True(mimic.ladderAnimation.IsPlaying("LadderOpen"));
+		Assert.True(mimic.ladderOffMeshLink.activated);
+		Assert.False(mimic.GetComponent<Collider>().enabled);
+		Assert.True(hidden.creatureTransform.gameObject.activeSelf);
+		Assert.True(hidden.animationObject.IsPlaying("Hidden"));
+		HeadlessHost.Run(4.4f);
+		Assert.True(Vector3.Distance(mimic.creatureTransform.position, mimic.startTransform.position) < 0.1f);
+		HeadlessHost.Run(4.2f);
+		Assert.Equal(mimic.hideTransform.position, mimic.creatureTransform.position);
+
+		// Hit where it hides, it shows itself, the forest turns to its found music and light, and it hands over the protopack.
+		hidden.SendMessage("Damage", 1);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		Assert.True(hidden.animationObject.IsPlaying("Reviled"));
+		Assert.Equal(WorldMusicManager.MusicType.forest_found, forest.musicCrossfadeTrigger2.musicType);
+		Assert.Equal(WorldColorOverlay.ColorSet.woodForrest_light, forest.lightCrossfadeTrigger1.colorSet);
+		HeadlessHost.Run(4);
+		Assert.True(hidden.protopack.gameObject.activeSelf);
+		Assert.True(rig.animation.IsPlaying("TalkWave"));
+		HeadlessHost.Run(5);
+		Assert.False(hidden.protopack.gameObject.activeSelf);
+		Assert.True(rig.player.protopackScript.protopackGraphics.gameObject.activeSelf);
+		Assert.Equal("TalkToMe", hidden.tag);
+		System.IO.File.WriteAllLines("/tmp/p2log.txt", HeadlessHost.Log);
+		HeadlessHost.Run(2);
+		Assert.True(rig.infoHolder.hasProtopack);
+
+		// Saved: a new run finds the ladder open, the creature hidden and its hidden self found.
+		PuzzleTwoRig.SaveAndRestart(dataFolder);
+		rig = PlayerRig.Build(new Vector3(0, 0, -20));
+		forest = PuzzleTwoRig.HiddenForest();
+		(mimic, hidden) = PuzzleTwoRig.MimicScene(rig, PuzzleTwoRig.NewListener().gameObject);
+		PuzzleTwoRig.StartScene();
+		Assert.Equal(1, mimic.ladderAnimation["LadderOpen"].normalizedTime);
+		Assert.True(mimic.ladderOffMeshLink.activated);
+		Assert.Equal(mimic.hideTransform.position, mimic.creatureTransform.position);
+		Assert.True(hidden.creatureTransform.gameObject.activeSelf);
+		Assert.True(hidden.animationObject.IsPlaying("Idle2"));
+		Assert.Equal("TalkToMe", hidden.tag);
+		Assert.Equal(WorldMusicManager.MusicType.forest_found, forest.musicCrossfadeTrigger1.musicType);
+		Assert.Empty(Played("MimicPad"));
+	}
 }

@@ -228,4 +228,113 @@ public static class PuzzleTwoRig {
 		platform.audioSource1 = Add<AudioSource>(platform.gameObject);
 		return platform;
 	}
+	/// <summary>
+	/// The hidden forest's music and light: the world music, the colour overlay, and the forest's two zone triggers that
+	/// HiddenForestMusicLightManager retargets.
+	/// </summary>
+	public static HiddenForestMusicLightManager HiddenForest() {
+		SoundRig.Music();
+		var overlayGo = Obj("WorldColorOverlay", active: false);
+		var overlay = Add<WorldColorOverlay>(overlayGo);
+		overlay.vignetteGUI = Part<GUITexture>("Vignette", overlayGo.transform);
+		overlay.skyPlaneRenderer = Part<Renderer>("SkyPlane", overlayGo.transform);
+		overlay.overlayColors = new[] {
+			new WorldColorOverlay.OverlayColors { currentColorSet = WorldColorOverlay.ColorSet.woodForrest, multiplyColor = Color.black },
+			new WorldColorOverlay.OverlayColors { currentColorSet = WorldColorOverlay.ColorSet.woodForrest_light, multiplyColor = Color.white } };
+		overlayGo.SetActive(true);
+		var go = Obj("HiddenForestMusicLightManager", active: false);
+		var forest = Add<HiddenForestMusicLightManager>(go);
+		forest.musicCrossfadeTrigger1 = Part<MusicCrossfadeTrigger>("ForestZone1", go.transform);
+		forest.musicCrossfadeTrigger2 = Part<MusicCrossfadeTrigger>("ForestZone2", go.transform);
+		forest.lightCrossfadeTrigger1 = Add<ColorOverlayTrigger>(forest.musicCrossfadeTrigger1.gameObject);
+		forest.lightCrossfadeTrigger2 = Add<ColorOverlayTrigger>(forest.musicCrossfadeTrigger2.gameObject);
+		go.SetActive(true);
+		return forest;
+	}
+
+	// J40: the mimic's area (a 16 m trigger round the origin) with its two pads at (-4, 0, -4) and (4, 0, 4), each relayed
+	// to the link that completes the puzzle; the ladder it opens; the creature (tagged NPC, so that it presses pads) and
+	// its flight to (0, 0, 6), then (10, 0, 10), hiding at (12, 0, 12); and the hidden creature at (20, 0, 20) with the
+	// protopack it hands over, the item button and the protopack on the player's back.
+	public static (MimicCreaturePuzzle mimic, MimicCreatureHiddenPuzzle hidden) MimicScene(PlayerRig rig, GameObject listener) {
+		Add<SteamAchievmentFriendFoeDetector>(Obj("FriendFoeDetector"));
+		if (rig.player.protopackScript == null) {
+			var pack = Obj("Protopack", parent: rig.carryMix, active: false);
+			var protopack = rig.player.protopackScript = Add<Protopack>(pack);
+			protopack.protopackGraphics = Part("ProtopackGraphics", pack.transform, Vector3.zero, active: false);
+			protopack.lineRenderer = Part<LineRenderer>("Line", pack.transform);
+			protopack.smokeTrailScript = Part<SmokeTrail>("SmokeTrail", pack.transform);
+			protopack.jumpGroundPS = Part<ParticleSystem>("JumpGroundPS", pack.transform);
+			protopack.jumpPS = Part<ParticleSystem>("JumpPS", pack.transform);
+			pack.SetActive(true);
+		}
+		var button = Add<ItemButton>(Obj("ItemButton", new Vector3(0, -500, 10)));
+		button.navPlayerScript = rig.player;
+		button.switchTransform = Part("Switch", button.transform, new Vector3(0, -500, 10));
+		button.stickArtTransform = Part("StickArt", button.switchTransform, new Vector3(0, -500, 10));
+		button.handArtTransform = Part("HandArt", button.switchTransform, new Vector3(0, -500, 10));
+		button.downAnimationCurve = button.upAnimationCurve = Linear();
+		button.pointingCircleLookAtTarget = Part("PointAt", button.transform, new Vector3(0, -500, 20));
+		button.buttonPointingCircleTransform = Part("PointingCircle", button.transform, new Vector3(0, -500, 10));
+
+		var hiddenGo = Obj("MimicCreatureHidden", new Vector3(20, 0, 20), active: false);
+		hiddenGo.layer = PlayerRig.Layer("MoveHere(Object)");
+		Add<BoxCollider>(hiddenGo).enabled = false;
+		var hidden = Add<MimicCreatureHiddenPuzzle>(hiddenGo);
+		hidden.itembuttonScript = button;
+		hidden.navPlayerScript = rig.player;
+		hidden.playerTransform = rig.playerObject.transform;
+		var model = Obj("HiddenCreature", new Vector3(20, 0, 20), hiddenGo.transform, active: false);
+		hidden.creatureTransform = model.transform;
+		hidden.animationObject = Anim(model, "Hidden", "LookOut", "Reviled:6", "AttachProtopack", "Idle2", "Smacked", "Greet");
+		hidden.headLookControllerScript = Add<HeadLookController>(model);
+		hidden.protopack = Part("HandedProtopack", model.transform, new Vector3(20, 1, 20), active: false);
+		hidden.smackPS = Part<ParticleSystem>("SmackPS", hiddenGo.transform);
+		hidden.giveProtopackSound = Clip("GiveProtopack");
+		hidden.characterHitSounds = new[] { Clip("MimicHit") };
+		hidden.greetSound = Clip("MimicGreet");
+		hidden.stickHitSound = Clip("StickHit");
+		hidden.listenerObject = new[] { listener };
+		hidden.funktionName = new[] { "PuzzleProgress" };
+		Saved(hiddenGo, "mimic-hidden");
+		hiddenGo.SetActive(true);
+
+		var go = Obj("MimicCreaturePuzzle", active: false);
+		var area = Add<BoxCollider>(go);
+		area.isTrigger = true;
+		area.size = new Vector3(16, 4, 16);
+		var mimic = Add<MimicCreaturePuzzle>(go);
+		mimic.mimicCreatureHiddenPuzzleScript = hidden;
+		mimic.agentTarget = Part("AgentTarget", go.transform, Vector3.zero);
+		mimic.mimicLowerLocalTarget = Part("PlayerMirror", go.transform, Vector3.zero);
+		var creature = Obj("MimicCreature", new Vector3(0, 0, 4), go.transform);
+		creature.tag = "NPC";
+		Add<BoxCollider>(creature);
+		mimic.creatureTransform = creature.transform;
+		mimic.agent = Add<NavMeshAgent>(creature);
+		mimic.creatureAnimation = Anim(creature, "Idle", "Run");
+		mimic.headLookController = Add<HeadLookController>(creature);
+		mimic.startTransform = Part("FleeStart", go.transform, new Vector3(0, 0, 6));
+		mimic.hidingTransform = Part("HidingSpot", go.transform, new Vector3(10, 0, 10));
+		mimic.hideTransform = Part("Hide", go.transform, new Vector3(12, 0, 12));
+		mimic.ladderAnimation = Anim(Obj("Ladder", new Vector3(-8, 0, 0), go.transform), "LadderOpen");
+		mimic.ladderOffMeshLink = Part<OffMeshLink>("LadderLink", go.transform, new Vector3(-8, 0, 0));
+		mimic.ladderOffMeshLink.startTransform = Part("LadderBottom", mimic.ladderOffMeshLink.transform, new Vector3(-8, 0, 1));
+		mimic.ladderOffMeshLink.endTransform = Part("LadderTop", mimic.ladderOffMeshLink.transform, new Vector3(-8, 4, -1));
+		mimic.ladderOffMeshLink.activated = false;
+		mimic.ladderSound = Clip("LadderOpen");
+		var link = Part<PuzzleLink>("MimicPadsLink", go.transform);
+		link.PuzzleElements = 2;
+		link.listenerObject = new[] { go };
+		link.funktionName = new[] { "CompletePuzzle" };
+		foreach (var at in new[] { new Vector3(-4, 0, -4), new Vector3(4, 0, 4) }) {
+			var relay = Part<MimicPuzzleFloorButton>("MimicPadRelay", go.transform, at);
+			relay.puzzleLinkScript = link;
+			relay.progressAudioClip = new[] { Clip("MimicPad1"), Clip("MimicPad2") };
+			Pad(relay.gameObject, "PuzzleProgress", at, parent: go.transform);
+		}
+		Saved(go, "mimic");
+		go.SetActive(true);
+		return (mimic, hidden);
+	}
 }
