@@ -6,7 +6,9 @@ using static GameTest;
 /// release collider, the follow target with LookTarget, the camera group with main and GUI cameras, the world and
 /// in-game GUI, the 3D cursor, the scene singletons it calls (SoundManager, LerpManager, SteamAchievementsManager,
 /// GroundRayCheckHelper) and a large ground on CollisionGround whose top is at y = 0.
-/// Not wired (item and story tests add them): stickItemScript, protopackScript, seedBagScript, endGamePuzzleLink.
+/// The items (stick, protopack, seed bag) are wired but hidden until the game shows them; Load() delivers the slot's load
+/// as the world scene's start does (which also unmutes the 3D sounds PlayerInfoHolder muted).
+/// Not wired (story tests add it): endGamePuzzleLink.
 /// </summary>
 public sealed class PlayerRig {
 	public NavPlayer player;
@@ -30,6 +32,16 @@ public sealed class PlayerRig {
 	public MouseCursor3D cursor;
 	public SoundManager sounds;
 	public BoxCollider ground;
+	public StickItem stick;
+	public Protopack protopack;
+	public SeedBag seedBag;
+	// Added by AddMenus.
+	public CameraFade cameraFade;
+	public AudioMixerManager mixerManager;
+	public UnityEngine.Audio.AudioMixer mixer;
+	public FogOfWar fogOfWar;
+	// Added by AddItemButton.
+	public ItemButton itemButton;
 
 	/// <summary>Every clip NavPlayer (and CrashingShip through PlayAnimation) plays, one second long.</summary>
 	public static readonly string[] Clips = {
@@ -105,6 +117,11 @@ public sealed class PlayerRig {
 		Add<PlayerPutdownPosTail>(tail).player = go.transform;
 		var info = Obj("PlayerInfoHolder", active: false);
 		rig.infoHolder = Add<PlayerInfoHolder>(info);
+		var infoId = Add<UniqueId>(info);
+		infoId.uniqueId = "PlayerInfoHolder";
+		infoId.listernerObject = info;
+		infoId.currentSaveType = UniqueId.saveType.ObjectScript;
+		AddItems(rig);
 
 		// The follow flyer that shows where the player is heading.
 		var flyerGroup = Obj("PlayerTarget", active: false);
@@ -203,6 +220,9 @@ public sealed class PlayerRig {
 		rig.inGameGui.navPlayerScript = p;
 		rig.inGameGui.gameCameraScript = rig.gameCamera;
 		rig.inGameGui.mouseCursor3dScript = rig.cursor;
+		p.stickItemScript = rig.stick;
+		p.protopackScript = rig.protopack;
+		p.seedBagScript = rig.seedBag;
 
 		// Built at the origin, then the player's parts are moved to where it stands.
 		foreach (var root in new[] { follow, go, tail, group }) root.transform.position = position;
@@ -211,9 +231,149 @@ public sealed class PlayerRig {
 		return rig;
 	}
 
+	// The stick (holstered on the back, taken to the right hand), the protopack with its smoke trail, line and jump
+	// particles, and the seed bag with its seeds; each shown by the game when the player has it.
+	static void AddItems(PlayerRig rig) {
+		var handHold = Obj("RightHand", new Vector3(0.5f, 1.2f, 0), rig.carryMix).transform;
+		var backHold = Obj("Back", new Vector3(0, 1.3f, -0.3f), rig.carryMix).transform;
+		rig.stick = Add<StickItem>(Obj("StickItem", parent: backHold));
+		rig.stick.stick = Obj("Stick", parent: rig.stick.transform, active: false).transform;
+		rig.stick.handTransform = handHold;
+		rig.stick.holsterTransform = backHold;
+
+		var pack = Obj("Protopack", active: false);
+		pack.transform.SetParent(rig.carryMix, false);
+		rig.protopack = Add<Protopack>(pack);
+		rig.protopack.protopackGraphics = Obj("ProtopackGraphics", parent: pack.transform, active: false).transform;
+		rig.protopack.lineRenderer = Add<LineRenderer>(Obj("Line", parent: pack.transform));
+		rig.protopack.smokeTrailScript = Add<SmokeTrail>(Obj("SmokeTrail", parent: pack.transform));
+		rig.protopack.jumpGroundPS = Add<ParticleSystem>(Obj("JumpGroundPS", parent: pack.transform));
+		rig.protopack.jumpPS = Add<ParticleSystem>(Obj("JumpPS", parent: pack.transform));
+		pack.SetActive(true);
+
+		rig.seedBag = Add<SeedBag>(Obj("SeedBagItem", parent: rig.carryMix));
+		rig.seedBag.seedBag = Obj("SeedBag", parent: rig.seedBag.transform, active: false).transform;
+		rig.seedBag.stencilLight = Obj("SeedLight", parent: rig.seedBag.seedBag).transform;
+		rig.seedBag.glassFlashRenderer = Add<Renderer>(Obj("GlassFlash", parent: rig.seedBag.seedBag, active: false));
+		rig.seedBag.seedsInBag = new[] { Obj("Seed1", parent: rig.seedBag.seedBag).transform, Obj("Seed2", parent: rig.seedBag.seedBag).transform };
+		rig.seedBag.handTransform = Obj("LeftHand", new Vector3(-0.5f, 1.2f, 0), rig.carryMix).transform;
+		rig.seedBag.holsterTransform = Obj("Hip", new Vector3(0, 1, -0.3f), rig.carryMix).transform;
+		rig.seedBag.playerSoundFxScript = rig.soundFx;
+	}
+
+	/// <summary>The world scene's first frame loads the slot (none saved: the player keeps its place, items hidden).</summary>
+	public void Load() {
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		HeadlessHost.Step(4);
+	}
+
 	/// <summary>Clicks a world point as the player does: the mouse over it on the main camera, pressed for a frame and released.</summary>
 	public void Click(Vector3 worldPoint) {
 		HeadlessHost.MousePosition = mainCamera.WorldToScreenPoint(worldPoint);
+		HeadlessHost.PressMouse(0);
+		HeadlessHost.Step();
+		HeadlessHost.ReleaseMouse(0);
+		HeadlessHost.Step();
+	}
+
+	/// <summary>
+	/// Optional: the in-game GUI's menus as the world scene wires them. The in-game buttons (the quit button), the quit,
+	/// save and demo screens with their message buttons (GUI colliders in front of the GUI camera, sending to InGameGUI),
+	/// the input blocker behind them, the swipe catcher's group, and what the menus call: the camera fade (clear), the
+	/// audio mixer manager with its mixer, and the fog of war a save stores. Screens start hidden.
+	/// </summary>
+	public void AddMenus() {
+		var gui = inGameGui;
+		var root = gui.transform;
+		var fadeGo = Obj("CameraFade", active: false);
+		cameraFade = Add<CameraFade>(fadeGo);
+		cameraFade.fadeGUI = Add<GUITexture>(fadeGo);
+		cameraFade.fadeGUI.color = new Color(0, 0, 0, 0);
+		fadeGo.SetActive(true);
+		var mixerGo = Obj("AudioMixerManager", active: false);
+		mixerManager = Add<AudioMixerManager>(mixerGo);
+		mixerManager.audioMixer = mixer = HeadlessHost.Mixer("MasterMixer");
+		mixerGo.SetActive(true);
+		var fogGo = Obj("FogOfWar", active: false);
+		fogOfWar = Add<FogOfWar>(fogGo);
+		fogOfWar.renderTextureCamera = Add<Camera>(Obj("FowCamera", new Vector3(0, 50, 0), fogGo.transform));
+		fogOfWar.gameCameraGroup = gameCamera.transform;
+		fogOfWar.fowDrawObject = Obj("FowDraw", parent: fogGo.transform, active: false).transform;
+		fogOfWar.fowWorldPlane = Obj("FowPlane", parent: fogGo.transform).transform;
+		fogOfWar.renderTexture = new RenderTexture(128, 128, 0);
+		fogOfWar.loadFOW = Obj("LoadFow", parent: fogGo.transform).transform;
+		Add<Renderer>(fogOfWar.loadFOW.gameObject);
+		fogGo.SetActive(true);
+
+		gui.cameraFadeScript = cameraFade;
+		gui.fogOfWarScript = fogOfWar;
+		gui.ingameButtons = Obj("IngameButtons", parent: root).transform;
+		MenuButton("quit", new Vector3(-7, 4, 10), gui.ingameButtons);
+		var blocker = Obj("InputBlocker", parent: root, active: false);
+		blocker.transform.localPosition = new Vector3(0, 0, 12);
+		blocker.tag = "GUICollider";
+		Add<BoxCollider>(blocker).size = new Vector3(20, 12, 0.1f);
+		gui.gameCameraInputBlocker = blocker.transform;
+		gui.swipeCatcherGroup = Obj("SwipeCatcherGroup", parent: root).transform;
+		gameCamera.SwipeCatchObject.transform.SetParent(gui.swipeCatcherGroup);
+		Transform MenuScreen(string name) { return Obj(name, parent: root, active: false).transform; }
+		gui.quitConfirmScreen = MenuScreen("QuitConfirmScreen");
+		gui.quitConfirmUiGroup = MenuScreen("QuitConfirmUi");
+		MenuButton("DoQuit", new Vector3(-2, 0, 10), gui.quitConfirmUiGroup);
+		MenuButton("DoNotQuit", new Vector3(2, 0, 10), gui.quitConfirmUiGroup);
+		gui.saveConfirmScreen = MenuScreen("SaveConfirmScreen");
+		gui.saveConfirmUiGroup = MenuScreen("SaveConfirmUi");
+		var save = gui.saveConfirmUiGroup;
+		gui.saveUiText = Obj("SaveText", parent: save).transform;
+		gui.saveDoneUiText = Obj("SaveDoneText", parent: save).transform;
+		gui.confirmSaveButton = MenuButton("DoSave", new Vector3(-2, -2, 10), save).transform;
+		gui.cancelSaveButton = MenuButton("DoNotSave", new Vector3(2, -2, 10), save).transform;
+		gui.saveDoneButton = MenuButton("SaveDone", new Vector3(0, -3, 10), save).transform;
+		gui.loadingRing = Obj("LoadingRing", parent: save).transform;
+		gui.saveConfirmScreen_demo = MenuScreen("DemoSaveScreen");
+		gui.saveConfirmUiGroup_demo = MenuScreen("DemoSaveUi");
+		gui.demoDoneScreen_demo = MenuScreen("DemoDoneScreen");
+		gui.demoDoneUiGroup_demo = MenuScreen("DemoDoneUi");
+		gui.allMenuScreens = new[] { gui.quitConfirmScreen, gui.quitConfirmUiGroup, gui.saveConfirmScreen, gui.saveConfirmUiGroup,
+			gui.saveConfirmScreen_demo, gui.saveConfirmUiGroup_demo, gui.demoDoneScreen_demo, gui.demoDoneUiGroup_demo };
+	}
+
+	MessageButtonBehavior MenuButton(string message, Vector3 localPosition, Transform parent) {
+		var go = Obj(message + "Button", parent: parent, active: false);
+		go.transform.localPosition = localPosition;
+		go.tag = "GUICollider";
+		Add<BoxCollider>(go).size = new Vector3(1.5f, 0.8f, 0.5f);
+		var button = Add<MessageButtonBehavior>(go);
+		button.GUICamera = guiCamera;
+		button.sentMessage = message;
+		button.receiverObject = inGameGui.gameObject;
+		go.SetActive(true);
+		return button;
+	}
+
+	/// <summary>
+	/// Optional: the item button in the in-game GUI's item button group (shown once the player has the stick): the switch
+	/// panel with hand and stick art, its pointing circle and its highlight ("Select").
+	/// </summary>
+	public void AddItemButton() {
+		var go = Obj("ItemButton", parent: inGameGui.itemButtonGroupTransform, active: false);
+		itemButton = inGameGui.itemButtonScript = Add<ItemButton>(go);
+		itemButton.navPlayerScript = player;
+		itemButton.switchTransform = Obj("Switch", parent: go.transform).transform;
+		itemButton.handArtTransform = Obj("HandArt", parent: itemButton.switchTransform).transform;
+		itemButton.stickArtTransform = Obj("StickArt", parent: itemButton.switchTransform).transform;
+		itemButton.downAnimationCurve = new AnimationCurve();
+		itemButton.upAnimationCurve = new AnimationCurve();
+		itemButton.pointingCircleLookAtTarget = Obj("PointingTarget", new Vector3(0, 5, 0), go.transform).transform;
+		itemButton.buttonPointingCircleTransform = Obj("PointingCircle", parent: go.transform).transform;
+		itemButton.highlightItemButton = Anim(Obj("Highlight", parent: go.transform, active: false), "Select");
+		go.SetActive(true);
+	}
+
+	/// <summary>Clicks the menu button that sends message, as the player does: the mouse over it on the GUI camera, pressed and released.</summary>
+	public void PressButton(string message) {
+		var button = System.Array.Find(Object.FindObjectsOfType<MessageButtonBehavior>(), b => b.sentMessage == message);
+		HeadlessHost.MousePosition = guiCamera.WorldToScreenPoint(button.transform.position);
 		HeadlessHost.PressMouse(0);
 		HeadlessHost.Step();
 		HeadlessHost.ReleaseMouse(0);
