@@ -219,4 +219,13 @@ public sealed class PlayerRig {
 		HeadlessHost.ReleaseMouse(0);
 		HeadlessHost.Step();
 	}
+
+	public CameraShake cameraShake;
+
+	/// <summary>Optional: the CameraShake on the camera group (cinematics shake through it), shaking the camera's rotation group.</summary>
+	public CameraShake AddCameraShake() {
+		cameraShake = Add<CameraShake>(gameCamera.gameObject);
+		cameraShake.shakeTransform = gameCamera.CameraTransformGroup.transform;
+		return cameraShake;
+	}
 }
