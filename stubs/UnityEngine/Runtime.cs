@@ -13,7 +13,7 @@ namespace UnityEngine {
 		public static float timeScale { get { return scale; } set { scale = value; } }
 		internal static float unscaledTime { get { return unscaled; } }
 		internal static void Advance() { delta = step * scale; time_ += delta; unscaled += step; }
-		internal static void Reset() { scale = 1f; time_ = delta = unscaled = 0f; }
+		internal static void Reset() { scale = 1f; time_ = delta = unscaled = 0f; step = 1f / 60f; }
 	}
 
 	public static class Debug {
