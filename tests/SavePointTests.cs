@@ -177,6 +177,33 @@ public class SavePointTests : GameTest {
 		Assert.Equal(Color.black, fog.GetPixel(3, 1));
 	}
 
+	[Fact]
+	public void DecliningSavesNothingReopeningAsksAgainAndTheDemoShowsItsOwnScreen() {
+		var rig = World();
+		var button = SaveButton(rig, new Vector3(4, 0, 6));
+		var gui = rig.inGameGui;
+		HeadlessHost.Step(2);
+		rig.Load();
+		button.SendMessage("PushButton");
+		rig.PressButton("DoNotSave");
+		Assert.False(Shown(gui.saveConfirmScreen));
+		HeadlessHost.Run(1);
+		Assert.False(ES2.Exists("PlayerData1.txt"));
+		button.SendMessage("PushButton");
+		rig.PressButton("DoSave");
+		Assert.True(HeadlessHost.RunUntil(() => Shown(gui.saveDoneButton), 1));
+		rig.PressButton("SaveDone");
+		button.SendMessage("PushButton");
+		Assert.True(Shown(gui.saveUiText) && Shown(gui.confirmSaveButton) && Shown(gui.cancelSaveButton));
+		Assert.False(Shown(gui.saveDoneUiText) || Shown(gui.saveDoneButton) || Shown(gui.loadingRing));
+		rig.PressButton("DoNotSave");
+
+		gui.forceDemoMode = true;
+		button.SendMessage("PushButton");
+		Assert.True(Shown(gui.saveConfirmScreen_demo) && Shown(gui.saveConfirmUiGroup_demo));
+		Assert.False(Shown(gui.saveConfirmScreen));
+	}
+
 	static FallingStandingSaveButton FallingButton() {
 		var go = Obj("FallingSaveButton", new Vector3(10, 0, 0), active: false);
 		var fall = Add<FallingStandingSaveButton>(go);

@@ -261,6 +261,27 @@ public sealed class PlayerRig {
 		rig.seedBag.playerSoundFxScript = rig.soundFx;
 	}
 
+	/// <summary>
+	/// A carry object as the world places them, standing on the ground at position: tagged CarryObject on MoveHere(Object),
+	/// a unit box, its nav obstacle, its ObjectID and its sounds (impact clips "StdImpact", "DesertImpact").
+	/// </summary>
+	public static Transform CarryObject(string id, Vector3 position) {
+		var go = Obj(id, position, active: false);
+		go.tag = "CarryObject";
+		go.layer = Layer("MoveHere(Object)");
+		Add<BoxCollider>(go).center = new Vector3(0, 0.5f, 0);
+		Add<NavMeshObstacle>(Obj("NavObstacle", position, go.transform));
+		Add<ObjectID>(go).objectID = id;
+		var fx = HeadlessHost.ScriptableAsset<CarryObjectsFxScriptableObject>();
+		fx.stdImpactAudioClip = HeadlessHost.Sound("StdImpact", 1);
+		fx.desertImpactAudioClip = HeadlessHost.Sound("DesertImpact", 1);
+		fx.impactPS = Obj("ImpactPS", new Vector3(0, -100, 0));
+		Add<ParticleSystem>(fx.impactPS);
+		Add<CarryObjectSoundFx>(go).CarryObjectsFxData = fx;
+		go.SetActive(true);
+		return go.transform;
+	}
+
 	/// <summary>The world scene's first frame loads the slot (none saved: the player keeps its place, items hidden).</summary>
 	public void Load() {
 		Singleton<SaveLoadManager>.Instance.LoadGame();
@@ -379,4 +400,23 @@ public sealed class PlayerRig {
 		HeadlessHost.ReleaseMouse(0);
 		HeadlessHost.Step();
 	}
+
+	public CameraShake cameraShake;
+
+	/// <summary>Optional: the CameraShake on the camera group (cinematics shake through it), shaking the camera's rotation group.</summary>
+	public CameraShake AddCameraShake() {
+		cameraShake = Add<CameraShake>(gameCamera.gameObject);
+		cameraShake.shakeTransform = gameCamera.CameraTransformGroup.transform;
+		return cameraShake;
+	}
+}
+
+/// <summary>Records the messages game objects send it (a listener or a clicked object standing in for a creature or a door).</summary>
+public sealed class MessageLog : MonoBehaviour {
+	public readonly System.Collections.Generic.List<string> got = new System.Collections.Generic.List<string>();
+	void Talk() { got.Add("Talk"); }
+	void PushButton() { got.Add("PushButton"); }
+	void PuzzleProgress(int value) { got.Add("PuzzleProgress " + value); }
+	void Damage(int value) { got.Add("Damage " + value); }
+	void HitByStick(Transform player) { got.Add("HitByStick"); }
 }
