@@ -63,16 +63,16 @@ public class SavePointTests : GameTest {
 		var container = StickContainer(new Vector3(0, 0, 6));
 		var room = SeedBagRoom(rig);
 		HeadlessHost.Step(2);
-		container.SendMessage("OpenContainer", 1);
+		container.SendMessage("OpenContainer", 1); // its puzzle link opens it
 		HeadlessHost.Run(4.5f);
 		rig.Click(container.transform.position);
 		Assert.True(HeadlessHost.RunUntil(() => rig.infoHolder.hasStickItem, 20));
-		rig.player.TriggerReciveProtopackAnimations();
+		rig.player.TriggerReciveProtopackAnimations(); // as the hidden mimic hands it over
 		Assert.True(HeadlessHost.RunUntil(() => rig.infoHolder.hasProtopack, 15));
-		room.TriggerGiveSeedBag();
+		room.TriggerGiveSeedBag(); // the creature's animation event
 		Assert.True(HeadlessHost.RunUntil(() => rig.infoHolder.hasSeedBag, 25));
 		HeadlessHost.Run(15);
-		rig.player.AddFuelSeed();
+		rig.player.AddFuelSeed(); // a spore reaches the bag
 		var spot = new Vector3(-6, 0, 2);
 		rig.Click(spot);
 		Assert.True(HeadlessHost.RunUntil(() => Vector3.Distance(rig.playerObject.transform.position, spot) < 0.05f, 5));
@@ -151,7 +151,7 @@ public class SavePointTests : GameTest {
 		var rig = World();
 		var button = SaveButton(rig, new Vector3(4, 0, 6));
 		var gui = rig.inGameGui;
-		rig.fogOfWar.renderTexture.Pixels[130] = Color.red;
+		rig.fogOfWar.renderTexture.Pixels[130] = Color.red; // what the fog camera has revealed, at (2, 1)
 		HeadlessHost.Step(2);
 		rig.Load();
 		rig.Click(button.transform.position);
@@ -184,7 +184,7 @@ public class SavePointTests : GameTest {
 		var gui = rig.inGameGui;
 		HeadlessHost.Step(2);
 		rig.Load();
-		button.SendMessage("PushButton");
+		button.SendMessage("PushButton"); // as NavPlayer does on reaching it
 		rig.PressButton("DoNotSave");
 		Assert.False(Shown(gui.saveConfirmScreen));
 		HeadlessHost.Run(1);
