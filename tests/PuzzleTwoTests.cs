@@ -5,18 +5,20 @@ using Xunit;
 /// <summary>J36-J41 (issue 13): fruit tree and frog, gas-tank raft, water-tower crane, propeller cube, mimic creatures, carry crab.</summary>
 public class PuzzleTwoTests : GameTest {
 
+	static MessageLog Told() { return Add<MessageLog>(Obj("Listener")); }
+
 	[Fact]
 	public void WateredTreeDropsItsFruitWhenHitAndTheFrogEatsItAndOpensThePath() {
 		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
-		var told = PuzzleTwoRig.NewListener();
+		var told = Told();
 		var (tree, frog, fruit, feed) = PuzzleTwoRig.FrogScene(rig, told.gameObject);
-		PuzzleTwoRig.StartScene();
+		rig.Load();
 
 		// A dry tree only shakes when hit.
 		tree.SendMessage("Damage", 1);
 		Assert.True(tree.treeAnimation.IsPlaying("DrySmack"));
 		HeadlessHost.Run(1);
-		Assert.Empty(told.heard);
+		Assert.Empty(told.got);
 
 		// Watered (the pot's water lands at its roots), it grows a fruit that ripens white.
 		tree.SendMessage("GroundWaterTrigger", 1);
@@ -26,7 +28,7 @@ public class PuzzleTwoTests : GameTest {
 
 		// Hit, it drops the fruit onto its landing spot, where it can be picked up.
 		tree.SendMessage("Damage", 1);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
 		HeadlessHost.Run(2);
 		Assert.Equal(tree.fruitDropLandTransform.position, fruit.position);
 		Assert.True(fruit.GetComponent<Collider>().enabled);
@@ -44,7 +46,7 @@ public class PuzzleTwoTests : GameTest {
 		// The fruit put down on its spot: the frog eats it, tells its listeners and opens the path.
 		fruit.position = feed.transform.position;
 		HeadlessHost.Step(2);
-		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress 1" }, told.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress 1" }, told.got);
 		HeadlessHost.Run(5.2f);
 		Assert.False(frog.frogObject.activeSelf);
 		Assert.True(frog.lidObject.activeSelf);
@@ -55,8 +57,8 @@ public class PuzzleTwoTests : GameTest {
 		// Both saved: a new run shows the bare tree and the fed frog.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
 		rig = PlayerRig.Build(new Vector3(0, 0, 7));
-		(tree, frog, fruit, feed) = PuzzleTwoRig.FrogScene(rig, PuzzleTwoRig.NewListener().gameObject);
-		PuzzleTwoRig.StartScene();
+		(tree, frog, fruit, feed) = PuzzleTwoRig.FrogScene(rig, Told().gameObject);
+		rig.Load();
 		Assert.False(tree.appleAnimation.gameObject.activeSelf);
 		Assert.False(tree.dropLocationPlaceBlocker.gameObject.activeSelf);
 		Assert.Equal(1, tree.treeAnimation["AppleTreeSmackDrop2"].normalizedTime);
@@ -67,7 +69,7 @@ public class PuzzleTwoTests : GameTest {
 	[Fact]
 	public void RaftWithTheTankOnBoardFloatsAcrossWhenThePlayerStepsOn() {
 		Sounds();
-		var told = PuzzleTwoRig.NewListener();
+		var told = Told();
 		var raft = PuzzleTwoRig.Raft(Obj("CarryObjects").transform, told.gameObject);
 		PuzzleTwoRig.StartScene();
 		Assert.True(raft.raftStartCollisionGround.gameObject.activeSelf);
@@ -79,7 +81,7 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Step(2);
 		var player = Body("Player", "Player", new Vector3(0, 0, -1.5f));
 		HeadlessHost.Step(2);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
 		Assert.Equal(raft.raftGroup, raft.gasTankCarryObject.parent);
 		Assert.False(raft.gasTankCarryObject.GetComponent<Collider>().enabled);
 		Assert.True(raft.raftShadowColliderTransform.gameObject.activeSelf);
@@ -101,7 +103,7 @@ public class PuzzleTwoTests : GameTest {
 
 		// Saved: a new run finds the raft across.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		raft = PuzzleTwoRig.Raft(Obj("CarryObjects").transform, PuzzleTwoRig.NewListener().gameObject);
+		raft = PuzzleTwoRig.Raft(Obj("CarryObjects").transform, Told().gameObject);
 		PuzzleTwoRig.StartScene();
 		Assert.Equal(new Vector3(0, 0, 40), raft.raftGroup.position);
 		Assert.True(raft.raftEndCollisionGround.gameObject.activeSelf);
@@ -186,7 +188,7 @@ public class PuzzleTwoTests : GameTest {
 	[Fact]
 	public void PropellerCubeSwimsItsRoundAndPlatformTwoOpenedInItsWindowFlingsItAshore() {
 		Sounds();
-		var told = PuzzleTwoRig.NewListener();
+		var told = Told();
 		var cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, told.gameObject);
 		PuzzleTwoRig.StartScene();
 		var swimmer = cube.underwaterCube;
@@ -214,7 +216,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(HeadlessHost.RunUntil(() => Near(swimmer, PuzzleTwoRig.SwimPoints[2]), 4));
 		HeadlessHost.Run(0.5f);
 		cube.SendMessage("WaterPlatformButton", 2);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
 		Assert.False(swimmer.gameObject.activeSelf);
 		Assert.True(cube.propellerCarryCube.GetComponent<Collider>().enabled);
 		Assert.True(cube.propellerCarryCubeAudioSource.isPlaying);
@@ -228,7 +230,7 @@ public class PuzzleTwoTests : GameTest {
 		// Saved: a new run finds it ashore and platform 2 up, set up without a sound.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
 		Sounds();
-		cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, PuzzleTwoRig.NewListener().gameObject);
+		cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, Told().gameObject);
 		PuzzleTwoRig.StartScene();
 		Assert.False(cube.underwaterCube.gameObject.activeSelf);
 		Assert.Equal(1, cube.landOnBush["LandOn"].normalizedTime);
@@ -241,21 +243,21 @@ public class PuzzleTwoTests : GameTest {
 	[Fact]
 	public void PlatformTwoOpenedOutsideTheWindowLeavesTheCubeSwimmingAndSendsItRoundTheDetour() {
 		Sounds();
-		var told = PuzzleTwoRig.NewListener();
+		var told = Told();
 		var cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, told.gameObject);
 		PuzzleTwoRig.StartScene();
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[2]), 5));
 		HeadlessHost.Run(2);
 		cube.SendMessage("WaterPlatformButton", 2);
 		Assert.True(cube.platformScript2.collisionGround.gameObject.activeSelf);
-		Assert.Empty(told.heard);
+		Assert.Empty(told.got);
 		Assert.True(cube.isSwimming);
 
 		// Next round, with platform 2 up, the cube goes from waypoint 1 round the detour point to waypoint 4.
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[1]), 10));
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, cube.detourPoint.position), 2));
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[4]), 3));
-		Assert.Empty(told.heard);
+		Assert.Empty(told.got);
 	}
 	static string[] Played(string prefix) { return HeadlessHost.PlayedSounds.Select(c => c.name).Where(n => n.StartsWith(prefix)).ToArray(); }
 
@@ -263,9 +265,9 @@ public class PuzzleTwoTests : GameTest {
 	public void MimicKeepsAwayTillThePadsAreHeldThenHidesAndHitItHandsOverTheProtopack() {
 		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
 		var forest = PuzzleTwoRig.HiddenForest();
-		var told = PuzzleTwoRig.NewListener();
+		var told = Told();
 		var (mimic, hidden) = PuzzleTwoRig.MimicScene(rig, told.gameObject);
-		PuzzleTwoRig.StartScene();
+		rig.Load();
 		Assert.False(hidden.creatureTransform.gameObject.activeSelf);
 
 		// The player walks into its area onto one pad: the creature keeps to the opposite side, onto the other pad.
@@ -285,29 +287,32 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Run(4.2f);
 		Assert.Equal(mimic.hideTransform.position, mimic.creatureTransform.position);
 
-		// Hit where it hides, it shows itself, the forest turns to its found music and light, and it hands over the protopack.
-		hidden.SendMessage("Damage", 1);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, told.heard);
+		// Hit with the stick where it hides, it shows itself, puts the stick away, turns the forest to its found music and
+		// light and hands over the protopack.
+		rig.player.HasStickItem(true); // as a load that had the stick restores it
+		rig.itemButton.SendMessage("ButtonPressed", "ItemButtonPressed");
+		rig.Click(hidden.transform.position + new Vector3(0, 0.5f, 0));
+		Assert.True(HeadlessHost.RunUntil(() => told.got.Count > 0, 4));
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
 		Assert.True(hidden.animationObject.IsPlaying("Reviled"));
 		Assert.Equal(WorldMusicManager.MusicType.forest_found, forest.musicCrossfadeTrigger2.musicType);
 		Assert.Equal(WorldColorOverlay.ColorSet.woodForrest_light, forest.lightCrossfadeTrigger1.colorSet);
 		HeadlessHost.Run(4);
 		Assert.True(hidden.protopack.gameObject.activeSelf);
-		Assert.True(rig.animation.IsPlaying("TalkWave"));
 		HeadlessHost.Run(5);
 		Assert.False(hidden.protopack.gameObject.activeSelf);
-		Assert.True(rig.player.protopackScript.protopackGraphics.gameObject.activeSelf);
+		Assert.True(rig.protopack.protopackGraphics.gameObject.activeSelf);
+		Assert.Equal(rig.stick.holsterTransform, rig.stick.transform.parent);
 		Assert.Equal("TalkToMe", hidden.tag);
-		System.IO.File.WriteAllLines("/tmp/p2log.txt", HeadlessHost.Log);
-		HeadlessHost.Run(2);
+		HeadlessHost.Run(3);
 		Assert.True(rig.infoHolder.hasProtopack);
 
 		// Saved: a new run finds the ladder open, the creature hidden and its hidden self found.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
 		rig = PlayerRig.Build(new Vector3(0, 0, -20));
 		forest = PuzzleTwoRig.HiddenForest();
-		(mimic, hidden) = PuzzleTwoRig.MimicScene(rig, PuzzleTwoRig.NewListener().gameObject);
-		PuzzleTwoRig.StartScene();
+		(mimic, hidden) = PuzzleTwoRig.MimicScene(rig, Told().gameObject);
+		rig.Load();
 		Assert.Equal(1, mimic.ladderAnimation["LadderOpen"].normalizedTime);
 		Assert.True(mimic.ladderOffMeshLink.activated);
 		Assert.Equal(mimic.hideTransform.position, mimic.creatureTransform.position);

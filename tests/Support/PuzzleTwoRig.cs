@@ -1,19 +1,11 @@
-using System.Collections.Generic;
 using UnityEngine;
 using static GameTest;
 
 /// <summary>
 /// Issue 13's puzzles as the world scene wires them (placeholder art, clips with lengths), each saved through a UniqueId;
-/// a listener that records what it is told; the scene start's load and a save across a restart.
+/// the scene start's load (for scenes without the player; PlayerRig.Load otherwise) and a save across a restart.
 /// </summary>
 public static class PuzzleTwoRig {
-
-	public sealed class Listener : MonoBehaviour {
-		public readonly List<string> heard = new List<string>();
-		void PuzzleProgress(int value) { heard.Add("PuzzleProgress " + value); }
-	}
-
-	public static Listener NewListener() { return Add<Listener>(Obj("Listener")); }
 
 	public static AnimationCurve Linear() {
 		var curve = new AnimationCurve();
@@ -61,14 +53,11 @@ public static class PuzzleTwoRig {
 		return pad;
 	}
 
-	/// <summary>A carry object as the world places them: tagged CarryObject, a unit box and its ObjectID.</summary>
-	public static Transform CarryObject(string id, Vector3 position, Transform parent) {
-		var go = Obj(id, position, parent, active: false);
-		go.tag = "CarryObject";
-		Add<BoxCollider>(go);
-		Add<ObjectID>(go).objectID = id;
-		go.SetActive(true);
-		return go.transform;
+	/// <summary>A carry object (PlayerRig's) in the scene's carry-objects group.</summary>
+	public static Transform CarryObject(string id, Vector3 position, Transform group) {
+		var carried = PlayerRig.CarryObject(id, position);
+		carried.SetParent(group);
+		return carried;
 	}
 
 	// J36: the fruit tree at (10, 0, 0), its fruit (a carry object landing at (12, 0, 0)) and the frog at (0, 0, 10) with the
@@ -254,41 +243,24 @@ public static class PuzzleTwoRig {
 
 	// J40: the mimic's area (a 16 m trigger round the origin) with its two pads at (-4, 0, -4) and (4, 0, 4), each relayed
 	// to the link that completes the puzzle; the ladder it opens; the creature (tagged NPC, so that it presses pads) and
-	// its flight to (0, 0, 6), then (10, 0, 10), hiding at (12, 0, 12); and the hidden creature at (20, 0, 20) with the
-	// protopack it hands over, the item button and the protopack on the player's back.
+	// its flight to (0, 0, 6), then (10, 0, 10), hiding at (12, 0, 12); and the hidden creature at (14, 0, -4) with the
+	// protopack it hands over (and the player's item button, which its reveal presses).
 	public static (MimicCreaturePuzzle mimic, MimicCreatureHiddenPuzzle hidden) MimicScene(PlayerRig rig, GameObject listener) {
 		Add<SteamAchievmentFriendFoeDetector>(Obj("FriendFoeDetector"));
-		if (rig.player.protopackScript == null) {
-			var pack = Obj("Protopack", parent: rig.carryMix, active: false);
-			var protopack = rig.player.protopackScript = Add<Protopack>(pack);
-			protopack.protopackGraphics = Part("ProtopackGraphics", pack.transform, Vector3.zero, active: false);
-			protopack.lineRenderer = Part<LineRenderer>("Line", pack.transform);
-			protopack.smokeTrailScript = Part<SmokeTrail>("SmokeTrail", pack.transform);
-			protopack.jumpGroundPS = Part<ParticleSystem>("JumpGroundPS", pack.transform);
-			protopack.jumpPS = Part<ParticleSystem>("JumpPS", pack.transform);
-			pack.SetActive(true);
-		}
-		var button = Add<ItemButton>(Obj("ItemButton", new Vector3(0, -500, 10)));
-		button.navPlayerScript = rig.player;
-		button.switchTransform = Part("Switch", button.transform, new Vector3(0, -500, 10));
-		button.stickArtTransform = Part("StickArt", button.switchTransform, new Vector3(0, -500, 10));
-		button.handArtTransform = Part("HandArt", button.switchTransform, new Vector3(0, -500, 10));
-		button.downAnimationCurve = button.upAnimationCurve = Linear();
-		button.pointingCircleLookAtTarget = Part("PointAt", button.transform, new Vector3(0, -500, 20));
-		button.buttonPointingCircleTransform = Part("PointingCircle", button.transform, new Vector3(0, -500, 10));
-
-		var hiddenGo = Obj("MimicCreatureHidden", new Vector3(20, 0, 20), active: false);
+		if (rig.itemButton == null) rig.AddItemButton();
+		rig.soundFx.stickHitClips = new[] { Clip("StickHit") };
+		var hiddenGo = Obj("MimicCreatureHidden", new Vector3(14, 0, -4), active: false);
 		hiddenGo.layer = PlayerRig.Layer("MoveHere(Object)");
 		Add<BoxCollider>(hiddenGo).enabled = false;
 		var hidden = Add<MimicCreatureHiddenPuzzle>(hiddenGo);
-		hidden.itembuttonScript = button;
+		hidden.itembuttonScript = rig.itemButton;
 		hidden.navPlayerScript = rig.player;
 		hidden.playerTransform = rig.playerObject.transform;
-		var model = Obj("HiddenCreature", new Vector3(20, 0, 20), hiddenGo.transform, active: false);
+		var model = Obj("HiddenCreature", new Vector3(14, 0, -4), hiddenGo.transform, active: false);
 		hidden.creatureTransform = model.transform;
 		hidden.animationObject = Anim(model, "Hidden", "LookOut", "Reviled:6", "AttachProtopack", "Idle2", "Smacked", "Greet");
 		hidden.headLookControllerScript = Add<HeadLookController>(model);
-		hidden.protopack = Part("HandedProtopack", model.transform, new Vector3(20, 1, 20), active: false);
+		hidden.protopack = Part("HandedProtopack", model.transform, new Vector3(14, 1, -4), active: false);
 		hidden.smackPS = Part<ParticleSystem>("SmackPS", hiddenGo.transform);
 		hidden.giveProtopackSound = Clip("GiveProtopack");
 		hidden.characterHitSounds = new[] { Clip("MimicHit") };
