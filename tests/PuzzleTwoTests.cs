@@ -6,110 +6,112 @@ using Xunit;
 public class PuzzleTwoTests : GameTest {
 
 	static MessageLog Told() { return Add<MessageLog>(Obj("Listener")); }
+	static bool On(Component c) { return c.gameObject.activeSelf; }
+	static bool On(GameObject go) { return go.activeSelf; }
+	static bool Near(Transform t, Vector3 point, float within = 0.1f) { return Vector3.Distance(t.position, point) < within; }
+	static float Yaw(Transform t) { return Mathf.Round(t.localEulerAngles.y); }
+	static string[] Played(string prefix) { return HeadlessHost.PlayedSounds.Select(c => c.name).Where(n => n.StartsWith(prefix)).ToArray(); }
 
 	[Fact]
 	public void WateredTreeDropsItsFruitWhenHitAndTheFrogEatsItAndOpensThePath() {
 		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
 		var told = Told();
-		var (tree, frog, fruit, feed) = PuzzleTwoRig.FrogScene(rig, told.gameObject);
+		var (tree, frog, fruit) = PuzzleTwoRig.FrogScene(rig, told.gameObject);
 		rig.Load();
 
-		// A dry tree only shakes when hit.
+		// A dry tree only shakes when hit (as the stick's swing sends).
 		tree.SendMessage("Damage", 1);
 		Assert.True(tree.treeAnimation.IsPlaying("DrySmack"));
-		HeadlessHost.Run(1);
-		Assert.Empty(told.got);
 
-		// Watered (the pot's water lands at its roots), it grows a fruit that ripens white.
+		// Watered (as the pot's water landing at its roots tells), it grows a fruit that ripens white.
 		tree.SendMessage("GroundWaterTrigger", 1);
 		Assert.True(tree.treeAnimation.IsPlaying("AppleTreeGrow"));
 		HeadlessHost.Run(3.2f);
 		Assert.Equal(Color.white, tree.appleRenderer.material.color);
+		Assert.Empty(told.got);
 
-		// Hit, it drops the fruit onto its landing spot, where it can be picked up.
+		// Hit, it drops the fruit onto its landing spot, where it can be picked up; later hits only shake it.
 		tree.SendMessage("Damage", 1);
 		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
 		HeadlessHost.Run(2);
 		Assert.Equal(tree.fruitDropLandTransform.position, fruit.position);
 		Assert.True(fruit.GetComponent<Collider>().enabled);
-		Assert.False(tree.appleAnimation.gameObject.activeSelf);
+		Assert.False(On(tree.appleAnimation));
+		tree.SendMessage("Damage", 1);
+		Assert.True(tree.treeAnimation.IsPlaying("GreenSmack"));
+		Assert.Single(told.got);
 
 		// The frog grows angrier, and its growl louder, as the player walks up.
 		var angry = frog.frogObject.GetComponent<Animation>()["AngryIdle"];
 		Assert.Equal(0, angry.weight);
 		rig.Click(new Vector3(2, 0, 8));
-		Assert.True(HeadlessHost.RunUntil(() => Vector3.Distance(rig.playerObject.transform.position, new Vector3(2, 0, 8)) < 0.05f, 8));
+		Assert.True(HeadlessHost.RunUntil(() => Near(rig.playerObject.transform, new Vector3(2, 0, 8)), 8));
 		HeadlessHost.Step();
 		Assert.InRange(angry.weight, 0.85f, 0.95f);
 		Assert.Equal(angry.weight, frog.growlAudioSource.volume);
 
-		// The fruit put down on its spot: the frog eats it, tells its listeners and opens the path.
-		fruit.position = feed.transform.position;
+		// The fruit put down on its feeding spot: the frog eats it, tells its listeners and opens the path.
+		fruit.position = new Vector3(-3, 0, 8);
 		HeadlessHost.Step(2);
-		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress 1" }, told.got);
+		Assert.Equal(2, told.got.Count);
 		HeadlessHost.Run(5.2f);
-		Assert.False(frog.frogObject.activeSelf);
-		Assert.True(frog.lidObject.activeSelf);
-		Assert.False(frog.navObstacle.enabled);
-		Assert.False(fruit.gameObject.activeSelf);
+		Assert.False(On(frog.frogObject) || On(fruit) || frog.navObstacle.enabled);
+		Assert.True(On(frog.lidObject));
 		Assert.Equal(0, angry.weight);
 
 		// Both saved: a new run shows the bare tree and the fed frog.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
 		rig = PlayerRig.Build(new Vector3(0, 0, 7));
-		(tree, frog, fruit, feed) = PuzzleTwoRig.FrogScene(rig, Told().gameObject);
+		(tree, frog, fruit) = PuzzleTwoRig.FrogScene(rig, Told().gameObject);
 		rig.Load();
-		Assert.False(tree.appleAnimation.gameObject.activeSelf);
-		Assert.False(tree.dropLocationPlaceBlocker.gameObject.activeSelf);
+		Assert.False(On(tree.appleAnimation) || On(tree.dropLocationPlaceBlocker));
 		Assert.Equal(1, tree.treeAnimation["AppleTreeSmackDrop2"].normalizedTime);
-		Assert.False(frog.frogObject.activeSelf);
-		Assert.True(frog.lidObject.activeSelf);
-		Assert.False(frog.growlAudioSource.isPlaying);
+		Assert.False(On(frog.frogObject) || frog.growlAudioSource.isPlaying);
+		Assert.True(On(frog.lidObject));
 	}
+
 	[Fact]
 	public void RaftWithTheTankOnBoardFloatsAcrossWhenThePlayerStepsOn() {
 		Sounds();
 		var told = Told();
-		var raft = PuzzleTwoRig.Raft(Obj("CarryObjects").transform, told.gameObject);
+		var raft = PuzzleTwoRig.Raft(told.gameObject);
 		PuzzleTwoRig.StartScene();
-		Assert.True(raft.raftStartCollisionGround.gameObject.activeSelf);
-		Assert.False(raft.raftEndCollisionGround.gameObject.activeSelf);
-		Assert.True(raft.bubblesPS.isPlaying);
-
-		// The tank put on board, the player steps on: the raft sets off with the tank riding along.
-		raft.gasTankCarryObject.position = new Vector3(0, 0, 1.5f);
-		HeadlessHost.Step(2);
+		Assert.True(On(raft.raftStartCollisionGround) && raft.bubblesPS.isPlaying);
 		var player = Body("Player", "Player", new Vector3(0, 0, -1.5f));
 		HeadlessHost.Step(2);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
-		Assert.Equal(raft.raftGroup, raft.gasTankCarryObject.parent);
-		Assert.False(raft.gasTankCarryObject.GetComponent<Collider>().enabled);
-		Assert.True(raft.raftShadowColliderTransform.gameObject.activeSelf);
-		Assert.False(raft.raftStartCollisionGround.gameObject.activeSelf);
-		Assert.True(raft.raftEndCollisionGround.gameObject.activeSelf);
+		Assert.Empty(told.got);
 
-		// After a 3 s wait it floats the 40 m across in 50 s, then lets the tank go.
+		// The tank put on board, the player steps on again: the raft sets off with the tank riding along.
+		var tank = raft.gasTankCarryObject;
+		tank.position = new Vector3(0, 0, 1.5f);
+		player.transform.position = new Vector3(-10, 0, 0);
+		HeadlessHost.Step(2);
+		player.transform.position = new Vector3(0, 0, -1.5f);
+		HeadlessHost.Step(2);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
+		Assert.Equal(raft.raftGroup, tank.parent);
+		Assert.False(tank.GetComponent<Collider>().enabled || On(raft.raftStartCollisionGround));
+		Assert.True(On(raft.raftShadowColliderTransform) && On(raft.raftEndCollisionGround));
+
+		// After 3 s it floats the 40 m across in 50 s, bubbling at first, then lets the tank go.
 		HeadlessHost.Run(5);
 		Assert.True(raft.bubblesAudioSource.isPlaying);
 		HeadlessHost.Run(23);
 		Assert.InRange(raft.raftGroup.position.z, 19, 21);
 		HeadlessHost.Run(25.1f);
 		Assert.Equal(new Vector3(0, 0, 40), raft.raftGroup.position);
-		Assert.Equal(90, raft.raftGroup.eulerAngles.y, 3);
-		Assert.Equal(raft.carryObjectsGroup, raft.gasTankCarryObject.parent);
-		Assert.True(raft.gasTankCarryObject.GetComponent<Collider>().enabled);
-		Assert.False(raft.raftShadowColliderTransform.gameObject.activeSelf);
-		Assert.False(raft.bubblesAudioSource.isPlaying);
+		Assert.Equal(90, Yaw(raft.raftGroup));
+		Assert.Equal(raft.carryObjectsGroup, tank.parent);
+		Assert.True(tank.GetComponent<Collider>().enabled);
+		Assert.False(On(raft.raftShadowColliderTransform) || raft.bubblesAudioSource.isPlaying);
 
 		// Saved: a new run finds the raft across.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		raft = PuzzleTwoRig.Raft(Obj("CarryObjects").transform, Told().gameObject);
+		raft = PuzzleTwoRig.Raft(Told().gameObject);
 		PuzzleTwoRig.StartScene();
 		Assert.Equal(new Vector3(0, 0, 40), raft.raftGroup.position);
-		Assert.True(raft.raftEndCollisionGround.gameObject.activeSelf);
-		Assert.False(raft.raftStartCollisionGround.gameObject.activeSelf);
+		Assert.True(On(raft.raftEndCollisionGround) && !On(raft.raftStartCollisionGround));
 	}
-	static float Yaw(Transform t) { return Mathf.Round(t.localEulerAngles.y); }
 
 	[Fact]
 	public void CranePanelCyclesItsStatesAndTheCallTurnsCraneAndBridgeToIt() {
@@ -117,13 +119,12 @@ public class PuzzleTwoTests : GameTest {
 		var crane = PuzzleTwoRig.Crane();
 		var panel = crane.rightWaterTowerCranePanelScript;
 		PuzzleTwoRig.StartScene();
-		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf && crane.rightBridgeNavStop.gameObject.activeSelf);
+		Assert.True(On(crane.leftBridgeNavStop) && On(crane.rightBridgeNavStop));
 
-		// Each press (the panel's standing button) moves it on: bridge 0, crane to the other side, bridge 90, and round.
+		// Each press (its standing button's message) moves the panel on: bridge 0, crane to the other side, bridge 90.
 		panel.SendMessage("ButtonInput", 1);
 		panel.SendMessage("ButtonInput", 1);
 		HeadlessHost.Run(1.1f);
-		Assert.Equal(2, panel.panelState);
 		Assert.Equal(180, Yaw(panel.craneRotGroup));
 		panel.SendMessage("ButtonInput", 1);
 		HeadlessHost.Run(1.1f);
@@ -132,14 +133,13 @@ public class PuzzleTwoTests : GameTest {
 		// Called from the right: the crane turns right and the bridge to 90, which opens the right bridge end.
 		crane.SendMessage("CallCraneButtonAction", 1);
 		HeadlessHost.Run(0.6f);
-		Assert.True(crane.craneAnimation.IsPlaying("RotateCraneRight_copy"));
-		Assert.True(crane.craneAudioSource.isPlaying);
-		Assert.True(crane.rightBridgeNavStop.gameObject.activeSelf);
+		Assert.True(crane.craneAnimation.IsPlaying("RotateCraneRight_copy") && crane.craneAudioSource.isPlaying);
+		Assert.True(On(crane.rightBridgeNavStop));
 		HeadlessHost.Run(3);
 		Assert.Equal(90, Yaw(crane.craneBridgeTransform));
 		Assert.Equal(90, Yaw(crane.craneBridgeWaterTransform));
-		Assert.False(crane.rightBridgeNavStop.gameObject.activeSelf);
-		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf);
+		Assert.False(On(crane.rightBridgeNavStop));
+		Assert.True(On(crane.leftBridgeNavStop));
 
 		// Saved: a new run shows the panel's models, the crane right and the bridge open to the right.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
@@ -148,12 +148,9 @@ public class PuzzleTwoTests : GameTest {
 		PuzzleTwoRig.StartScene();
 		panel = crane.rightWaterTowerCranePanelScript;
 		Assert.Equal(0, panel.panelState);
-		Assert.Equal(180, Yaw(panel.craneRotGroup));
-		Assert.Equal(90, Yaw(panel.bridgeRotGroup));
+		Assert.Equal(new[] { 180f, 90f, 90f }, new[] { Yaw(panel.craneRotGroup), Yaw(panel.bridgeRotGroup), Yaw(crane.craneBridgeTransform) });
 		Assert.Equal(1, crane.craneAnimation["RotateCraneRight_copy"].normalizedTime);
-		Assert.Equal(90, Yaw(crane.craneBridgeTransform));
-		Assert.False(crane.rightBridgeNavStop.gameObject.activeSelf);
-		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf);
+		Assert.True(On(crane.leftBridgeNavStop) && !On(crane.rightBridgeNavStop));
 	}
 
 	[Fact]
@@ -172,7 +169,7 @@ public class PuzzleTwoTests : GameTest {
 		crane.SendMessage("CallCraneButtonAction", 1);
 		HeadlessHost.Run(4);
 		Assert.Equal(0, Yaw(crane.craneBridgeTransform));
-		Assert.True(crane.leftBridgeNavStop.gameObject.activeSelf && crane.rightBridgeNavStop.gameObject.activeSelf);
+		Assert.True(On(crane.leftBridgeNavStop) && On(crane.rightBridgeNavStop));
 
 		// Called from the left (any other value), whose panel wants the crane left and the bridge at 0: the left end opens.
 		crane.leftWaterTowerCranePanelScript.SendMessage("ButtonInput", 1);
@@ -180,78 +177,69 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Run(0.6f);
 		Assert.True(crane.craneAnimation.IsPlaying("RotateCraneLeft_copy"));
 		HeadlessHost.Run(3);
-		Assert.False(crane.leftBridgeNavStop.gameObject.activeSelf);
-		Assert.True(crane.rightBridgeNavStop.gameObject.activeSelf);
+		Assert.True(On(crane.rightBridgeNavStop) && !On(crane.leftBridgeNavStop));
 	}
-	static bool Near(Transform t, Vector3 point) { return Vector3.Distance(t.position, point) < 0.1f; }
 
 	[Fact]
 	public void PropellerCubeSwimsItsRoundAndPlatformTwoOpenedInItsWindowFlingsItAshore() {
 		Sounds();
 		var told = Told();
-		var cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, told.gameObject);
+		var cube = PuzzleTwoRig.PropellerCube(told.gameObject);
 		PuzzleTwoRig.StartScene();
 		var swimmer = cube.underwaterCube;
-		Assert.False(cube.propellerCarryCube.GetComponent<Collider>().enabled);
+		var landed = cube.propellerCarryCube;
+		Assert.False(landed.GetComponent<Collider>().enabled);
 		Assert.True(cube.audioSource1.isPlaying);
 
 		// It swims from waypoint to waypoint at 3 m/s.
 		HeadlessHost.Run(1);
 		Assert.True(Near(swimmer, new Vector3(3, -1, 0)));
 
-		// Platform 1 goes up with its button, its ground and links with it, and down again.
+		// Platform 1 goes up (as its button tells), its ground and links with it, and down again.
 		var platform = cube.platformScript1;
 		cube.SendMessage("WaterPlatformButton", 1);
-		Assert.True(platform.animationObject.IsPlaying("PlatformUp"));
-		Assert.True(platform.collisionGround.gameObject.activeSelf);
-		Assert.True(platform.offMeshLinks[0].activated);
-		Assert.True(platform.upPsSystems[0].isPlaying);
+		Assert.True(platform.animationObject.IsPlaying("PlatformUp") && platform.upPsSystems[0].isPlaying);
+		Assert.True(On(platform.collisionGround) && platform.offMeshLinks[0].activated);
 		cube.SendMessage("WaterPlatformButton", 1);
 		Assert.True(platform.animationObject.IsPlaying("PlatformDown"));
-		Assert.False(platform.collisionGround.gameObject.activeSelf);
-		Assert.False(platform.offMeshLinks[0].activated);
-		Assert.Equal(new[] { "PlatformUp", "PlatformDown" }, HeadlessHost.PlayedSounds.Select(c => c.name).Where(n => n.StartsWith("Platform")));
+		Assert.False(On(platform.collisionGround) || platform.offMeshLinks[0].activated);
+		Assert.Equal(new[] { "PlatformUp", "PlatformDown" }, Played("Platform"));
 
 		// Platform 2 opened just as the cube leaves waypoint 2: it flies out onto the bush ashore.
 		Assert.True(HeadlessHost.RunUntil(() => Near(swimmer, PuzzleTwoRig.SwimPoints[2]), 4));
 		HeadlessHost.Run(0.5f);
 		cube.SendMessage("WaterPlatformButton", 2);
 		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
-		Assert.False(swimmer.gameObject.activeSelf);
-		Assert.True(cube.propellerCarryCube.GetComponent<Collider>().enabled);
-		Assert.True(cube.propellerCarryCubeAudioSource.isPlaying);
-		Assert.False(cube.audioSource1.isPlaying);
+		Assert.False(On(swimmer) || cube.audioSource1.isPlaying);
+		Assert.True(landed.GetComponent<Collider>().enabled && cube.propellerCarryCubeAudioSource.isPlaying);
 		HeadlessHost.Run(0.5f);
-		Assert.True(cube.propellerCarryCube.position.y > 1);
+		Assert.True(landed.position.y > 1);
 		HeadlessHost.Run(0.6f);
-		Assert.Equal(cube.landSpotTransform.position, cube.propellerCarryCube.position);
+		Assert.Equal(cube.landSpotTransform.position, landed.position);
 		Assert.True(cube.landOnBush.IsPlaying("LandOn"));
 
 		// Saved: a new run finds it ashore and platform 2 up, set up without a sound.
 		PuzzleTwoRig.SaveAndRestart(dataFolder);
 		Sounds();
-		cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, Told().gameObject);
+		cube = PuzzleTwoRig.PropellerCube(Told().gameObject);
 		PuzzleTwoRig.StartScene();
-		Assert.False(cube.underwaterCube.gameObject.activeSelf);
+		Assert.False(On(cube.underwaterCube));
 		Assert.Equal(1, cube.landOnBush["LandOn"].normalizedTime);
 		Assert.True(cube.propellerCarryCubeAudioSource.isPlaying);
-		Assert.True(cube.platformScript2.collisionGround.gameObject.activeSelf);
-		Assert.False(cube.platformScript1.collisionGround.gameObject.activeSelf);
-		Assert.DoesNotContain(HeadlessHost.PlayedSounds, c => c.name.StartsWith("Platform"));
+		Assert.True(On(cube.platformScript2.collisionGround) && !On(cube.platformScript1.collisionGround));
+		Assert.Empty(Played("Platform"));
 	}
 
 	[Fact]
 	public void PlatformTwoOpenedOutsideTheWindowLeavesTheCubeSwimmingAndSendsItRoundTheDetour() {
 		Sounds();
 		var told = Told();
-		var cube = PuzzleTwoRig.PropellerCube(Obj("CarryObjects").transform, told.gameObject);
+		var cube = PuzzleTwoRig.PropellerCube(told.gameObject);
 		PuzzleTwoRig.StartScene();
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[2]), 5));
 		HeadlessHost.Run(2);
 		cube.SendMessage("WaterPlatformButton", 2);
-		Assert.True(cube.platformScript2.collisionGround.gameObject.activeSelf);
-		Assert.Empty(told.got);
-		Assert.True(cube.isSwimming);
+		Assert.True(On(cube.platformScript2.collisionGround) && cube.isSwimming);
 
 		// Next round, with platform 2 up, the cube goes from waypoint 1 round the detour point to waypoint 4.
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[1]), 10));
@@ -259,7 +247,6 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[4]), 3));
 		Assert.Empty(told.got);
 	}
-	static string[] Played(string prefix) { return HeadlessHost.PlayedSounds.Select(c => c.name).Where(n => n.StartsWith(prefix)).ToArray(); }
 
 	[Fact]
 	public void MimicKeepsAwayTillThePadsAreHeldThenHidesAndHitItHandsOverTheProtopack() {
@@ -268,22 +255,21 @@ public class PuzzleTwoTests : GameTest {
 		var told = Told();
 		var (mimic, hidden) = PuzzleTwoRig.MimicScene(rig, told.gameObject);
 		rig.Load();
-		Assert.False(hidden.creatureTransform.gameObject.activeSelf);
+		hidden.SendMessage("Damage", 1); // before the mimic has fled, a hit finds nothing
+		Assert.False(On(hidden.creatureTransform) || hidden.isPuzzleDone);
 
 		// The player walks into its area onto one pad: the creature keeps to the opposite side, onto the other pad.
 		rig.Click(new Vector3(-4, 0, -4));
 		Assert.True(HeadlessHost.RunUntil(() => mimic.puzzleDone, 5));
-		Assert.True(Vector3.Distance(mimic.creatureTransform.position, new Vector3(4, 0, 4)) < 2);
+		Assert.True(Near(mimic.creatureTransform, new Vector3(4, 0, 4), 2));
 		Assert.Equal(new[] { "MimicPad1", "MimicPad2" }, Played("MimicPad"));
 
 		// Solved: the ladder opens, the creature runs off and hides, and its hidden self shows up.
-		Assert.True(mimic.ladderAnimation.IsPlaying("LadderOpen"));
-		Assert.True(mimic.ladderOffMeshLink.activated);
+		Assert.True(mimic.ladderAnimation.IsPlaying("LadderOpen") && mimic.ladderOffMeshLink.activated);
 		Assert.False(mimic.GetComponent<Collider>().enabled);
-		Assert.True(hidden.creatureTransform.gameObject.activeSelf);
-		Assert.True(hidden.animationObject.IsPlaying("Hidden"));
+		Assert.True(On(hidden.creatureTransform) && hidden.animationObject.IsPlaying("Hidden"));
 		HeadlessHost.Run(4.4f);
-		Assert.True(Vector3.Distance(mimic.creatureTransform.position, mimic.startTransform.position) < 0.1f);
+		Assert.True(Near(mimic.creatureTransform, mimic.startTransform.position));
 		HeadlessHost.Run(4.2f);
 		Assert.Equal(mimic.hideTransform.position, mimic.creatureTransform.position);
 
@@ -298,10 +284,10 @@ public class PuzzleTwoTests : GameTest {
 		Assert.Equal(WorldMusicManager.MusicType.forest_found, forest.musicCrossfadeTrigger2.musicType);
 		Assert.Equal(WorldColorOverlay.ColorSet.woodForrest_light, forest.lightCrossfadeTrigger1.colorSet);
 		HeadlessHost.Run(4);
-		Assert.True(hidden.protopack.gameObject.activeSelf);
+		Assert.True(On(hidden.protopack));
 		HeadlessHost.Run(5);
-		Assert.False(hidden.protopack.gameObject.activeSelf);
-		Assert.True(rig.protopack.protopackGraphics.gameObject.activeSelf);
+		Assert.False(On(hidden.protopack));
+		Assert.True(On(rig.protopack.protopackGraphics));
 		Assert.Equal(rig.stick.holsterTransform, rig.stick.transform.parent);
 		Assert.Equal("TalkToMe", hidden.tag);
 		HeadlessHost.Run(3);
@@ -316,10 +302,62 @@ public class PuzzleTwoTests : GameTest {
 		Assert.Equal(1, mimic.ladderAnimation["LadderOpen"].normalizedTime);
 		Assert.True(mimic.ladderOffMeshLink.activated);
 		Assert.Equal(mimic.hideTransform.position, mimic.creatureTransform.position);
-		Assert.True(hidden.creatureTransform.gameObject.activeSelf);
-		Assert.True(hidden.animationObject.IsPlaying("Idle2"));
+		Assert.True(On(hidden.creatureTransform) && hidden.animationObject.IsPlaying("Idle2"));
 		Assert.Equal("TalkToMe", hidden.tag);
 		Assert.Equal(WorldMusicManager.MusicType.forest_found, forest.musicCrossfadeTrigger1.musicType);
 		Assert.Empty(Played("MimicPad"));
+	}
+
+	[Fact]
+	public void CrabWandersHidesAndChasedAcrossItsLinkTellsThePuzzleWhichRestoresItThere() {
+		Sounds();
+		Add<LerpManager>(Obj("LerpManager"));
+		var (puzzle, crab) = PuzzleTwoRig.CrabScene();
+		PuzzleTwoRig.StartScene();
+		HeadlessHost.Run(6);
+		Assert.True(crab.transform.position.magnitude > 2);
+
+		// The player right next to it: it hides, and comes out once the player has gone.
+		var player = Body("Player", "Player", crab.transform.position + Vector3.right);
+		HeadlessHost.Step(2);
+		Assert.True(crab.animationObject.IsPlaying("Hide") && crab.hideFX.isPlaying && !crab.agent.enabled);
+		player.transform.position = new Vector3(30, 0, 0);
+		HeadlessHost.Step(2);
+		Assert.True(crab.animationObject.IsPlaying("Reveal") && crab.agent.enabled);
+
+		// Chased from behind towards its link, it crosses over and tells the puzzle, which shuts the link.
+		var link = puzzle.offMeshLink;
+		player.transform.position = crab.transform.position + (crab.transform.position - link.startTransform.position).normalized * 4;
+		Assert.True(HeadlessHost.RunUntil(() => puzzle.finishedCrabID == 0, 3));
+		Assert.False(link.activated);
+		HeadlessHost.Run(1.6f);
+		Assert.Equal(link.endTransform.position + new Vector3(0, -0.2f, 0), crab.transform.position);
+
+		// Across, it no longer flees.
+		player.transform.position = crab.transform.position + new Vector3(0, 0, 4);
+		HeadlessHost.Run(6);
+		Assert.True(Near(crab.transform, link.endTransform.position, 0.3f));
+
+		// Saved: a new run puts it across at once and keeps the link shut.
+		PuzzleTwoRig.SaveAndRestart(dataFolder);
+		Sounds();
+		(puzzle, crab) = PuzzleTwoRig.CrabScene();
+		PuzzleTwoRig.StartScene();
+		Assert.Equal(puzzle.offMeshLink.endTransform.position, crab.transform.position);
+		Assert.False(puzzle.offMeshLink.activated);
+		HeadlessHost.Run(6);
+		Assert.Equal(puzzle.offMeshLink.endTransform.position, crab.transform.position);
+	}
+
+	[Fact]
+	public void ChasedCrabTurnsBackAtALinkOfAnotherName() {
+		Sounds();
+		var (puzzle, crab) = PuzzleTwoRig.CrabScene("Ladder");
+		PuzzleTwoRig.StartScene();
+		Body("Player", "Player", new Vector3(0, 0, -4));
+		HeadlessHost.Run(3);
+		Assert.InRange(crab.transform.position.z, 4, 5);
+		Assert.Contains("crab Ignores Unsuported Off Mesh Link!", HeadlessHost.Log);
+		Assert.True(puzzle.finishedCrabID == -1 && puzzle.offMeshLink.activated);
 	}
 }

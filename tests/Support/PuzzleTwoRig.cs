@@ -2,8 +2,9 @@ using UnityEngine;
 using static GameTest;
 
 /// <summary>
-/// Issue 13's puzzles as the world scene wires them (placeholder art, clips with lengths), each saved through a UniqueId;
-/// the scene start's load (for scenes without the player; PlayerRig.Load otherwise) and a save across a restart.
+/// Issue 13's puzzles as the world scene wires them (placeholder art, clips with lengths), each saved through a UniqueId
+/// and telling "PuzzleProgress" to the listener given; the scene start's load (PlayerRig.Load where the player is built)
+/// and a save across a restart.
 /// </summary>
 public static class PuzzleTwoRig {
 
@@ -15,15 +16,23 @@ public static class PuzzleTwoRig {
 	}
 
 	static AudioClip Clip(string name) { return HeadlessHost.Sound(name, 1); }
+	static AudioSource Source(GameObject go, string clip) { var source = Add<AudioSource>(go); source.clip = HeadlessHost.Sound(clip, 600); return source; }
 	static Transform Part(string name, Transform parent, Vector3 position, bool active = true) { return Obj(name, position, parent, active).transform; }
 	static T Part<T>(string name, Transform parent, Vector3 position = default(Vector3)) where T : Component { return Add<T>(Obj(name, position, parent)); }
+	static T Trigger<T>(string name, Transform parent, Vector3 position, Vector3 size) where T : Component {
+		var box = Part<BoxCollider>(name, parent, position);
+		box.isTrigger = true;
+		box.size = size;
+		return Add<T>(box.gameObject);
+	}
 
-	/// <summary>Marks go's scripts as saved under id, as the editor's id tool leaves a UniqueId.</summary>
+	/// <summary>Marks go's scripts as saved under id, as the editor's id tool leaves a UniqueId; then go is activated.</summary>
 	static void Saved(GameObject go, string id) {
 		var unique = Add<UniqueId>(go);
 		unique.uniqueId = id;
 		unique.currentSaveType = UniqueId.saveType.ObjectScript;
 		unique.listernerObject = go;
+		go.SetActive(true);
 	}
 
 	/// <summary>The world scene's first frame loads the slot; with none saved OnDeserialized still comes.</summary>
@@ -38,31 +47,24 @@ public static class PuzzleTwoRig {
 		HeadlessHost.Reset(dataFolder);
 	}
 
-	/// <summary>A trigger pad that tells listener's funktion, only for the carry object with that ID when one is given.</summary>
-	public static FloorButton Pad(GameObject listener, string funktion, Vector3 position, string id = null, Transform parent = null) {
-		var go = Obj("Pad " + funktion, position, parent, active: false);
-		var box = Add<BoxCollider>(go);
-		box.isTrigger = true;
-		box.size = new Vector3(2, 1, 2);
-		var pad = Add<FloorButton>(go);
+	/// <summary>A floor pad (2 m) that tells listener's funktion, only for the carry object with that ID when one is given.</summary>
+	static void Pad(GameObject listener, string funktion, Vector3 position, string id = null, Transform parent = null) {
+		var pad = Trigger<FloorButton>("Pad", parent, position, new Vector3(2, 1, 2));
 		pad.listenerObject = listener;
 		pad.funktionName = funktion;
 		pad.listenForObjectID = id != null;
 		pad.listenForID = id;
-		go.SetActive(true);
-		return pad;
 	}
 
-	/// <summary>A carry object (PlayerRig's) in the scene's carry-objects group.</summary>
-	public static Transform CarryObject(string id, Vector3 position, Transform group) {
+	static Transform CarryObject(string id, Vector3 position, Transform group) {
 		var carried = PlayerRig.CarryObject(id, position);
 		carried.SetParent(group);
 		return carried;
 	}
 
-	// J36: the fruit tree at (10, 0, 0), its fruit (a carry object landing at (12, 0, 0)) and the frog at (0, 0, 10) with the
-	// drop spot beside it (at (-3, 0, 8)) that feeds it the fruit.
-	public static (FrogFruitTreePuzzle tree, FrogMonster frog, Transform fruit, FloorButton feed) FrogScene(PlayerRig rig, GameObject listener) {
+	// J36: the fruit tree at (10, 0, 0) with its fruit (a carry object) falling to (12, 0, 0), and the frog at (0, 0, 10)
+	// with its feeding spot (a pad listening for the fruit) at (-3, 0, 8).
+	public static (FrogFruitTreePuzzle tree, FrogMonster frog, Transform fruit) FrogScene(PlayerRig rig, GameObject listener) {
 		var fruit = CarryObject("Fruit", new Vector3(10, 3, 0), rig.carryObjectsGroup);
 		var go = Obj("FruitTree", new Vector3(10, 0, 0), active: false);
 		var tree = Add<FrogFruitTreePuzzle>(go);
@@ -71,76 +73,69 @@ public static class PuzzleTwoRig {
 		tree.appleAnimation = Anim(apple, "DryIdle", "TreeAppleGrow:2");
 		tree.appleRenderer = Add<Renderer>(apple);
 		tree.fruitDropLandTransform = Part("FruitLand", go.transform, new Vector3(12, 0, 0));
+		tree.dropLocationPlaceBlocker = Part("PlaceBlocker", go.transform, new Vector3(12, 0, 0));
 		tree.fruitCarryObjectTransform = fruit;
 		tree.fallAnimationCurve = Linear();
-		tree.dropLocationPlaceBlocker = Part("PlaceBlocker", go.transform, new Vector3(12, 0, 0));
+		tree.dropFruitSound = Clip("DropFruit");
 		tree.listenerObject = new[] { listener };
 		tree.funktionName = new[] { "PuzzleProgress" };
-		tree.dropFruitSound = Clip("DropFruit");
 		Saved(go, "fruit-tree");
-		go.SetActive(true);
 
 		var at = new Vector3(0, 0, 10);
-		var frogGo = Obj("Frog", at, active: false);
-		Add<BoxCollider>(frogGo).size = new Vector3(3, 2, 3);
-		var frog = Add<FrogMonster>(frogGo);
-		frog.frogObject = Obj("FrogModel", at, frogGo.transform);
-		Anim(frog.frogObject, "Idle", "AngryIdle", "AngryHit", "Eat:5", "CreditsLook");
+		go = Obj("Frog", at, active: false);
+		Add<BoxCollider>(go).size = new Vector3(3, 2, 3);
+		var frog = Add<FrogMonster>(go);
+		frog.frogObject = Obj("FrogModel", at, go.transform);
+		Anim(frog.frogObject, "Idle", "AngryIdle", "AngryHit", "Eat:5");
 		Add<HeadLookController>(frog.frogObject);
 		frog.thoungJoint = Obj("Tongue", at + Vector3.up, frog.frogObject.transform);
-		frog.lidObject = Obj("Lid", at, frogGo.transform, active: false);
-		frog.navObstacle = Part<NavMeshObstacle>("NavObstacle", frogGo.transform, at);
+		frog.lidObject = Obj("Lid", at, go.transform, active: false);
+		frog.navObstacle = Part<NavMeshObstacle>("NavObstacle", go.transform, at);
 		frog.frogFruitObject = fruit.gameObject;
-		frog.frogFruitTargetPos = Part("Mouth", frogGo.transform, at + Vector3.up);
-		frog.frogFruitFinnishedPos = Part("FruitEaten", frogGo.transform, at + new Vector3(0, -1, 0));
+		frog.frogFruitTargetPos = Part("Mouth", go.transform, at + Vector3.up);
+		frog.frogFruitFinnishedPos = Part("FruitEaten", go.transform, at - Vector3.up);
 		frog.playerTransform = rig.playerObject.transform;
 		frog.navPlayerScript = rig.player;
-		frog.growlAudioSource = Add<AudioSource>(frogGo);
-		frog.growlAudioSource.clip = HeadlessHost.Sound("Growl", 600);
-		frog.hitSound = Clip("FrogHit");
+		frog.growlAudioSource = Source(go, "Growl");
 		frog.groakSounds = new[] { Clip("Groak") };
 		frog.eatSound = Clip("Eat");
 		frog.listenerObject = new[] { listener };
 		frog.funktionName = new[] { "PuzzleProgress" };
-		Saved(frogGo, "frog");
-		frogGo.SetActive(true);
-		return (tree, frog, fruit, Pad(frogGo, "Eat", new Vector3(-3, 0, 8), "Fruit"));
+		Saved(go, "frog");
+		Pad(go, "Eat", new Vector3(-3, 0, 8), "Fruit");
+		return (tree, frog, fruit);
 	}
-	// J37: the raft at the origin floating to (0, 0, 40), turned a quarter, with the tank's spot (a pad listening for the gas
-	// tank, at (0, 0, 1.5)) and the step-on trigger (at (0, 0, -1.5)) on board; the tank waits ashore at (6, 0, 0).
-	public static GasTankRaftPuzzle Raft(Transform carryObjectsGroup, GameObject listener) {
+
+	// J37: the raft at the origin, floating to (0, 0, 40) turned a quarter, with the tank's spot (a pad listening for the
+	// gas tank) at (0, 0, 1.5) and the step-on trigger at (0, 0, -1.5) on board; the tank waits ashore at (6, 0, 0).
+	public static GasTankRaftPuzzle Raft(GameObject listener) {
 		var go = Obj("GasTankRaftPuzzle", active: false);
 		var raft = Add<GasTankRaftPuzzle>(go);
-		raft.carryObjectsGroup = carryObjectsGroup;
-		raft.gasTankCarryObject = CarryObject("GasTank", new Vector3(6, 0, 0), carryObjectsGroup);
+		raft.carryObjectsGroup = Obj("CarryObjects").transform;
+		raft.gasTankCarryObject = CarryObject("GasTank", new Vector3(6, 0, 0), raft.carryObjectsGroup);
 		raft.raftGroup = Part("Raft", go.transform, Vector3.zero);
 		raft.raftStartTransform = Part("RaftStart", go.transform, Vector3.zero);
 		raft.raftEndTransform = Part("RaftEnd", go.transform, new Vector3(0, 0, 40));
 		raft.raftEndTransform.rotation = Quaternion.Euler(0, 90, 0);
 		raft.raftStartCollisionGround = Part("StartGround", go.transform, Vector3.zero);
 		raft.raftEndCollisionGround = Part("EndGround", go.transform, new Vector3(0, 0, 40));
-		raft.floatAnimationCurve = Linear();
 		raft.raftShadowColliderTransform = Part("ShadowCollider", raft.raftGroup, Vector3.zero, active: false);
+		raft.floatAnimationCurve = Linear();
 		raft.puzzleDoneMessageReciever = listener.transform;
 		raft.puzzleDoneMessage = "PuzzleProgress";
 		raft.bubblesPS = Part<ParticleSystem>("Bubbles", go.transform);
+		raft.bubblesAudioSource = Source(go, "Bubbles");
 		raft.loosingSound = Clip("Loosing");
-		raft.bubblesAudioSource = Add<AudioSource>(go);
-		raft.bubblesAudioSource.clip = HeadlessHost.Sound("Bubbles", 600);
 		Pad(go, "RaftHasTank", new Vector3(0, 0, 1.5f), "GasTank", raft.raftGroup);
-		var step = Obj("StepOnTrigger", new Vector3(0, 0, -1.5f), raft.raftGroup);
-		var box = Add<BoxCollider>(step);
-		box.isTrigger = true;
-		box.size = new Vector3(2, 1, 2);
-		var trigger = Add<OnCollisionTrigger>(step);
-		trigger.listenerObject = new[] { go };
-		trigger.funktionName = new[] { "TriggerEntered" };
+		var step = Trigger<OnCollisionTrigger>("StepOn", raft.raftGroup, new Vector3(0, 0, -1.5f), new Vector3(2, 1, 2));
+		step.listenerObject = new[] { go };
+		step.funktionName = new[] { "TriggerEntered" };
 		Saved(go, "gas-tank-raft");
-		go.SetActive(true);
 		return raft;
 	}
-	// J38: the crane with its bridge (and the bridge's reflection on the water), the nav stops at both bridge ends, and a
-	// panel on each side whose model crane and bridge show the panel's state; the crane's turns take 2 s.
+
+	// J38: the crane (its turns take 2 s) with its bridge and the bridge's reflection, the nav stops at both bridge ends,
+	// and a panel on each side whose model crane and bridge show the panel's state.
 	public static WaterTowerCranePuzzle Crane() {
 		var go = Obj("WaterTowerCranePuzzle", active: false);
 		var crane = Add<WaterTowerCranePuzzle>(go);
@@ -149,13 +144,11 @@ public static class PuzzleTwoRig {
 		crane.craneBridgeWaterTransform = Part("BridgeReflection", go.transform, Vector3.zero);
 		crane.leftBridgeNavStop = Part("LeftNavStop", go.transform, new Vector3(-5, 0, 0));
 		crane.rightBridgeNavStop = Part("RightNavStop", go.transform, new Vector3(5, 0, 0));
-		crane.craneAudioSource = Add<AudioSource>(go);
-		crane.craneAudioSource.clip = Clip("CraneTurn");
+		crane.craneAudioSource = Source(go, "CraneTurn");
 		crane.bridgeTurnSound = Clip("BridgeTurn");
 		crane.leftWaterTowerCranePanelScript = Panel("LeftPanel", new Vector3(-10, 0, 0));
 		crane.rightWaterTowerCranePanelScript = Panel("RightPanel", new Vector3(10, 0, 0));
 		Saved(go, "water-tower-crane");
-		go.SetActive(true);
 		return crane;
 	}
 
@@ -166,47 +159,45 @@ public static class PuzzleTwoRig {
 		panel.bridgeRotGroup = Part("ModelBridge", go.transform, position);
 		panel.turnSound = Clip("PanelTurn");
 		Saved(go, name);
-		go.SetActive(true);
 		return panel;
 	}
-	/// <summary>J39's waypoints: a 6 m square at water depth 1 and a fifth point; the detour point sits inside the square.</summary>
+
+	/// <summary>J39's waypoints: a 6 m square 1 m under water and a fifth point; the detour point is the square's middle.</summary>
 	public static readonly Vector3[] SwimPoints = { new Vector3(0, -1, 0), new Vector3(6, -1, 0), new Vector3(6, -1, 6), new Vector3(0, -1, 6), new Vector3(-3, -1, 3) };
 
 	// J39: the underwater cube with its propeller, its two water platforms, and the carry cube it becomes, flung onto the
 	// bush ashore at (12, 0, 3).
-	public static PropellerCubePuzzle PropellerCube(Transform carryObjectsGroup, GameObject listener) {
+	public static PropellerCubePuzzle PropellerCube(GameObject listener) {
 		var go = Obj("PropellerCubePuzzle", active: false);
 		var cube = Add<PropellerCubePuzzle>(go);
-		cube.underwaterCube = Part("UnderwaterCube", go.transform, new Vector3(0, -1, 0));
-		cube.propellerJoint = Part("Propeller", cube.underwaterCube, new Vector3(0, -1, -0.5f));
+		cube.underwaterCube = Part("UnderwaterCube", go.transform, SwimPoints[0]);
+		cube.propellerJoint = Part("Propeller", cube.underwaterCube, SwimPoints[0]);
+		cube.audioSource1 = Source(cube.underwaterCube.gameObject, "PropellerSwim");
 		cube.swimWaypoints = System.Array.ConvertAll(SwimPoints, p => Part("Waypoint", go.transform, p));
 		cube.detourPoint = Part("DetourPoint", go.transform, new Vector3(3, -1, 3));
-		cube.landSpotTransform = Part("LandSpot", go.transform, new Vector3(12, 0, 3));
-		cube.propellerCarryCube = CarryObject("PropellerCube", new Vector3(12, 0, 3), carryObjectsGroup);
-		cube.propellerCarryCubeAudioSource = Add<AudioSource>(cube.propellerCarryCube.gameObject);
-		cube.propellerCarryCubeAudioSource.clip = HeadlessHost.Sound("PropellerIdle", 600);
-		cube.propellerCarryCubeRotGroup = Part("RotGroup", cube.propellerCarryCube, new Vector3(12, 0, 3));
+		var land = new Vector3(12, 0, 3);
+		cube.landSpotTransform = Part("LandSpot", go.transform, land);
+		cube.propellerCarryCube = CarryObject("PropellerCube", land, Obj("CarryObjects").transform);
+		cube.propellerCarryCubeAudioSource = Source(cube.propellerCarryCube.gameObject, "PropellerIdle");
+		cube.propellerCarryCubeRotGroup = Part("RotGroup", cube.propellerCarryCube, land);
 		cube.propellerCarryCubeFlyPS = Part<ParticleSystem>("FlyPS", cube.propellerCarryCube);
-		cube.landOnBush = Anim(Obj("Bush", new Vector3(12, 0, 3), go.transform), "LandOn");
+		cube.landOnBush = Anim(Obj("Bush", land, go.transform), "LandOn");
 		cube.landOnBushPS = Part<ParticleSystem>("BushPS", go.transform);
 		cube.flipJumpAnimationCurve = Linear();
 		cube.flyOutSound = Clip("FlyOut");
-		cube.audioSource1 = Add<AudioSource>(cube.underwaterCube.gameObject);
-		cube.audioSource1.clip = HeadlessHost.Sound("PropellerSwim", 600);
-		cube.platformScript1 = Platform("Platform1", go.transform, new Vector3(-4, 0, 0));
-		cube.platformScript2 = Platform("Platform2", go.transform, new Vector3(4, 0, 8));
+		cube.platformScript1 = Platform(go.transform, new Vector3(-4, 0, 0));
+		cube.platformScript2 = Platform(go.transform, new Vector3(4, 0, 8));
 		cube.listenerObject = new[] { listener };
 		cube.funktionName = new[] { "PuzzleProgress" };
 		Saved(go, "propeller-cube");
-		go.SetActive(true);
 		return cube;
 	}
 
-	static PropellerCubeWaterPlatform Platform(string name, Transform parent, Vector3 position) {
-		var platform = Part<PropellerCubeWaterPlatform>(name, parent, position);
+	static PropellerCubeWaterPlatform Platform(Transform parent, Vector3 position) {
+		var platform = Part<PropellerCubeWaterPlatform>("Platform", parent, position);
 		platform.collisionGround = Part("CollisionGround", platform.transform, position);
 		var link = Part<OffMeshLink>("Link", platform.transform, position);
-		link.startTransform = Part("LinkStart", link.transform, position + new Vector3(0, 0, -2));
+		link.startTransform = Part("LinkStart", link.transform, position - new Vector3(0, 0, 2));
 		link.endTransform = Part("LinkEnd", link.transform, position);
 		platform.offMeshLinks = new[] { link };
 		platform.animationObject = Anim(Obj("PlatformModel", position, platform.transform), "PlatformUp", "PlatformDown");
@@ -217,10 +208,8 @@ public static class PuzzleTwoRig {
 		platform.audioSource1 = Add<AudioSource>(platform.gameObject);
 		return platform;
 	}
-	/// <summary>
-	/// The hidden forest's music and light: the world music, the colour overlay, and the forest's two zone triggers that
-	/// HiddenForestMusicLightManager retargets.
-	/// </summary>
+
+	/// <summary>The hidden forest: the world music, the colour overlay, and the two forest zones the manager retargets.</summary>
 	public static HiddenForestMusicLightManager HiddenForest() {
 		SoundRig.Music();
 		var overlayGo = Obj("WorldColorOverlay", active: false);
@@ -228,8 +217,8 @@ public static class PuzzleTwoRig {
 		overlay.vignetteGUI = Part<GUITexture>("Vignette", overlayGo.transform);
 		overlay.skyPlaneRenderer = Part<Renderer>("SkyPlane", overlayGo.transform);
 		overlay.overlayColors = new[] {
-			new WorldColorOverlay.OverlayColors { currentColorSet = WorldColorOverlay.ColorSet.woodForrest, multiplyColor = Color.black },
-			new WorldColorOverlay.OverlayColors { currentColorSet = WorldColorOverlay.ColorSet.woodForrest_light, multiplyColor = Color.white } };
+			new WorldColorOverlay.OverlayColors { currentColorSet = WorldColorOverlay.ColorSet.woodForrest },
+			new WorldColorOverlay.OverlayColors { currentColorSet = WorldColorOverlay.ColorSet.woodForrest_light } };
 		overlayGo.SetActive(true);
 		var go = Obj("HiddenForestMusicLightManager", active: false);
 		var forest = Add<HiddenForestMusicLightManager>(go);
@@ -241,37 +230,33 @@ public static class PuzzleTwoRig {
 		return forest;
 	}
 
-	// J40: the mimic's area (a 16 m trigger round the origin) with its two pads at (-4, 0, -4) and (4, 0, 4), each relayed
-	// to the link that completes the puzzle; the ladder it opens; the creature (tagged NPC, so that it presses pads) and
-	// its flight to (0, 0, 6), then (10, 0, 10), hiding at (12, 0, 12); and the hidden creature at (14, 0, -4) with the
-	// protopack it hands over (and the player's item button, which its reveal presses).
+	// J40: the mimic's area (a 16 m trigger round the origin) with its pads at (-4, 0, -4) and (4, 0, 4), each relayed to the
+	// link that solves it; the ladder it opens; the creature (tagged NPC, so it presses pads) fleeing to (0, 0, 6), then
+	// (10, 0, 10), hiding at (12, 0, 12); and the hidden creature at (14, 0, -4), clickable, with the protopack it hands
+	// over (and the player's item button, which its reveal presses).
 	public static (MimicCreaturePuzzle mimic, MimicCreatureHiddenPuzzle hidden) MimicScene(PlayerRig rig, GameObject listener) {
 		Add<SteamAchievmentFriendFoeDetector>(Obj("FriendFoeDetector"));
-		if (rig.itemButton == null) rig.AddItemButton();
+		rig.AddItemButton();
 		rig.soundFx.stickHitClips = new[] { Clip("StickHit") };
-		var hiddenGo = Obj("MimicCreatureHidden", new Vector3(14, 0, -4), active: false);
-		hiddenGo.layer = PlayerRig.Layer("MoveHere(Object)");
-		Add<BoxCollider>(hiddenGo).enabled = false;
-		var hidden = Add<MimicCreatureHiddenPuzzle>(hiddenGo);
+		var at = new Vector3(14, 0, -4);
+		var go = Obj("MimicCreatureHidden", at, active: false);
+		go.layer = PlayerRig.Layer("MoveHere(Object)");
+		Add<BoxCollider>(go);
+		var hidden = Add<MimicCreatureHiddenPuzzle>(go);
 		hidden.itembuttonScript = rig.itemButton;
 		hidden.navPlayerScript = rig.player;
 		hidden.playerTransform = rig.playerObject.transform;
-		var model = Obj("HiddenCreature", new Vector3(14, 0, -4), hiddenGo.transform, active: false);
-		hidden.creatureTransform = model.transform;
-		hidden.animationObject = Anim(model, "Hidden", "LookOut", "Reviled:6", "AttachProtopack", "Idle2", "Smacked", "Greet");
-		hidden.headLookControllerScript = Add<HeadLookController>(model);
-		hidden.protopack = Part("HandedProtopack", model.transform, new Vector3(14, 1, -4), active: false);
-		hidden.smackPS = Part<ParticleSystem>("SmackPS", hiddenGo.transform);
+		hidden.creatureTransform = Part("HiddenCreature", go.transform, at, active: false);
+		hidden.animationObject = Anim(hidden.creatureTransform.gameObject, "Hidden", "LookOut", "Reviled:6", "AttachProtopack", "Idle2", "Smacked", "Greet");
+		hidden.headLookControllerScript = Add<HeadLookController>(hidden.creatureTransform.gameObject);
+		hidden.protopack = Part("HandedProtopack", hidden.creatureTransform, at + Vector3.up, active: false);
+		hidden.smackPS = Part<ParticleSystem>("SmackPS", go.transform);
 		hidden.giveProtopackSound = Clip("GiveProtopack");
-		hidden.characterHitSounds = new[] { Clip("MimicHit") };
-		hidden.greetSound = Clip("MimicGreet");
-		hidden.stickHitSound = Clip("StickHit");
 		hidden.listenerObject = new[] { listener };
 		hidden.funktionName = new[] { "PuzzleProgress" };
-		Saved(hiddenGo, "mimic-hidden");
-		hiddenGo.SetActive(true);
+		Saved(go, "mimic-hidden");
 
-		var go = Obj("MimicCreaturePuzzle", active: false);
+		go = Obj("MimicCreaturePuzzle", active: false);
 		var area = Add<BoxCollider>(go);
 		area.isTrigger = true;
 		area.size = new Vector3(16, 4, 16);
@@ -290,23 +275,59 @@ public static class PuzzleTwoRig {
 		mimic.hidingTransform = Part("HidingSpot", go.transform, new Vector3(10, 0, 10));
 		mimic.hideTransform = Part("Hide", go.transform, new Vector3(12, 0, 12));
 		mimic.ladderAnimation = Anim(Obj("Ladder", new Vector3(-8, 0, 0), go.transform), "LadderOpen");
-		mimic.ladderOffMeshLink = Part<OffMeshLink>("LadderLink", go.transform, new Vector3(-8, 0, 0));
-		mimic.ladderOffMeshLink.startTransform = Part("LadderBottom", mimic.ladderOffMeshLink.transform, new Vector3(-8, 0, 1));
-		mimic.ladderOffMeshLink.endTransform = Part("LadderTop", mimic.ladderOffMeshLink.transform, new Vector3(-8, 4, -1));
-		mimic.ladderOffMeshLink.activated = false;
 		mimic.ladderSound = Clip("LadderOpen");
+		var ladder = mimic.ladderOffMeshLink = Part<OffMeshLink>("LadderLink", go.transform, new Vector3(-8, 0, 0));
+		ladder.startTransform = Part("LadderBottom", ladder.transform, new Vector3(-8, 0, 1));
+		ladder.endTransform = Part("LadderTop", ladder.transform, new Vector3(-8, 4, -1));
+		ladder.activated = false;
 		var link = Part<PuzzleLink>("MimicPadsLink", go.transform);
 		link.PuzzleElements = 2;
 		link.listenerObject = new[] { go };
 		link.funktionName = new[] { "CompletePuzzle" };
-		foreach (var at in new[] { new Vector3(-4, 0, -4), new Vector3(4, 0, 4) }) {
-			var relay = Part<MimicPuzzleFloorButton>("MimicPadRelay", go.transform, at);
+		foreach (var pad in new[] { new Vector3(-4, 0, -4), new Vector3(4, 0, 4) }) {
+			var relay = Part<MimicPuzzleFloorButton>("MimicPadRelay", go.transform, pad);
 			relay.puzzleLinkScript = link;
 			relay.progressAudioClip = new[] { Clip("MimicPad1"), Clip("MimicPad2") };
-			Pad(relay.gameObject, "PuzzleProgress", at, parent: go.transform);
+			Pad(relay.gameObject, "PuzzleProgress", pad, parent: go.transform);
 		}
 		Saved(go, "mimic");
-		go.SetActive(true);
 		return (mimic, hidden);
+	}
+
+	// J41: the crab puzzle with one crab (id 0) at the origin, the crab's scare zone (radius 5, its move collider) and hide
+	// zone (radius 1.5) round it, each telling it who came, and its link (named as given) from (0, 0, 5) to (0, 0, 12).
+	public static (CarryCrabPuzzle puzzle, CarryCrabCreature crab) CrabScene(string linkName = "CrabOffMeshLink") {
+		var go = Obj("CarryCrabPuzzle", active: false);
+		var puzzle = Add<CarryCrabPuzzle>(go);
+		puzzle.carryCrabsGroup = Part("CarryCrabs", go.transform, Vector3.zero);
+		var link = puzzle.offMeshLink = Part<OffMeshLink>(linkName, go.transform, new Vector3(0, 0, 5));
+		link.startTransform = Part("LinkStart", link.transform, new Vector3(0, 0, 5));
+		link.endTransform = Part("LinkEnd", link.transform, new Vector3(0, 0, 12));
+		var crab = Part<CarryCrabCreature>("CarryCrab", puzzle.carryCrabsGroup);
+		crab.carryCrabPuzzleObject = go.transform;
+		crab.agent = Add<NavMeshAgent>(crab.gameObject);
+		crab.animationObject = Anim(Obj("CrabModel", parent: crab.transform), "Idle", "Walk_copy", "Hide", "Reveal");
+		crab.moveToRotGroup = Part("MoveToRot", crab.transform, Vector3.zero);
+		crab.moveHereTransform = Part("MoveHere", crab.moveToRotGroup, Vector3.forward);
+		crab.moveCollider = CrabZone(crab, "TriggerMove", 5);
+		CrabZone(crab, "TriggerHide", 1.5f);
+		crab.hideFX = Part<ParticleSystem>("HideFX", crab.transform);
+		crab.alertFX = Part<ParticleSystem>("AlertFX", crab.transform);
+		crab.walkDustFX = Part<ParticleSystem>("WalkDust", crab.transform);
+		crab.hideSound = Clip("CrabHide");
+		crab.revealSound = Clip("CrabReveal");
+		crab.hitScared = Clip("CrabScared");
+		Saved(go, "carry-crab");
+		return (puzzle, crab);
+	}
+
+	static SphereCollider CrabZone(CarryCrabCreature crab, string message, float radius) {
+		var zone = Part<SphereCollider>(message, crab.transform);
+		zone.isTrigger = true;
+		zone.radius = radius;
+		var send = Add<OnCollisionSendObject>(zone.gameObject);
+		send.listenerObject = new[] { crab.gameObject };
+		send.funktionName = new[] { message };
+		return zone;
 	}
 }
