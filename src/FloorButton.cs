@@ -138,7 +138,7 @@ public class FloorButton : MonoBehaviour {
 			// The count goes up before the push so that a later exit can test it.
 			overlappingColliders++;
 			if(listenForObjectID){
-				CheckID(other);
+				if(!Pressed) CheckID(other);
 				// An empty ID never matches, even when listenForID is also empty.
 				if(otherID != string.Empty && otherID == listenForID){
 					PushFloorButton(true);
@@ -159,9 +159,8 @@ public class FloorButton : MonoBehaviour {
 			overlappingColliders = Mathf.Clamp(overlappingColliders, 0, int.MaxValue);
 			// With stayDown the button never releases, although the count still drops.
 			if(listenForObjectID && !stayDown){
-				CheckID(other);
-				// Each exit's own ID picks the message, so releasing after a wrong object leaves
-				// sends 0 even if the correct one pressed it.
+				// otherID is still the ID of the collider that pressed the button, so the release
+				// sends what the press sent, whichever collider leaves last.
 				if(otherID != string.Empty && otherID == listenForID){
 					ResetFloorButton(true);
 				}else{
