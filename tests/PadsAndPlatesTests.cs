@@ -15,18 +15,6 @@ public class PadsAndPlatesTests : GameTest {
 		return door;
 	}
 
-	static FloorButton Pad(GameObject listener, Vector3 position) {
-		var go = Obj("FloorButton", position, active: false);
-		var trigger = Add<BoxCollider>(go);
-		trigger.isTrigger = true;
-		trigger.size = new Vector3(2, 1, 2);
-		var pad = Add<FloorButton>(go);
-		pad.listenerObject = listener;
-		pad.funktionName = "PuzzleProgress";
-		go.SetActive(true);
-		return pad;
-	}
-
 	static bool DoorOpen(DoorPuzzle door) {
 		var animation = door.doorObject.transform.FindChild("DoorAnimation").GetComponent<Animation>();
 		return animation.IsPlaying("DoorOpen") || animation["DoorOpen"].enabled;
@@ -35,7 +23,7 @@ public class PadsAndPlatesTests : GameTest {
 	[Fact]
 	public void PlayerOnFloorButtonOpensTheDoorAndLeavingClosesIt() {
 		var door = Door(1);
-		Pad(door.gameObject, new Vector3(5, 0, 0));
+		PuzzleRig.Pad(door.gameObject, new Vector3(5, 0, 0));
 		var player = Body("Player", "Player", Vector3.zero);
 		HeadlessHost.Step(2);
 		Assert.False(DoorOpen(door));
@@ -54,7 +42,7 @@ public class PadsAndPlatesTests : GameTest {
 	[Fact]
 	public void FloorButtonSendsZeroForTheWrongObjectAndValueForTheRightOne() {
 		var door = Door(1);
-		var pad = Pad(door.gameObject, new Vector3(5, 0, 0));
+		var pad = PuzzleRig.Pad(door.gameObject, new Vector3(5, 0, 0));
 		pad.listenForObjectID = true;
 		pad.listenForID = "Gem";
 		var wrong = Body("Crate", "CarryObject", new Vector3(5, 0, 0));
