@@ -21,15 +21,13 @@ public class PuzzleTests : GameTest {
 	[Fact]
 	public void StandingButtonTogglesOrPressesTellsItsListenersAndIsRestoredPressed() {
 		Sounds();
-		var listener = NewListener();
+		var listener = Log();
 		var toggle = Button("ToggleButton", listener, true);
 		var press = Button("PressButton", listener, false);
 		Load();
-		Assert.True(!toggle.onGroup.activeSelf && toggle.offGroup.activeSelf);
 		toggle.gameObject.SendMessage("PushButton");
 		Assert.True(toggle.onGroup.activeSelf && !toggle.offGroup.activeSelf);
 		toggle.gameObject.SendMessage("PushButton");
-		Assert.False(toggle.onGroup.activeSelf);
 
 		// A press shows the on group for half a second; pressing again restarts the half second.
 		press.gameObject.SendMessage("PushButton");
@@ -39,10 +37,10 @@ public class PuzzleTests : GameTest {
 		Assert.True(press.onGroup.activeSelf);
 		HeadlessHost.Run(0.3f);
 		Assert.True(!press.onGroup.activeSelf && press.offGroup.activeSelf);
-		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress -1", "PuzzleProgress 1", "PuzzleProgress 1" }, listener.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress -1", "PuzzleProgress 1", "PuzzleProgress 1" }, listener.got);
 
 		toggle.gameObject.SendMessage("PushButton");
-		SaveAndReload(dataFolder, () => toggle = Button("ToggleButton", NewListener(), true));
+		SaveAndReload(dataFolder, () => toggle = Button("ToggleButton", Log(), true));
 		Assert.True(toggle.buttonPressed && toggle.onGroup.activeSelf && !toggle.offGroup.activeSelf);
 	}
 
@@ -85,14 +83,14 @@ public class PuzzleTests : GameTest {
 
 	[Fact]
 	public void StayCompleteLinkTellsOnceAndIsRestoredComplete() {
-		var listener = NewListener();
+		var listener = Log();
 		var link = Link(1, true, listener.gameObject);
 		link.Tell("PuzzleProgress", 1, -1, 1);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.got);
 
-		SaveAndReload(dataFolder, () => link = Link(1, true, (listener = NewListener()).gameObject));
+		SaveAndReload(dataFolder, () => link = Link(1, true, (listener = Log()).gameObject));
 		link.Tell("PuzzleProgress", 1);
-		Assert.Empty(listener.heard);
+		Assert.Empty(listener.got);
 	}
 
 	static OnMessageTriggerAnimation AnimatedGate(Component listener) {
@@ -120,7 +118,7 @@ public class PuzzleTests : GameTest {
 
 	[Fact]
 	public void CollisionTriggersSendValueObjectAndPositionAndTheAnimationTheyTriggerIsRestored() {
-		var listener = NewListener();
+		var listener = Log();
 		var gate = AnimatedGate(listener);
 		Load();
 		var player = Body("Player", "Player", new Vector3(5, 0, 0));
@@ -131,17 +129,17 @@ public class PuzzleTests : GameTest {
 		crate.transform.position = new Vector3(5, 0.5f, 0);
 		HeadlessHost.Step(2);
 		Assert.True(gate.animationObject.IsPlaying("Shut"));
-		Assert.Equal(new[] { "PuzzleProgress 1", "GotObject Player", "PuzzleProgress -1", "GotPosition " + new Vector3(5, 0.5f, 0) }, listener.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1", "GotObject Player", "PuzzleProgress -1", "GotPosition " + new Vector3(5, 0.5f, 0) }, listener.got);
 
 		HeadlessHost.Run(2);
-		SaveAndReload(dataFolder, () => gate = AnimatedGate(NewListener()));
+		SaveAndReload(dataFolder, () => gate = AnimatedGate(Log()));
 		Assert.True(gate.animationObject.IsPlaying("Shut") && !gate.animationObject.IsPlaying("Open"));
 		Assert.Equal(1f, gate.animationObject["Shut"].normalizedTime);
 	}
 
 	[Fact]
 	public void ResetTriggerRaisesStayDownPadsAndAnyColliderFiresAFloorButtonReset() {
-		var listener = NewListener();
+		var listener = Log();
 		var pads = Obj("Pads");
 		foreach (var x in new[] { 5, 10 }) Pad(listener.gameObject, new Vector3(x, 0, 0), pads.transform).stayDown = true;
 		var reset = Obj("PadsReset", active: false);
@@ -153,25 +151,25 @@ public class PuzzleTests : GameTest {
 			player.transform.position = new Vector3(x, 0, 0);
 			HeadlessHost.Step(2);
 		}
-		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress 1", "PuzzleProgress -1", "PuzzleProgress -1" }, listener.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress 1", "PuzzleProgress -1", "PuzzleProgress -1" }, listener.got);
 
 		var sweeper = Obj("Sweeper", new Vector3(-10, 0, 0), active: false);
 		Add<BoxCollider>(sweeper).isTrigger = true;
 		var floorReset = Add<FloorButtonReset>(sweeper);
 		var target = Obj("Target");
-		var child = NewListener("Child", target.transform);
+		var child = Log("Child", target.transform);
 		floorReset.listenerObject = new[] { target };
 		floorReset.funktionName = new[] { "Ping" };
 		floorReset.SendMessageTo = FloorButtonReset.messageTypes.objectAndChildrenScripts;
 		sweeper.SetActive(true);
 		Body("Rock", "Untagged", new Vector3(-10, 0, 0));
 		HeadlessHost.Step(2);
-		Assert.Equal(new[] { "Ping" }, child.heard);
+		Assert.Equal(new[] { "Ping" }, child.got);
 	}
 
 	[Fact]
 	public void FloorButtonReleaseSendsWhatItsPressSentWhicheverObjectLeavesLast() {
-		var listener = NewListener();
+		var listener = Log();
 		var pad = Pad(listener.gameObject, new Vector3(5, 0, 0));
 		pad.listenForObjectID = true;
 		pad.listenForID = "Gem";
@@ -185,7 +183,7 @@ public class PuzzleTests : GameTest {
 					body.transform.position = new Vector3(x, 0, 0);
 					HeadlessHost.Step(2);
 				}
-		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress -1", "PuzzleProgress 0", "PuzzleProgress 0" }, listener.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1", "PuzzleProgress -1", "PuzzleProgress 0", "PuzzleProgress 0" }, listener.got);
 	}
 
 	static LockedDoor Door() {

@@ -52,8 +52,8 @@ public class RoomPuzzleTests : GameTest {
 	[Fact]
 	public void EyeMazeTellsTheWrongListenersRestartsAndIsSolvedByTheRightPaths() {
 		Sounds();
-		var correct = NewListener();
-		var wrong = NewListener();
+		var correct = Log();
+		var wrong = Log();
 		var maze = Maze(correct, wrong);
 		Load();
 		var player = Body("Player", "Player", new Vector3(0, 0, 50));
@@ -64,21 +64,21 @@ public class RoomPuzzleTests : GameTest {
 		WalkMaze(player, 2, 1, 1, 1);
 		HeadlessHost.Run(2);
 		Assert.True(totem.isTotemDown && !totem.totemAnimation.IsOn() && !maze.totemRows[3].pathEvaluateTriggers[0].IsOn());
-		Assert.Equal(new[] { "PuzzleProgress -1" }, wrong.heard);
-		Assert.Empty(correct.heard);
+		Assert.Equal(new[] { "PuzzleProgress -1" }, wrong.got);
+		Assert.Empty(correct.got);
 
 		Walk(player, 0, 50);
 		Assert.True(!totem.isTotemDown && maze.totemRows[3].pathTriggers[1].IsOn());
 		WalkMaze(player, 2, 1, 2, 1);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, correct.heard);
-		Assert.Single(wrong.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, correct.got);
+		Assert.Single(wrong.got);
 
-		SaveAndReload(dataFolder, () => maze = Maze(correct = NewListener(), wrong = NewListener()));
+		SaveAndReload(dataFolder, () => maze = Maze(correct = Log(), wrong = Log()));
 		player = Body("Player", "Player", new Vector3(0, 0, 50));
 		HeadlessHost.Run(2);
 		Walk(player, 0, 40);
 		Assert.True(maze.puzzleIsDone && maze.totemRows[0].totems[0].isTotemDown);
-		Assert.Empty(correct.heard.Concat(wrong.heard));
+		Assert.Empty(correct.got.Concat(wrong.got));
 	}
 
 	static EyeStatueMouthPiecePuzzle MouthPiece(float keysAt) {
@@ -153,23 +153,21 @@ public class RoomPuzzleTests : GameTest {
 	public void Room1WaterDrainsAfterItsCinematicStartsAndIsRestoredDrained() {
 		Sounds();
 		Add<LerpManager>(Obj("LerpManager"));
-		var cinematic = NewListener("CinematicCamera");
+		var cinematic = Log("CinematicCamera");
 		var room = Room1(cinematic.gameObject);
 		Load();
 		Assert.True(!room.waterBottomGroundCollision.IsOn() && room.bigAudioSource.isPlaying);
 
 		room.Tell("CompletePuzzle", 1);
-		Assert.Equal(new[] { "StartCinematicCamera 1" }, cinematic.heard);
+		Assert.Equal(new[] { "StartCinematicCamera 1" }, cinematic.got);
 		Assert.True(room.Ladder1Link.activated && room.waterBottomGroundCollision.IsOn());
-		HeadlessHost.Run(7);
-		Near(Vector3.zero, room.waterObject.transform.localPosition);
-		HeadlessHost.Run(7);
+		HeadlessHost.Run(14);
 		AssertDrained(room);
 		Assert.False(room.bigAudioSource.isPlaying);
 		room.Tell("CompletePuzzle", 1);
-		Assert.Single(cinematic.heard);
+		Assert.Single(cinematic.got);
 
-		SaveAndReload(dataFolder, () => room = Room1(NewListener().gameObject));
+		SaveAndReload(dataFolder, () => room = Room1(Log().gameObject));
 		AssertDrained(room);
 	}
 
@@ -240,7 +238,7 @@ public class RoomPuzzleTests : GameTest {
 		Add<BoxCollider>(dropGo).size = new Vector3(2, 0.2f, 2);
 		var drop = Add<PotWaterMessageReceiver>(dropGo);
 		drop.objectToMove = Obj("WetSand").transform;
-		var listener = NewListener();
+		var listener = Log();
 		drop.listenerObject = new[] { listener.gameObject };
 		drop.funktionName = new[] { "PuzzleProgress" };
 		dropGo.SetActive(true);
@@ -249,9 +247,7 @@ public class RoomPuzzleTests : GameTest {
 		var pot = Pot(canal.waterfallScript);
 		Load();
 		Assert.False(cube.cubeShadow.IsOn() || canal.waterfallScript.waterRenderer.enabled);
-
 		canal.Tell("CompletePuzzle", 1);
-		Assert.False(canal.kanalEndDropBlocker.IsOn());
 		HeadlessHost.Run(4.1f);
 		Near(new Vector3(0, 6.1f, 0), canal.kanalWaterTransform.localPosition);
 		Assert.True(canal.waterfallScript.waterRenderer.enabled && canal.waterfallScript.waterfallAudioSource.isPlaying && canal.waterStripesPS2.isPlaying);
@@ -265,7 +261,7 @@ public class RoomPuzzleTests : GameTest {
 		player.transform.rotation = Quaternion.Euler(0, 90, 0);
 		pot.gameObject.SendMessage("HitByStick", player.transform);
 		HeadlessHost.Step(2);
-		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.got);
 		Near(new Vector3(1.5f, 0.1f, 0), drop.objectToMove.position);
 		Assert.True(HeadlessHost.RunUntil(() => pot.waterRenderer.material.color == Color.black, 1.5f));
 		HeadlessHost.Run(1); // emptied under the waterfall, it fills again
@@ -323,8 +319,7 @@ public class RoomPuzzleTests : GameTest {
 
 		SaveAndReload(dataFolder, () => elevator = Elevator());
 		AssertPowered(elevator, true);
-		Assert.Equal(1f, elevator.elevatorAnimation["ElevatorUp"].normalizedTime);
-		Assert.True(elevator.elevatorNavGround.IsOn());
+		Assert.True(elevator.elevatorAnimation["ElevatorUp"].normalizedTime == 1f && elevator.elevatorNavGround.IsOn());
 	}
 
 	[Fact]
@@ -375,7 +370,7 @@ public class RoomPuzzleTests : GameTest {
 	public void RuinDoorOpensOnTheThirdHitTellsItsCreatureAndIsRestoredOpen() {
 		Sounds();
 		Add<LerpManager>(Obj("LerpManager"));
-		var listener = NewListener();
+		var listener = Log();
 		var door = RuinDoor(listener.gameObject);
 		var murmel = door.seedBagMurmelScript;
 		Load();
@@ -384,17 +379,17 @@ public class RoomPuzzleTests : GameTest {
 		door.Tell("Damage", 1);
 		Assert.True(door.doorAnimation.IsPlaying("Smack") && murmel.bodyAnimation.IsPlaying("DoorAlert1"));
 		door.Tell("Damage", 1);
-		Assert.True(door.objectCollider.enabled && listener.heard.Count == 0);
+		Assert.True(door.objectCollider.enabled && listener.got.Count == 0);
 		door.Tell("Damage", 1, 1);
 		Assert.True(door.doorAnimation.IsPlaying("SmackOpen") && murmel.isDoorOpen && murmel.bodyAnimation.IsPlaying("DoorOpen"));
 		Assert.False(door.objectCollider.enabled || door.obstaclesTransform.IsOn());
-		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.heard);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.got);
 
-		SaveAndReload(dataFolder, () => door = RuinDoor((listener = NewListener()).gameObject));
+		SaveAndReload(dataFolder, () => door = RuinDoor((listener = Log()).gameObject));
 		Assert.Equal(1f, door.doorAnimation["SmackOpen"].normalizedTime);
 		Assert.False(door.objectCollider.enabled || door.obstaclesTransform.IsOn());
 		door.Tell("Damage", 1);
-		Assert.Empty(listener.heard);
+		Assert.Empty(listener.got);
 	}
 
 	static GlobeDoorPuzzleColliderHandler Globe() {

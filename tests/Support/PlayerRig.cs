@@ -308,4 +308,8 @@ public sealed class MessageLog : MonoBehaviour {
 	void PuzzleProgress(int value) { got.Add("PuzzleProgress " + value); }
 	void Damage(int value) { got.Add("Damage " + value); }
 	void HitByStick(Transform player) { got.Add("HitByStick"); }
+	void StartCinematicCamera(int value) { got.Add("StartCinematicCamera " + value); }
+	void GotObject(GameObject value) { got.Add("GotObject " + value.name); }
+	void GotPosition(Vector3 value) { got.Add("GotPosition " + value); }
+	void Ping() { got.Add("Ping"); }
 }

@@ -1,50 +1,34 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
+using static GameTest;
 
 /// <summary>
-/// Shared set-up of the puzzle tests: pads and message triggers as the scenes wire them, a listener that
-/// records what it is told, saved objects, and the start-of-scene load and a save and reload across a restart.
+/// Shared set-up of the puzzle tests: placeholder parts, pads and message triggers as the scenes wire them, a
+/// message log, saved objects, the start-of-scene load and a save and reload across a restart.
 /// </summary>
 public static class PuzzleRig {
 
-	/// <summary>Whatever a puzzle part tells: records each message it hears.</summary>
-	public class Listener : MonoBehaviour {
-		public readonly List<string> heard = new List<string>();
-		void PuzzleProgress(int value) { heard.Add("PuzzleProgress " + value); }
-		void StartCinematicCamera(int value) { heard.Add("StartCinematicCamera " + value); }
-		void GotObject(GameObject value) { heard.Add("GotObject " + value.name); }
-		void GotPosition(Vector3 value) { heard.Add("GotPosition " + value); }
-		void Ping() { heard.Add("Ping"); }
-	}
-
-	public static Listener NewListener(string name = "Listener", Transform parent = null) {
-		var go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent, false);
-		return go.AddComponent<Listener>();
-	}
-
 	/// <summary>A placeholder part of parent: a child object at parent's place (or at position).</summary>
 	public static Transform Child(this GameObject parent, string name, Vector3? position = null, bool active = true) {
-		var go = new GameObject(name);
-		go.SetActive(active);
+		var go = Obj(name, active: active);
 		go.transform.SetParent(parent.transform, false);
 		if (position.HasValue) go.transform.position = position.Value;
 		return go.transform;
 	}
 
-	public static T Part<T>(this GameObject parent, string name) where T : Component { return parent.Child(name).gameObject.AddComponent<T>(); }
+	public static T Part<T>(this GameObject parent, string name) where T : Component { return Add<T>(parent.Child(name).gameObject); }
+
+	public static bool IsOn(this Component c) { return c.gameObject.activeSelf; }
+
+	public static MessageLog Log(string name = "Listener", Transform parent = null) { return Add<MessageLog>(Obj(name, parent: parent)); }
 
 	/// <summary>A floor pad (trigger) that tells listener's PuzzleProgress.</summary>
 	public static FloorButton Pad(GameObject listener, Vector3 position, Transform parent = null) {
-		var go = new GameObject("FloorButton");
-		go.SetActive(false);
-		if (parent != null) go.transform.SetParent(parent, false);
-		go.transform.position = position;
-		var trigger = go.AddComponent<BoxCollider>();
+		var go = Obj("FloorButton", position, parent, false);
+		var trigger = Add<BoxCollider>(go);
 		trigger.isTrigger = true;
 		trigger.size = new Vector3(2, 1, 2);
-		var pad = go.AddComponent<FloorButton>();
+		var pad = Add<FloorButton>(go);
 		pad.listenerObject = listener;
 		pad.funktionName = "PuzzleProgress";
 		go.SetActive(true);
@@ -53,12 +37,9 @@ public static class PuzzleRig {
 
 	/// <summary>A trigger that sends value to listener's funktion when the player walks in (OnCollisionTrigger).</summary>
 	public static OnCollisionTrigger Gate(Vector3 position, GameObject listener, string funktion, int value = 1, Transform parent = null) {
-		var go = new GameObject("Trigger " + funktion);
-		go.SetActive(false);
-		if (parent != null) go.transform.SetParent(parent, false);
-		go.transform.position = position;
-		go.AddComponent<BoxCollider>().isTrigger = true;
-		var gate = go.AddComponent<OnCollisionTrigger>();
+		var go = Obj("Trigger " + funktion, position, parent, false);
+		Add<BoxCollider>(go).isTrigger = true;
+		var gate = Add<OnCollisionTrigger>(go);
 		gate.listenerObject = new[] { listener };
 		gate.funktionName = new[] { funktion };
 		gate.valueToSend = value;
@@ -71,11 +52,9 @@ public static class PuzzleRig {
 		foreach (var value in values) c.gameObject.SendMessage(message, value);
 	}
 
-	public static bool IsOn(this Component c) { return c.gameObject.activeSelf; }
-
 	/// <summary>Marks go's scripts as saved under id, as the editor's id tool leaves a UniqueId.</summary>
 	public static void Saved(GameObject go, string id) {
-		var unique = go.AddComponent<UniqueId>();
+		var unique = Add<UniqueId>(go);
 		unique.uniqueId = id;
 		unique.currentSaveType = UniqueId.saveType.ObjectScript;
 		unique.listernerObject = go;
