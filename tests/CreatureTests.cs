@@ -73,4 +73,95 @@ public class CreatureTests : GameTest {
 		Assert.Equal(EggCreature.BehaviorState.smacked, creature.CurrentBehaviorState);
 		Assert.True(HeadlessHost.RunUntil(() => creature.CurrentBehaviorState == EggCreature.BehaviorState.chasingEgg, 1.5f));
 	}
+
+	static bool Played(AudioClip clip) { return HeadlessHost.PlayedSounds.Contains(clip); }
+
+	[Fact]
+	public void TalkToTheShipRepairCreatureStartsItsCinematicAndMarksTheMissingPart() {
+		var rig = PlayerRig.Build(new Vector3(0, 0, -3));
+		var murmel = CreatureRig.Murmel(rig, Vector3.zero);
+		CreatureRig.FriendFoe(murmel.transform);
+		CreatureRig.StartWorld(rig);
+		murmel.SendMessage("Talk", rig.playerObject.transform);
+		Assert.Equal(new[] { "StartCinematicCamera 1" }, murmel.cinematicCameraTransform.GetComponent<CreatureRig.Heard>().messages);
+		Assert.Equal(new[] { "PlayStinger 1" }, murmel.musicStingerNode.GetComponent<CreatureRig.Heard>().messages);
+		Assert.True(murmel.bodyAnimation.IsPlaying("TalkStart"));
+		Assert.Contains("ALL_CREATURES_FRIENDS", SteamUserStats.AchievementsSet);
+
+		HeadlessHost.Run(2);
+		Assert.True(murmel.bodyAnimation.IsPlaying("ScrewPoint"));
+		Assert.True(Played(murmel.explainSound1));
+		HeadlessHost.Run(3.1f);
+		Assert.True(Played(murmel.explainSound2));
+		var ring = rig.selectionGui.selectionGuiAnimationObject;
+		Assert.True(ring.gameObject.activeSelf);
+		Assert.Equal(murmel.shipPartDropLocation.position, ring.transform.position);
+	}
+
+	[Fact]
+	public void ShipRepairCreatureReactsToHitsTheFirstEncounterAndAPlacedPart() {
+		var rig = PlayerRig.Build(new Vector3(0, 0, -3));
+		var murmel = CreatureRig.Murmel(rig, Vector3.zero);
+		CreatureRig.FriendFoe(murmel.transform);
+		CreatureRig.StartWorld(rig);
+		murmel.SendMessage("Damage", 1);
+		Assert.True(murmel.faceAnimation.IsPlaying("Hit"));
+		Assert.True(murmel.bodyAnimation.IsPlaying("StickHit1"));
+		Assert.True(Played(murmel.stickHitSound));
+		Assert.Contains("ALL_CREATURES_FOES", SteamUserStats.AchievementsSet);
+		HeadlessHost.Run(0.5f);
+		Assert.True(Played(murmel.hitSounds[0]));
+		Assert.True(murmel.bodyAnimation.IsPlaying("ComputerIdle"));
+
+		// The first encounter: after its delay the creature looks up, alerted, and leaves its computer.
+		murmel.SendMessage("PlayerAwakeTrigger");
+		HeadlessHost.Run(murmel.firstEncounterAlertDelay + 0.6f);
+		Assert.Equal(1, murmel.alertPS.playCount);
+		Assert.True(murmel.faceAnimation.IsPlaying("Alert"));
+		Assert.True(Played(murmel.alertSound));
+		Assert.Equal(1, murmel.headLookScript.effect);
+		HeadlessHost.Run(1.1f);
+		Assert.True(murmel.bodyAnimation.IsPlaying("AfterSeedBagIdle"));
+
+		// With the part on its drop spot, talk only greets; taken off again, it goes back to its computer.
+		murmel.SendMessage("ShipPartPlaced", 1);
+		Assert.Equal(2, murmel.alertPS.playCount);
+		murmel.SendMessage("Talk", rig.playerObject.transform);
+		HeadlessHost.Run(1.5f);
+		Assert.True(murmel.bodyAnimation.IsPlaying("TalkWave"));
+		Assert.True(Played(murmel.greetSound));
+		Assert.Empty(murmel.cinematicCameraTransform.GetComponent<CreatureRig.Heard>().messages);
+		HeadlessHost.Run(1);
+		murmel.SendMessage("ShipPartPlaced", -1);
+		Assert.True(murmel.bodyAnimation.IsPlaying("ComputerIdle"));
+	}
+
+	[Fact]
+	public void ShipRepairCreatureWatchesTheRepairLiveNotOnLoadAndWavesTheShipOff() {
+		var rig = PlayerRig.Build(new Vector3(0, 0, -3));
+		var murmel = CreatureRig.Murmel(rig, Vector3.zero);
+		var ship = CreatureRig.ShipMurmels(murmel);
+		CreatureRig.StartWorld(rig);
+		ship.SendMessage("ShipRepaired");
+		Assert.True(murmel.bodyAnimation.IsPlaying("AfterSeedBagIdle"));
+		HeadlessHost.Run(1.5f);
+		Assert.Equal(murmel.shipLookTransform.position + new Vector3(0, -2, 0), murmel.lookAtTransform.position);
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+
+		HeadlessHost.Reset(dataFolder);
+		rig = PlayerRig.Build(new Vector3(0, 0, -3));
+		murmel = CreatureRig.Murmel(rig, Vector3.zero);
+		ship = CreatureRig.ShipMurmels(murmel);
+		CreatureRig.StartWorld(rig);
+		Assert.True(murmel.bodyAnimation.IsPlaying("AfterSeedBagIdle"));
+		HeadlessHost.Run(1.5f);
+		Assert.Equal(rig.playerObject.transform.position + new Vector3(0, 1.5f, 0), murmel.lookAtTransform.position);
+
+		// The ship lifts off: the creature follows it with its eyes, no higher than 5, and waves.
+		ship.SendMessage("ShipFlyAway");
+		murmel.shipLookTransform.position = new Vector3(0, 40, 15);
+		HeadlessHost.Run(1.1f);
+		Assert.Equal(new Vector3(0, 5, 15), murmel.lookAtTransform.position);
+		Assert.True(murmel.bodyAnimation.IsPlaying("ShipWave"));
+	}
 }

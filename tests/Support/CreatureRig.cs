@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using static GameTest;
 
@@ -9,6 +10,12 @@ public static class CreatureRig {
 
 	static AudioClip Clip(string name) { return HeadlessHost.Sound(name, 1); }
 	static ParticleSystem Particles(string name, Transform parent) { return Add<ParticleSystem>(Obj(name, parent: parent)); }
+
+	/// <summary>The world's first frame: every object starts, then SceneStartLoad's first Update loads the slot.</summary>
+	public static void StartWorld(PlayerRig rig) {
+		HeadlessHost.Step();
+		rig.Load();
+	}
 
 	/// <summary>The achievement detector listing the given creature colliders.</summary>
 	public static SteamAchievmentFriendFoeDetector FriendFoe(params Transform[] creatures) {
@@ -97,5 +104,70 @@ public static class CreatureRig {
 		music.transitionToSleepClip = Clip("ToSleep");
 		go.SetActive(true);
 		return egg;
+	}
+
+	/// <summary>A scene object that records the messages the creatures send to their hooks (cinematic, stinger, links).</summary>
+	public class Heard : MonoBehaviour {
+		public readonly List<string> messages = new List<string>();
+		void StartCinematicCamera(int value) { messages.Add("StartCinematicCamera " + value); }
+		void PlayStinger(int value) { messages.Add("PlayStinger " + value); }
+		void PuzzleProgress(int value) { messages.Add("PuzzleProgress " + value); }
+	}
+
+	public static Heard Hook(string name) { return Add<Heard>(Obj(name)); }
+
+	/// <summary>Makes a scene object save its script under id, as its UniqueId does.</summary>
+	public static void Saved(GameObject go, string id) {
+		var unique = Add<UniqueId>(go);
+		unique.uniqueId = id;
+		unique.currentSaveType = UniqueId.saveType.ObjectScript;
+		unique.listernerObject = go;
+	}
+
+	static Transform[] HitJoints(Transform model) { return new[] { Obj("Arm", model.position, model).transform }; }
+
+	/// <summary>
+	/// The ship-repair creature at its computer, tagged TalkToMe, with its cinematic and stinger hooks, the ship it looks
+	/// at and the drop spot of the missing part.
+	/// </summary>
+	public static MurmelCreature Murmel(PlayerRig rig, Vector3 position) {
+		var go = Obj("Murmel", position, active: false);
+		go.tag = "TalkToMe";
+		Add<BoxCollider>(go);
+		var murmel = Add<MurmelCreature>(go);
+		var model = Obj("Model", position, go.transform);
+		murmel.bodyAnimation = Anim(model, "ComputerIdle", "AfterSeedBagIdle", "ScrewPoint", "StickHit", "TalkStart", "TalkWave", "ShipWave");
+		murmel.faceAnimation = Anim(Obj("Face", position, model.transform), "BasicIdle", "Blink", "Hit", "Alert");
+		murmel.hitAnimationJoints = HitJoints(model.transform);
+		murmel.lookAtTransform = Obj("MurmelLookAt", position).transform;
+		murmel.headLookScript = HeadLook(model, murmel.lookAtTransform);
+		murmel.playerTrans = rig.playerObject.transform;
+		murmel.playerLookHereTransform = Obj("PlayerLookHere", position + new Vector3(5, 0, 0)).transform;
+		murmel.cinematicCameraTransform = Hook("CinematicCamera").gameObject;
+		murmel.musicStingerNode = Hook("MusicStingerNode").gameObject;
+		murmel.shipLookTransform = Obj("Ship", position + new Vector3(0, 2, 15)).transform;
+		murmel.shipPartDropLocation = Obj("ShipPartDropLocation", position + new Vector3(6, 0, 6)).transform;
+		murmel.alertPS = Particles("Alert", go.transform);
+		murmel.worldGuiScript = rig.worldGui;
+		murmel.explainSound1 = Clip("Explain1");
+		murmel.explainSound2 = Clip("Explain2");
+		murmel.greetSound = Clip("Greet");
+		murmel.hitSounds = new[] { Clip("Ouch") };
+		murmel.alertSound = Clip("Alert");
+		murmel.stickHitSound = Clip("StickHit");
+		murmel.firstEncounterAlertDelay = 1;
+		go.SetActive(true);
+		return murmel;
+	}
+
+	/// <summary>The ship's relay to the creatures around it (saved as "ship-murmels").</summary>
+	public static BrokenShipMurmels ShipMurmels(params MurmelCreature[] murmels) {
+		var go = Obj("BrokenShipMurmels", active: false);
+		var ship = Add<BrokenShipMurmels>(go);
+		ship.murmelObjects = System.Array.ConvertAll(murmels, m => m.gameObject);
+		ship.functionName = "TriggerShipIsFixed";
+		Saved(go, "ship-murmels");
+		go.SetActive(true);
+		return ship;
 	}
 }

@@ -6,7 +6,9 @@ using static GameTest;
 /// release collider, the follow target with LookTarget, the camera group with main and GUI cameras, the world and
 /// in-game GUI, the 3D cursor, the scene singletons it calls (SoundManager, LerpManager, SteamAchievementsManager,
 /// GroundRayCheckHelper) and a large ground on CollisionGround whose top is at y = 0.
-/// Not wired (item and story tests add them): stickItemScript, protopackScript, seedBagScript, endGamePuzzleLink.
+/// The items (stick, protopack, seed bag) are wired but hidden until the game shows them; Load() delivers the slot's load
+/// as the world scene's start does (which also unmutes the 3D sounds PlayerInfoHolder muted).
+/// Not wired (story tests add it): endGamePuzzleLink.
 /// </summary>
 public sealed class PlayerRig {
 	public NavPlayer player;
@@ -30,6 +32,9 @@ public sealed class PlayerRig {
 	public MouseCursor3D cursor;
 	public SoundManager sounds;
 	public BoxCollider ground;
+	public StickItem stick;
+	public Protopack protopack;
+	public SeedBag seedBag;
 
 	/// <summary>Every clip NavPlayer (and CrashingShip through PlayAnimation) plays, one second long.</summary>
 	public static readonly string[] Clips = {
@@ -105,6 +110,11 @@ public sealed class PlayerRig {
 		Add<PlayerPutdownPosTail>(tail).player = go.transform;
 		var info = Obj("PlayerInfoHolder", active: false);
 		rig.infoHolder = Add<PlayerInfoHolder>(info);
+		var infoId = Add<UniqueId>(info);
+		infoId.uniqueId = "PlayerInfoHolder";
+		infoId.listernerObject = info;
+		infoId.currentSaveType = UniqueId.saveType.ObjectScript;
+		AddItems(rig);
 
 		// The follow flyer that shows where the player is heading.
 		var flyerGroup = Obj("PlayerTarget", active: false);
@@ -203,12 +213,51 @@ public sealed class PlayerRig {
 		rig.inGameGui.navPlayerScript = p;
 		rig.inGameGui.gameCameraScript = rig.gameCamera;
 		rig.inGameGui.mouseCursor3dScript = rig.cursor;
+		p.stickItemScript = rig.stick;
+		p.protopackScript = rig.protopack;
+		p.seedBagScript = rig.seedBag;
 
 		// Built at the origin, then the player's parts are moved to where it stands.
 		foreach (var root in new[] { follow, go, tail, group }) root.transform.position = position;
 		guiCam.transform.position = new Vector3(0, -500, 0);
 		foreach (var root in new[] { follow, go, tail, info, flyerGroup, guiCam, group, worldGuiGo }) root.SetActive(true);
 		return rig;
+	}
+
+	// The stick (holstered on the back, taken to the right hand), the protopack with its smoke trail, line and jump
+	// particles, and the seed bag with its seeds; each shown by the game when the player has it.
+	static void AddItems(PlayerRig rig) {
+		var handHold = Obj("RightHand", new Vector3(0.5f, 1.2f, 0), rig.carryMix).transform;
+		var backHold = Obj("Back", new Vector3(0, 1.3f, -0.3f), rig.carryMix).transform;
+		rig.stick = Add<StickItem>(Obj("StickItem", parent: backHold));
+		rig.stick.stick = Obj("Stick", parent: rig.stick.transform, active: false).transform;
+		rig.stick.handTransform = handHold;
+		rig.stick.holsterTransform = backHold;
+
+		var pack = Obj("Protopack", active: false);
+		pack.transform.SetParent(rig.carryMix, false);
+		rig.protopack = Add<Protopack>(pack);
+		rig.protopack.protopackGraphics = Obj("ProtopackGraphics", parent: pack.transform, active: false).transform;
+		rig.protopack.lineRenderer = Add<LineRenderer>(Obj("Line", parent: pack.transform));
+		rig.protopack.smokeTrailScript = Add<SmokeTrail>(Obj("SmokeTrail", parent: pack.transform));
+		rig.protopack.jumpGroundPS = Add<ParticleSystem>(Obj("JumpGroundPS", parent: pack.transform));
+		rig.protopack.jumpPS = Add<ParticleSystem>(Obj("JumpPS", parent: pack.transform));
+		pack.SetActive(true);
+
+		rig.seedBag = Add<SeedBag>(Obj("SeedBagItem", parent: rig.carryMix));
+		rig.seedBag.seedBag = Obj("SeedBag", parent: rig.seedBag.transform, active: false).transform;
+		rig.seedBag.stencilLight = Obj("SeedLight", parent: rig.seedBag.seedBag).transform;
+		rig.seedBag.glassFlashRenderer = Add<Renderer>(Obj("GlassFlash", parent: rig.seedBag.seedBag, active: false));
+		rig.seedBag.seedsInBag = new[] { Obj("Seed1", parent: rig.seedBag.seedBag).transform, Obj("Seed2", parent: rig.seedBag.seedBag).transform };
+		rig.seedBag.handTransform = Obj("LeftHand", new Vector3(-0.5f, 1.2f, 0), rig.carryMix).transform;
+		rig.seedBag.holsterTransform = Obj("Hip", new Vector3(0, 1, -0.3f), rig.carryMix).transform;
+		rig.seedBag.playerSoundFxScript = rig.soundFx;
+	}
+
+	/// <summary>The world scene's first frame loads the slot (none saved: the player keeps its place, items hidden).</summary>
+	public void Load() {
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		HeadlessHost.Step(4);
 	}
 
 	/// <summary>Clicks a world point as the player does: the mouse over it on the main camera, pressed for a frame and released.</summary>
