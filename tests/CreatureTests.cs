@@ -164,4 +164,82 @@ public class CreatureTests : GameTest {
 		Assert.Equal(new Vector3(0, 5, 15), murmel.lookAtTransform.position);
 		Assert.True(murmel.bodyAnimation.IsPlaying("ShipWave"));
 	}
+
+	[Fact]
+	public void SeedBagCreatureOpensOnTheThirdDoorHitAndItsFirstTalkGivesTheBagAndASpore() {
+		var rig = PlayerRig.Build(new Vector3(0, 0, -3));
+		var murmel = CreatureRig.SeedBagMurmel(rig, Vector3.zero);
+		var door = CreatureRig.RuinDoor(murmel, new Vector3(0, 0, -1.5f));
+		var talk = murmel.transform.GetChild(0).gameObject;
+		CreatureRig.FriendFoe(talk.transform);
+		CreatureRig.StartWorld(rig);
+		Assert.True(murmel.bodyAnimation.IsPlaying("LostIdle"));
+		Assert.False(murmel.roomStuffScript.throwSeedAnimation.gameObject.activeSelf);
+
+		door.SendMessage("Damage", 1);
+		Assert.True(murmel.bodyAnimation.IsPlaying("DoorAlert1"));
+		HeadlessHost.Run(1.1f);
+		Assert.True(Played(door.murmelSmackReact1));
+		Assert.True(murmel.bodyAnimation.IsPlaying("LostIdle"));
+		door.SendMessage("Damage", 1);
+		Assert.True(murmel.bodyAnimation.IsPlaying("DoorAlert0"));
+		door.SendMessage("Damage", 1);
+		Assert.True(murmel.bodyAnimation.IsPlaying("DoorOpen"));
+		Assert.True(murmel.roomStuffScript.throwMapAnimation.IsPlaying("ThrowHoloMap"));
+		Assert.Equal(murmel.roomStuffScript.throwParentTransform, murmel.roomStuffScript.handMapTransform.parent);
+		HeadlessHost.Run(4);
+		Assert.Equal(new Vector3(0, 0.7f, 0), murmel.shadowTransform.localPosition);
+		Assert.True(murmel.bodyAnimation.IsPlaying("DoorOpenIdle"));
+
+		talk.SendMessage("Talk", rig.playerObject.transform);
+		Assert.True(murmel.bodyAnimation.IsPlaying("GiveSeedBag"));
+		Assert.Equal(new[] { "PuzzleProgress 1" }, murmel.listenerObjects[0].GetComponent<CreatureRig.Heard>().messages);
+		Assert.Contains("ALL_CREATURES_FRIENDS", SteamUserStats.AchievementsSet);
+		HeadlessHost.Run(6.2f);
+		Assert.True(rig.infoHolder.hasSeedBag);
+		Assert.True(rig.seedBag.seedBag.gameObject.activeSelf);
+		Assert.False(murmel.roomStuffScript.murmelSeedBagTransform.gameObject.activeSelf);
+		// The spore leaves the creature's hand at 13.96 s and flies into the player's bag.
+		HeadlessHost.Run(9);
+		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
+		Assert.True(rig.seedBag.seedsInBag[0].gameObject.activeSelf);
+		Assert.True(murmel.bodyAnimation.IsPlaying("AfterSeedBagIdle"));
+	}
+
+	[Fact]
+	public void SeedBagCreatureIsRestoredOnLoadAndLaterTalksOnlyGreet() {
+		var rig = PlayerRig.Build(new Vector3(0, 0, -3));
+		var murmel = CreatureRig.SeedBagMurmel(rig, Vector3.zero);
+		var door = CreatureRig.RuinDoor(murmel, new Vector3(0, 0, -1.5f));
+		CreatureRig.FriendFoe(murmel.transform.GetChild(0));
+		CreatureRig.StartWorld(rig);
+		for (int i = 0; i < 3; i++) door.SendMessage("Damage", 1);
+		murmel.transform.GetChild(0).SendMessage("Talk", rig.playerObject.transform);
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+
+		HeadlessHost.Reset(dataFolder);
+		rig = PlayerRig.Build(new Vector3(0, 0, -3));
+		murmel = CreatureRig.SeedBagMurmel(rig, Vector3.zero);
+		CreatureRig.RuinDoor(murmel, new Vector3(0, 0, -1.5f));
+		CreatureRig.FriendFoe(murmel.transform.GetChild(0));
+		CreatureRig.StartWorld(rig);
+		var room = murmel.roomStuffScript;
+		Assert.True(murmel.bodyAnimation.IsPlaying("AfterSeedBagIdle"));
+		Assert.False(room.murmelSeedBagTransform.gameObject.activeSelf);
+		Assert.True(room.throwSeedAnimation.gameObject.activeSelf);
+		Assert.Equal(room.throwParentTransform, room.handMapTransform.parent);
+		Assert.Equal(Vector3.zero, room.mapRoom.localScale);
+		Assert.Equal(new Vector3(0, 0.7f, 0), murmel.shadowTransform.localPosition);
+
+		murmel.transform.GetChild(0).SendMessage("Talk", rig.playerObject.transform);
+		HeadlessHost.Run(1.1f);
+		Assert.True(murmel.bodyAnimation.IsPlaying("TalkWave"));
+		Assert.True(Played(murmel.greetSound));
+		Assert.Empty(murmel.listenerObjects[0].GetComponent<CreatureRig.Heard>().messages);
+		Assert.False(rig.infoHolder.hasSeedBag);
+
+		murmel.transform.GetChild(0).SendMessage("Damage", 1);
+		Assert.True(murmel.faceAnimation.IsPlaying("Hit"));
+		Assert.Contains("ALL_CREATURES_FOES", SteamUserStats.AchievementsSet);
+	}
 }

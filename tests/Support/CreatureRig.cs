@@ -9,6 +9,12 @@ using static GameTest;
 public static class CreatureRig {
 
 	static AudioClip Clip(string name) { return HeadlessHost.Sound(name, 1); }
+	/// <summary>Adds looping clips (idles, walks, loops) to an animation, one second long.</summary>
+	static Animation Loops(Animation animation, params string[] clips) {
+		foreach (var clip in clips) HeadlessHost.AddClip(animation, clip, 1, true);
+		return animation;
+	}
+
 	static ParticleSystem Particles(string name, Transform parent) { return Add<ParticleSystem>(Obj(name, parent: parent)); }
 
 	/// <summary>The world's first frame: every object starts, then SceneStartLoad's first Update loads the slot.</summary>
@@ -61,8 +67,8 @@ public static class CreatureRig {
 		Add<BoxCollider>(hit).size = new Vector3(1, 2, 1);
 		Add<EggCreatureHitLogic>(hit).EggCreatureObject = go;
 		var model = egg.CreatureObject = Obj("Model", zone, go.transform);
-		Anim(model, "Idle", "Run_copy", "CarryObjectIdle", "PickupCarryObject:1.2", "DropCarryObject", "Hit", "HitLoop", "HitLoopEnd",
-			"IdleToSleep", "SleepIdle", "WakeUp", "CreditsIdle");
+		Loops(Anim(model, "PickupCarryObject:1.2", "DropCarryObject", "Hit", "HitLoopEnd", "IdleToSleep", "WakeUp"),
+			"Idle", "Run_copy", "CarryObjectIdle", "HitLoop", "SleepIdle", "CreditsIdle");
 		egg.headLookTransform = Obj("EggCreatureLookAt", zone).transform;
 		HeadLook(model, egg.headLookTransform);
 		egg.carryJointTransform = Obj("CarryJoint", zone + new Vector3(0, 1, 0), model.transform).transform;
@@ -136,8 +142,8 @@ public static class CreatureRig {
 		Add<BoxCollider>(go);
 		var murmel = Add<MurmelCreature>(go);
 		var model = Obj("Model", position, go.transform);
-		murmel.bodyAnimation = Anim(model, "ComputerIdle", "AfterSeedBagIdle", "ScrewPoint", "StickHit", "TalkStart", "TalkWave", "ShipWave");
-		murmel.faceAnimation = Anim(Obj("Face", position, model.transform), "BasicIdle", "Blink", "Hit", "Alert");
+		murmel.bodyAnimation = Loops(Anim(model, "ScrewPoint", "StickHit", "TalkStart", "TalkWave"), "ComputerIdle", "AfterSeedBagIdle", "ShipWave");
+		murmel.faceAnimation = Loops(Anim(Obj("Face", position, model.transform), "Blink", "Hit", "Alert"), "BasicIdle");
 		murmel.hitAnimationJoints = HitJoints(model.transform);
 		murmel.lookAtTransform = Obj("MurmelLookAt", position).transform;
 		murmel.headLookScript = HeadLook(model, murmel.lookAtTransform);
@@ -169,5 +175,85 @@ public static class CreatureRig {
 		Saved(go, "ship-murmels");
 		go.SetActive(true);
 		return ship;
+	}
+
+	/// <summary>The "FuelSpore" prefab the seed-bag creature hands over, registered as the asset store holds it.</summary>
+	public static void FuelSporeAsset() {
+		var assets = Obj("Assets", active: false);
+		var go = Obj("FuelSpore", parent: assets.transform);
+		var spore = Add<FuelSpore>(go);
+		spore.seedTransform = Obj("Seed", parent: go.transform).transform;
+		Add<SphereCollider>(spore.seedTransform.gameObject);
+		spore.followTransform = Obj("Follow", parent: go.transform).transform;
+		spore.seedBallTransform = Obj("SeedBall", parent: spore.seedTransform).transform;
+		spore.seedTrail = Add<TrailRenderer>(spore.seedTransform.gameObject);
+		spore.seedAnimCurve = new AnimationCurve();
+		spore.seedAnimCurve.AddKey(0, 0);
+		spore.seedAnimCurve.AddKey(1, 1);
+		spore.SporeBurstPS = Particles("SporeBurst", go.transform);
+		spore.seedAudioSource = Add<AudioSource>(go);
+		spore.seedAudioSource.clip = Clip("SporeHum");
+		spore.diveIntoCapselSound = Clip("DiveIntoCapsule");
+		HeadlessHost.RegisterAsset("FuelSpore", go);
+	}
+
+	/// <summary>
+	/// The seed-bag creature in its room, saved as "seed-bag-murmel": its talk collider (TalkToSeedBagMurmel, tagged
+	/// TalkToMe, the first child), the room props (map, thrown spore, its own seed bag), the ruin door whose hits alert it,
+	/// and a hook told when it hands over the bag.
+	/// </summary>
+	public static SeedBagMurmel SeedBagMurmel(PlayerRig rig, Vector3 position) {
+		FuelSporeAsset();
+		if (InstancesParent.instance == null) Add<InstancesParent>(Obj("Instances"));
+		var go = Obj("SeedBagMurmel", position, active: false);
+		var murmel = Add<SeedBagMurmel>(go);
+		var talk = Obj("TalkCollider", position, go.transform);
+		talk.tag = "TalkToMe";
+		Add<BoxCollider>(talk);
+		Add<TalkToSeedBagMurmel>(talk).seedBagMurmelScript = murmel;
+		var model = Obj("Model", position, go.transform);
+		murmel.bodyAnimation = Loops(Anim(model, "StickHit", "DoorAlert", "DoorOpen", "GiveSeedBag:3", "TalkWave"), "LostIdle", "DoorOpenIdle", "AfterSeedBagIdle");
+		murmel.faceAnimation = Anim(Obj("Face", position, model.transform), "Blink", "Hit");
+		murmel.hitAnimationJoints = HitJoints(model.transform);
+		murmel.headLookScript = HeadLook(model, rig.lookTarget);
+		murmel.shadowTransform = Obj("Shadow", position, go.transform).transform;
+		murmel.listenerObjects = new[] { Hook("SeedBagGivenHook").gameObject };
+		murmel.funktionNames = new[] { "PuzzleProgress" };
+		murmel.giveSeedBagSound = Clip("GiveSeedBag");
+		murmel.greetSound = Clip("Greet");
+		murmel.hitSounds = new[] { Clip("Ouch") };
+		murmel.stickHitSound = Clip("StickHit");
+
+		var room = murmel.roomStuffScript = Add<SeedBagMurmelRoomStuff>(Obj("RoomStuff", position));
+		room.seedBagMurmelScrip = murmel;
+		room.playerScript = rig.player;
+		room.throwMapAnimation = Anim(Obj("ThrowMap", position, room.transform), "ThrowHoloMap");
+		room.throwParentTransform = Obj("ThrowParent", position + new Vector3(0, 0, 2), room.throwMapAnimation.transform).transform;
+		room.handMapTransform = Obj("HandMap", position + new Vector3(0.5f, 1, 0), model.transform).transform;
+		room.mapLight = Obj("MapLight", position, room.transform).transform;
+		room.mapRoom = Obj("MapRoom", position, room.transform).transform;
+		room.throwSeedAnimation = Anim(Obj("ThrowSeed", position, room.transform), "ThrowMurmelSeed_copy:15");
+		room.seedSpawnLocation = Obj("SeedSpawn", position + new Vector3(0, 1, -1), room.transform).transform;
+		room.murmelSeedBagTransform = Obj("MurmelSeedBag", position, model.transform).transform;
+		Saved(go, "seed-bag-murmel");
+		go.SetActive(true);
+		return murmel;
+	}
+
+	/// <summary>The ruin door in front of the seed-bag creature, saved as "ruin-door".</summary>
+	public static BreakableDesertRuinDoor RuinDoor(SeedBagMurmel murmel, Vector3 position) {
+		var go = Obj("RuinDoor", position, active: false);
+		var door = Add<BreakableDesertRuinDoor>(go);
+		door.objectCollider = Add<BoxCollider>(go);
+		door.obstaclesTransform = Obj("Obstacles", position, go.transform).transform;
+		door.doorAnimation = Anim(go, "Smack", "SmackOpen");
+		door.seedBagMurmelScript = murmel;
+		door.smackOpenDoorSound = Clip("SmackOpen");
+		door.smackDoorSound = Clip("Smack");
+		door.murmelSmackReact1 = Clip("React1");
+		door.murmelSmackReact2 = Clip("React2");
+		Saved(go, "ruin-door");
+		go.SetActive(true);
+		return door;
 	}
 }
