@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Steamworks;
 using UnityEngine;
@@ -83,8 +84,8 @@ public class CreatureTests : GameTest {
 		CreatureRig.FriendFoe(murmel.transform);
 		CreatureRig.StartWorld(rig);
 		murmel.SendMessage("Talk", rig.playerObject.transform);
-		Assert.Equal(new[] { "StartCinematicCamera 1" }, murmel.cinematicCameraTransform.GetComponent<CreatureRig.Heard>().messages);
-		Assert.Equal(new[] { "PlayStinger 1" }, murmel.musicStingerNode.GetComponent<CreatureRig.Heard>().messages);
+		Assert.Equal(new[] { "StartCinematicCamera 1" }, Heard(murmel.cinematicCameraTransform));
+		Assert.Equal(new[] { "PlayStinger 1" }, Heard(murmel.musicStingerNode));
 		Assert.True(murmel.bodyAnimation.IsPlaying("TalkStart"));
 		Assert.Contains("ALL_CREATURES_FRIENDS", SteamUserStats.AchievementsSet);
 
@@ -130,7 +131,7 @@ public class CreatureTests : GameTest {
 		HeadlessHost.Run(1.5f);
 		Assert.True(murmel.bodyAnimation.IsPlaying("TalkWave"));
 		Assert.True(Played(murmel.greetSound));
-		Assert.Empty(murmel.cinematicCameraTransform.GetComponent<CreatureRig.Heard>().messages);
+		Assert.Empty(Heard(murmel.cinematicCameraTransform));
 		HeadlessHost.Run(1);
 		murmel.SendMessage("ShipPartPlaced", -1);
 		Assert.True(murmel.bodyAnimation.IsPlaying("ComputerIdle"));
@@ -193,7 +194,7 @@ public class CreatureTests : GameTest {
 
 		talk.SendMessage("Talk", rig.playerObject.transform);
 		Assert.True(murmel.bodyAnimation.IsPlaying("GiveSeedBag"));
-		Assert.Equal(new[] { "PuzzleProgress 1" }, murmel.listenerObjects[0].GetComponent<CreatureRig.Heard>().messages);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, Heard(murmel.listenerObjects[0]));
 		Assert.Contains("ALL_CREATURES_FRIENDS", SteamUserStats.AchievementsSet);
 		HeadlessHost.Run(6.2f);
 		Assert.True(rig.infoHolder.hasSeedBag);
@@ -235,11 +236,101 @@ public class CreatureTests : GameTest {
 		HeadlessHost.Run(1.1f);
 		Assert.True(murmel.bodyAnimation.IsPlaying("TalkWave"));
 		Assert.True(Played(murmel.greetSound));
-		Assert.Empty(murmel.listenerObjects[0].GetComponent<CreatureRig.Heard>().messages);
+		Assert.Empty(Heard(murmel.listenerObjects[0]));
 		Assert.False(rig.infoHolder.hasSeedBag);
 
 		murmel.transform.GetChild(0).SendMessage("Damage", 1);
 		Assert.True(murmel.faceAnimation.IsPlaying("Hit"));
 		Assert.Contains("ALL_CREATURES_FOES", SteamUserStats.AchievementsSet);
+	}
+
+	static void WalkTo(PlayerRig rig, Vector3 spot) {
+		rig.Click(spot);
+		Assert.True(HeadlessHost.RunUntil(() => Vector3.Distance(rig.playerObject.transform.position, spot) < 0.05f, 10));
+		HeadlessHost.Step(2);
+	}
+
+	static List<string> Heard(GameObject hook) { return hook.GetComponent<CreatureRig.Heard>().messages; }
+
+	[Fact]
+	public void BatteryRobotWakesDigsItsTunnelsInOrderAndIsRestoredOnLoad() {
+		// A slot saved by an earlier run, in which the player had taken the stick.
+		ES2.Save(System.DateTime.Now.ToString(), "PlayerData1.txt?tag=DateTimeSaved");
+		ES2.Save(true, "PlayerData1.txt?tag=PlayerInfoHolderhasStickItem");
+		var rig = PlayerRig.Build(Vector3.zero);
+		var robot = CreatureRig.BatteryRobot(new Vector3(-10, 0, 0));
+		var pit = CreatureRig.PitElevator(rig.carryObjectsGroup, new Vector3(-20, 0, 0));
+		var tunnel = CreatureRig.TunnelTrigger(rig, robot, pit, new Vector3(0, 0, 8));
+		var crash = CreatureRig.CrashTrigger(rig, robot, new Vector3(0, 0, 16));
+		CreatureRig.StartWorld(rig);
+		pit.SendMessage("StartElevator");
+		robot.SendMessage("Activate", 1);
+		Assert.False(robot.robotSleepLocationObstacles.gameObject.activeSelf);
+		HeadlessHost.Run(5.1f);
+		Assert.True(robot.robotAnimation.IsPlaying("Activate"));
+		Assert.True(robot.doorAnimation.IsPlaying("Open"));
+		Assert.True(robot.eyeOn.enabled && !robot.eyeOff.enabled);
+
+		WalkTo(rig, new Vector3(0, 0, 8));
+		Assert.Equal(new[] { "StartCinematicCamera 1" }, Heard(tunnel.listenerObjects[0]));
+		HeadlessHost.Run(2.1f);
+		Assert.True(robot.robotEngineAudioSource.isPlaying);
+		Assert.True(robot.digCollisionGrounds[1].gameObject.activeSelf);
+		Assert.True(robot.digWorldArtGroups[1].gameObject.activeSelf && !robot.digWorldArtGroups[0].gameObject.activeSelf);
+		Assert.True(robot.robotAnimation.IsPlaying("DigCentered"));
+
+		WalkTo(rig, new Vector3(0, 0, 16));
+		Assert.Equal(new[] { "StartCinematicCamera 1" }, Heard(crash.listenerObject[0]));
+		HeadlessHost.Run(3.1f);
+		Assert.False(robot.robotAnimation.gameObject.activeSelf);
+		Assert.True(robot.startCrushedHouseGroup.gameObject.activeSelf && robot.digWorldArtGroups[2].gameObject.activeSelf);
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+
+		HeadlessHost.Reset(dataFolder);
+		rig = PlayerRig.Build(Vector3.zero);
+		robot = CreatureRig.BatteryRobot(new Vector3(-10, 0, 0));
+		CreatureRig.StartWorld(rig);
+		Assert.False(robot.robotAnimation.gameObject.activeSelf);
+		Assert.True(robot.startCrushedHouseGroup.gameObject.activeSelf && robot.digWorldArtGroups[2].gameObject.activeSelf);
+		Assert.True(robot.digCollisionGrounds[2].gameObject.activeSelf && !robot.tunnel2Obstacles.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void BatteryRobotTunnelTriggersWaitForTheirConditionsAndItsColliderReportsFriendAndFoe() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		var robot = CreatureRig.BatteryRobot(new Vector3(-10, 0, 0));
+		var pit = CreatureRig.PitElevator(rig.carryObjectsGroup, new Vector3(-20, 0, 0));
+		var tunnel = CreatureRig.TunnelTrigger(rig, robot, pit, new Vector3(0, 0, 8));
+		var crash = CreatureRig.CrashTrigger(rig, robot, new Vector3(0, 0, 16));
+		var hit = robot.transform.GetChild(0);
+		CreatureRig.FriendFoe(hit);
+		CreatureRig.StartWorld(rig);
+		robot.SendMessage("ColliderHit");
+		Assert.True(robot.doorAnimation.IsPlaying("Nudge"));
+		// Asleep, then awake without the pit elevator's key: the tunnel stays shut; nor does the crash come first.
+		WalkTo(rig, new Vector3(0, 0, 8));
+		WalkTo(rig, Vector3.zero);
+		robot.SendMessage("Activate", 1);
+		WalkTo(rig, new Vector3(0, 0, 8));
+		WalkTo(rig, new Vector3(0, 0, 16));
+		Assert.Empty(Heard(tunnel.listenerObjects[0]));
+		Assert.Empty(Heard(crash.listenerObject[0]));
+		pit.SendMessage("StartElevator");
+		WalkTo(rig, new Vector3(0, 0, 8));
+		HeadlessHost.Run(2.1f);
+		Assert.True(robot.puzzle2Done);
+		// Without the stick the crash trigger does nothing; an awake robot's door no longer nudges.
+		WalkTo(rig, new Vector3(0, 0, 16));
+		HeadlessHost.Run(3.5f);
+		Assert.Empty(Heard(crash.listenerObject[0]));
+		Assert.True(robot.robotAnimation.gameObject.activeSelf);
+		robot.SendMessage("ColliderHit");
+		Assert.False(robot.doorAnimation.IsPlaying("Nudge"));
+
+		hit.SendMessage("Talk", rig.playerObject.transform);
+		Assert.Contains("ALL_CREATURES_FRIENDS", SteamUserStats.AchievementsSet);
+		hit.SendMessage("Damage", 1);
+		Assert.Contains("ALL_CREATURES_FOES", SteamUserStats.AchievementsSet);
+		Assert.True(Played(hit.GetComponent<BatteryRobotTalkAndSmackLogic>().robotHitSound));
 	}
 }

@@ -256,4 +256,113 @@ public static class CreatureRig {
 		go.SetActive(true);
 		return door;
 	}
+
+	/// <summary>
+	/// The sleeping battery robot behind its door (saved as "battery-robot"), with its hit collider
+	/// (BatteryRobotTalkAndSmackLogic, tagged TalkToMe, its first child) and the world pieces its digging changes.
+	/// </summary>
+	public static BatteryRobot BatteryRobot(Vector3 position) {
+		var go = Obj("BatteryRobot", position, active: false);
+		var robot = Add<BatteryRobot>(go);
+		var hit = Obj("RobotHitCollider", position, go.transform);
+		hit.tag = "TalkToMe";
+		Add<BoxCollider>(hit);
+		Add<BatteryRobotTalkAndSmackLogic>(hit).robotHitSound = Clip("RobotHit");
+		robot.robotAnimation = Loops(Anim(Obj("Robot", position, go.transform), "Activate"), "Dig", "DigCentered");
+		robot.doorAnimation = Anim(Obj("RobotDoor", position, go.transform), "Nudge", "Open");
+		robot.backLightOn = Add<Renderer>(Obj("BackLightOn", position, go.transform));
+		robot.backLightOff = Add<Renderer>(Obj("BackLightOff", position, go.transform));
+		robot.eyeOn = Add<Renderer>(Obj("EyeOn", position, go.transform));
+		robot.eyeOff = Add<Renderer>(Obj("EyeOff", position, go.transform));
+		System.Func<string, Transform> part = name => Obj(name, position, go.transform).transform;
+		robot.robotSleepLocationObstacles = part("SleepObstacles");
+		robot.robotDoorObstacles = part("DoorObstacles");
+		robot.tunnel1EntranceObstacles = part("Tunnel1EntranceObstacles");
+		robot.tunnel1ExitObstacles = part("Tunnel1ExitObstacles");
+		robot.tunnel2Obstacles = part("Tunnel2Obstacles");
+		robot.startHouseObstacles = part("StartHouseObstacles");
+		robot.startHouseCrushedObstacles = part("StartHouseCrushedObstacles");
+		robot.digCollisionGrounds = new[] { part("DigGround0"), part("DigGround1"), part("DigGround2") };
+		robot.digWorldArtGroups = new[] { part("DigArt0"), part("DigArt1"), part("DigArt2") };
+		robot.digWorldStartHouseGroup = part("StartHouse");
+		robot.digParticlesCollisionPlane = part("DigParticlesPlane");
+		robot.startCrushedHouseGroup = part("CrushedHouse");
+		robot.robotEngineAudioSource = Add<AudioSource>(go);
+		robot.robotEngineAudioSource.clip = Clip("Engine");
+		robot.robotEngineAudioSource.loop = true;
+		robot.robotEngineAudioSource.volume = 0;
+		robot.robotStartSound = Clip("RobotStart");
+		robot.robotDoorOpen = Clip("RobotDoorOpen");
+		robot.robotDoorNudge = Clip("RobotDoorNudge");
+		Saved(go, "battery-robot");
+		go.SetActive(true);
+		return robot;
+	}
+
+	/// <summary>The pit elevator whose key the robot's first tunnel waits for (saved as "pit-elevator").</summary>
+	public static PitElevator PitElevator(Transform carryObjectsGroup, Vector3 position) {
+		var go = Obj("PitElevator", position, active: false);
+		var pit = Add<PitElevator>(go);
+		pit.carryStickKeyTransform = Obj("StickKey", position, carryObjectsGroup).transform;
+		Add<BoxCollider>(pit.carryStickKeyTransform.gameObject);
+		pit.stickKeyStartTransform = Obj("StickKeyStart", position, go.transform).transform;
+		pit.elevatorShadowCollider = Obj("ShadowCollider", position, go.transform).transform;
+		pit.elevatorJoint = Obj("ElevatorJoint", position, go.transform).transform;
+		pit.carryObjectsGroup = carryObjectsGroup;
+		pit.elevatorNavGround = Obj("ElevatorNavGround", position, go.transform).transform;
+		pit.elevatorNavObsacle = Obj("ElevatorNavObstacle", position, go.transform).transform;
+		pit.onLight = Obj("OnLight", position, go.transform).transform;
+		pit.offLight = Obj("OffLight", position, go.transform).transform;
+		pit.offMaterial = HeadlessHost.MaterialAsset("Off");
+		pit.outCord = Obj("OutCord", position, go.transform);
+		Add<Renderer>(pit.outCord);
+		pit.elevatorAnimation = Anim(go, "ElevatorUp");
+		pit.elevatorUpSound = Clip("ElevatorUp");
+		Saved(go, "pit-elevator");
+		go.SetActive(true);
+		return pit;
+	}
+
+	/// <summary>A box that sends TriggerEntered to target when the player walks into it, as the tunnel's OnCollisionTrigger does.</summary>
+	static void EnterTrigger(GameObject target, Vector3 position) {
+		var go = Obj("Trigger" + target.name, position, active: false);
+		var box = Add<BoxCollider>(go);
+		box.isTrigger = true;
+		box.size = new Vector3(2, 2, 2);
+		var trigger = Add<OnCollisionTrigger>(go);
+		trigger.listenerObject = new[] { target };
+		trigger.funktionName = new[] { "TriggerEntered" };
+		go.SetActive(true);
+	}
+
+	/// <summary>The first tunnel's trigger at position, with a cinematic hook.</summary>
+	public static BatteryRobotTunnelTrigger TunnelTrigger(PlayerRig rig, BatteryRobot robot, PitElevator pit, Vector3 position) {
+		var go = Obj("TunnelTrigger", position, active: false);
+		var tunnel = Add<BatteryRobotTunnelTrigger>(go);
+		tunnel.pitElevatorScript = pit;
+		tunnel.batteryRobotScript = robot;
+		tunnel.playerTransform = rig.playerObject.transform;
+		tunnel.cinematicTransform = Obj("TunnelCinematicPoint").transform;
+		tunnel.listenerObjects = new[] { Hook("TunnelCinematic").gameObject };
+		tunnel.funktionNames = new[] { "StartCinematicCamera" };
+		go.SetActive(true);
+		EnterTrigger(go, position);
+		return tunnel;
+	}
+
+	/// <summary>The tunnel-crash trigger at position, with a cinematic hook and the birds it scares.</summary>
+	public static BatteryRobotTunnelCrashTrigger CrashTrigger(PlayerRig rig, BatteryRobot robot, Vector3 position) {
+		var go = Obj("CrashTrigger", position, active: false);
+		var crash = Add<BatteryRobotTunnelCrashTrigger>(go);
+		crash.batteryRobotScript = robot;
+		crash.playerInfoScript = rig.infoHolder;
+		crash.scareBirdsStart = Obj("BirdsStart", position, go.transform).transform;
+		crash.scareBirdsEnd = Obj("BirdsEnd", position + new Vector3(0, 5, 5), go.transform).transform;
+		crash.scareBirdsTransform = Obj("ScareBirds", position, go.transform, active: false).transform;
+		crash.listenerObject = new[] { Hook("CrashCinematic").gameObject };
+		crash.funktionName = new[] { "StartCinematicCamera" };
+		go.SetActive(true);
+		EnterTrigger(go, position);
+		return crash;
+	}
 }
