@@ -69,6 +69,13 @@ public static class CreatureRig {
 		var model = egg.CreatureObject = Obj("Model", zone, go.transform);
 		Loops(Anim(model, "PickupCarryObject:1.2", "DropCarryObject", "Hit", "HitLoopEnd", "IdleToSleep", "WakeUp"),
 			"Idle", "Run_copy", "CarryObjectIdle", "HitLoop", "SleepIdle", "CreditsIdle");
+		var steps = Add<EggCreatureAnimationEvents>(model);
+		steps.eggCreatureScript = egg;
+		steps.footstepsPS = Particles("Footprints", go.transform);
+		steps.footstepsSmokePS = Particles("FootSmoke", go.transform);
+		steps.leftFootTransform = Obj("LeftFoot", zone + new Vector3(-0.3f, 0.1f, 0), model.transform).transform;
+		steps.rightFootTransform = Obj("RightFoot", zone + new Vector3(0.3f, 0.1f, 0), model.transform).transform;
+		steps.footstepAudioClips = new[] { Clip("EggStep0"), Clip("EggStep1") };
 		egg.headLookTransform = Obj("EggCreatureLookAt", zone).transform;
 		HeadLook(model, egg.headLookTransform);
 		egg.carryJointTransform = Obj("CarryJoint", zone + new Vector3(0, 1, 0), model.transform).transform;
@@ -269,6 +276,13 @@ public static class CreatureRig {
 		Add<BoxCollider>(hit);
 		Add<BatteryRobotTalkAndSmackLogic>(hit).robotHitSound = Clip("RobotHit");
 		robot.robotAnimation = Loops(Anim(Obj("Robot", position, go.transform), "Activate"), "Dig", "DigCentered");
+		var events = Add<BatteryRobotAnimEvents>(robot.robotAnimation.gameObject);
+		System.Func<string, ParticleSystem> ps = name => Particles(name, robot.robotAnimation.transform);
+		events.lFootPS = ps("LFoot"); events.rFootPS = ps("RFoot"); events.lFootSandPS = ps("LFootSand"); events.rFootSandPS = ps("RFootSand");
+		events.lDigPS = ps("LDig"); events.rDigPS = ps("RDig"); events.lDigWallPS = ps("LDigWall"); events.rDigWallPS = ps("RDigWall");
+		events.lFootStdSound = Clip("LStep"); events.rFootStdSound = Clip("RStep");
+		events.lFootSandSound = Clip("LSandStep"); events.rFootSandSound = Clip("RSandStep");
+		events.lDigSound = Clip("LDig"); events.rDigSound = Clip("RDig");
 		robot.doorAnimation = Anim(Obj("RobotDoor", position, go.transform), "Nudge", "Open");
 		robot.backLightOn = Add<Renderer>(Obj("BackLightOn", position, go.transform));
 		robot.backLightOff = Add<Renderer>(Obj("BackLightOff", position, go.transform));
@@ -364,5 +378,130 @@ public static class CreatureRig {
 		go.SetActive(true);
 		EnterTrigger(go, position);
 		return crash;
+	}
+
+	static SphereCollider Trigger(GameObject go, float radius) {
+		var sphere = Add<SphereCollider>(go);
+		sphere.isTrigger = true;
+		sphere.radius = radius;
+		return sphere;
+	}
+
+	/// <summary>
+	/// A bird at home whose body carries a trigger (radius 4) sending message ("TriggerMove" or "TriggerFly") with the
+	/// position of the player entering it, as its OnCollisionSendPosition does; its model holds the sound relay.
+	/// </summary>
+	public static EnvironmentBird Bird(Vector3 home, string message) {
+		var go = Obj("Bird", home, active: false);
+		var bird = Add<EnvironmentBird>(go);
+		var body = Obj("BirdObject", home, go.transform);
+		bird.birdObject = body.transform;
+		bird.agent = Add<NavMeshAgent>(body);
+		bird.moveToRotGroup = Obj("MoveToRot", home, body.transform).transform;
+		bird.moveHereTransform = Obj("MoveHere", home, bird.moveToRotGroup).transform;
+		bird.flyGroup = Obj("FlyGroup", home, body.transform).transform;
+		var model = Obj("Model", home, bird.flyGroup);
+		bird.animationObject = Loops(Anim(model, "FlyStart", "FlyLand"), "BasicIdle", "PickIdle", "Move_copy", "FlyLoop");
+		var relay = Add<EnvironmentBirdAnimationEvents>(model);
+		relay.environmentBirdScript = bird;
+		relay.moveAudioClip = Clip("BirdStep");
+		bird.flyAwayAudioClip = Clip("FlyAway");
+		bird.moveAlertSounds = new[] { Clip("Chirp") };
+		var sense = Obj("Sense", home, body.transform);
+		Trigger(sense, 4);
+		var send = Add<OnCollisionSendPosition>(sense);
+		send.listenerObject = new[] { go };
+		send.funktionName = new[] { message };
+		go.SetActive(true);
+		return bird;
+	}
+
+	/// <summary>An owl on its perch watching player.</summary>
+	public static EnvironmentOwl Owl(Vector3 position, Transform player) {
+		var go = Obj("Owl", position, active: false);
+		var owl = Add<EnvironmentOwl>(go);
+		owl.playerTransform = player;
+		owl.lookAtTransform = Obj("LookAt", position, go.transform).transform;
+		owl.owlBodyTrans = Obj("OwlBody", position, go.transform).transform;
+		owl.eyesTransform = Obj("Eyes", position + new Vector3(0, 0.5f, 0.2f), owl.owlBodyTrans).transform;
+		owl.hooSounds = new[] { Clip("Hoo") };
+		go.SetActive(true);
+		return owl;
+	}
+
+	/// <summary>A worm wandering on the navmesh, with a trigger (radius 1) and its model's animation-event relay.</summary>
+	public static EnvironmentWorm Worm(Vector3 position) {
+		var go = Obj("Worm", position, active: false);
+		var worm = Add<EnvironmentWorm>(go);
+		worm.agent = Add<NavMeshAgent>(go);
+		Trigger(go, 1);
+		worm.walkHereRotGroup = Obj("WalkHereRot", position, go.transform).transform;
+		worm.walkHereTransform = Obj("WalkHere", position, worm.walkHereRotGroup).transform;
+		var model = Obj("Model", position, go.transform);
+		worm.wormAnimation = Loops(Anim(model, "Hide"), "Walk");
+		Add<EnvironmentWormAnimationEvents>(model).environmentWormScript = worm;
+		worm.wormBackJoint = Obj("BackJoint", position + new Vector3(0, 0.2f, -0.3f), model.transform).transform;
+		worm.wormFrontJoint = Obj("FrontJoint", position + new Vector3(0, 0.2f, 0.3f), model.transform).transform;
+		worm.shadowTransform = Obj("Shadow", position, go.transform).transform;
+		worm.shadowRenderer = Add<Renderer>(worm.shadowTransform.gameObject);
+		worm.shadowBackJoint = Obj("ShadowBack", position, worm.shadowTransform).transform;
+		worm.shadowFrontJoint = Obj("ShadowFront", position, worm.shadowTransform).transform;
+		worm.blackBoxTransform = Obj("BlackBox", position, go.transform, active: false).transform;
+		worm.groundHitPS = Particles("GroundHit", go.transform);
+		worm.digPS = Particles("Dig", go.transform);
+		worm.walkAudioClips = new[] { Clip("WormStep0"), Clip("WormStep1") };
+		worm.hideSoundClip = Clip("WormHide");
+		go.SetActive(true);
+		return worm;
+	}
+
+	/// <summary>A cave cone in its trigger (radius 2).</summary>
+	public static CaveConeCreature Cone(Vector3 position) {
+		var go = Obj("CaveCone", position, active: false);
+		Trigger(go, 2);
+		var cone = Add<CaveConeCreature>(go);
+		cone.coneAnimation = Loops(Anim(Obj("Model", position, go.transform), "Hide"), "BreathIdle");
+		cone.hidePS = Particles("Hide", go.transform);
+		cone.hideSounds = new[] { Clip("ConeHide") };
+		go.SetActive(true);
+		return cone;
+	}
+
+	/// <summary>A firefly resting on the ground in its trigger (radius 1.5); parent null makes it a scene object.</summary>
+	public static GroundFireFly FireFly(Vector3 position, Transform parent = null) {
+		var go = Obj("GroundFireFly", position, parent, active: parent == null ? false : true);
+		Trigger(go, 1.5f);
+		var fly = Add<GroundFireFly>(go);
+		fly.fireFlyGroupTransform = Obj("FireFlyGroup", position, go.transform).transform;
+		fly.stencilLightTransfom = Obj("StencilLight", position, fly.fireFlyGroupTransform).transform;
+		fly.sphereTransform = Obj("Sphere", position, fly.fireFlyGroupTransform).transform;
+		fly.checkLayerMask = 1 << PlayerRig.Layer("Default");
+		fly.flyAwaySounds = new[] { Clip("FireFlyAway") };
+		if (parent == null) go.SetActive(true);
+		return fly;
+	}
+
+	/// <summary>A crab wandering about, with its model's footstep relay.</summary>
+	public static CarryCrabCreature Crab(Vector3 position) {
+		var go = Obj("CarryCrab", position, active: false);
+		var crab = Add<CarryCrabCreature>(go);
+		crab.agent = Add<NavMeshAgent>(go);
+		crab.carryCrabPuzzleObject = Obj("CarryCrabPuzzle").transform;
+		var model = Obj("Model", position, go.transform);
+		crab.animationObject = Loops(Anim(model, "Hide", "Reveal"), "Idle", "Walk_copy");
+		var relay = Add<CarryCrabCreatureAnimationEvents>(model);
+		relay.carryCrabCreatureScript = crab;
+		relay.footStepSounds = new[] { Clip("CrabStep") };
+		crab.moveToRotGroup = Obj("MoveToRot", position, go.transform).transform;
+		crab.moveHereTransform = Obj("MoveHere", position, crab.moveToRotGroup).transform;
+		crab.moveCollider = Trigger(go, 4);
+		crab.hideFX = Particles("HideFX", go.transform);
+		crab.alertFX = Particles("AlertFX", go.transform);
+		crab.walkDustFX = Particles("WalkDust", go.transform);
+		crab.hideSound = Clip("CrabHide");
+		crab.revealSound = Clip("CrabReveal");
+		crab.hitScared = Clip("CrabScared");
+		go.SetActive(true);
+		return crab;
 	}
 }
