@@ -250,7 +250,7 @@ public class CreatureTests : GameTest {
 		HeadlessHost.Step(2);
 	}
 
-	static List<string> Heard(GameObject hook) { return hook.GetComponent<CreatureRig.Heard>().messages; }
+	static List<string> Heard(GameObject hook) { return hook.GetComponent<MessageLog>().got; }
 
 	[Fact]
 	public void BatteryRobotWakesDigsItsTunnelsInOrderAndIsRestoredOnLoad() {

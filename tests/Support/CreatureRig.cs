@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using static GameTest;
 
@@ -42,16 +41,12 @@ public static class CreatureRig {
 		return look;
 	}
 
-	/// <summary>An egg the player can carry: a box on the ground with its nav obstacle and place blocker.</summary>
+	/// <summary>An egg: a carry object with its place blocker, in the carry objects' group.</summary>
 	static GameObject Egg(int index, Vector3 position, Transform group) {
-		var egg = Obj("Egg" + index, position, group);
-		egg.tag = "CarryObject";
-		egg.layer = PlayerRig.Layer("MoveHere(Object)");
-		var box = Add<BoxCollider>(egg);
-		box.center = new Vector3(0, 0.5f, 0);
-		Add<NavMeshObstacle>(Obj("NavObstacle", position, egg.transform));
-		Obj("PlaceBlocker", position, egg.transform);
-		return egg;
+		var egg = PlayerRig.CarryObject("Egg" + index, position);
+		egg.SetParent(group);
+		Obj("PlaceBlocker", position, egg);
+		return egg.gameObject;
 	}
 
 	/// <summary>
@@ -119,15 +114,8 @@ public static class CreatureRig {
 		return egg;
 	}
 
-	/// <summary>A scene object that records the messages the creatures send to their hooks (cinematic, stinger, links).</summary>
-	public class Heard : MonoBehaviour {
-		public readonly List<string> messages = new List<string>();
-		void StartCinematicCamera(int value) { messages.Add("StartCinematicCamera " + value); }
-		void PlayStinger(int value) { messages.Add("PlayStinger " + value); }
-		void PuzzleProgress(int value) { messages.Add("PuzzleProgress " + value); }
-	}
-
-	public static Heard Hook(string name) { return Add<Heard>(Obj(name)); }
+	/// <summary>A hook the creatures message (cinematic, stinger, link), recording what it gets.</summary>
+	static MessageLog Hook(string name) { return Add<MessageLog>(Obj(name)); }
 
 	/// <summary>Makes a scene object save its script under id, as its UniqueId does.</summary>
 	public static void Saved(GameObject go, string id) {

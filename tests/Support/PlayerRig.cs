@@ -308,4 +308,6 @@ public sealed class MessageLog : MonoBehaviour {
 	void PuzzleProgress(int value) { got.Add("PuzzleProgress " + value); }
 	void Damage(int value) { got.Add("Damage " + value); }
 	void HitByStick(Transform player) { got.Add("HitByStick"); }
+	void StartCinematicCamera(int value) { got.Add("StartCinematicCamera " + value); }
+	void PlayStinger(int value) { got.Add("PlayStinger " + value); }
 }
