@@ -24,6 +24,11 @@ public class WildlifeTests : GameTest {
 		HeadlessHost.Step(3);
 		Assert.True(hopper.animationObject.IsPlaying("Move_copy"));
 		Assert.True(Played(hopper.moveAlertSounds[0]));
+		// Its step sound at 6 m/s: full volume (reached at 5 m/s), pitch 0.5.
+		var relay = hopper.animationObject.GetComponent<EnvironmentBirdAnimationEvents>();
+		relay.SendMessage("MoveSound");
+		Assert.Equal(1, SourceOf(relay.moveAudioClip).volume, 3);
+		Assert.Equal(0.5f, SourceOf(relay.moveAudioClip).pitch, 3);
 		HeadlessHost.Run(3);
 		Assert.True(hopper.animationObject.IsPlaying("BasicIdle") || hopper.animationObject.IsPlaying("PickIdle"));
 		Assert.InRange(hopper.birdObject.position.x, 7, 13);
@@ -180,21 +185,6 @@ public class WildlifeTests : GameTest {
 		// 1.5 m/s gives 0.75, clamped to 0.7.
 		Assert.Equal(0.7f, source.pitch, 3);
 		Assert.Equal(1, source.volume, 3);
-	}
-
-	[Fact]
-	public void BirdStepVolumeFollowsItsSpeed() {
-		Sounds();
-		var bird = CreatureRig.Bird(Vector3.zero, "TriggerMove");
-		var player = Body("Player", "Player", new Vector3(-20, 0, 0));
-		HeadlessHost.Step(2);
-		player.transform.position = new Vector3(-3, 0, 0);
-		HeadlessHost.Step(3);
-		var relay = bird.animationObject.GetComponent<EnvironmentBirdAnimationEvents>();
-		relay.SendMessage("MoveSound");
-		// A hop at 6 m/s: full volume (reached at 5 m/s), pitch 0.5.
-		Assert.Equal(1, SourceOf(relay.moveAudioClip).volume, 3);
-		Assert.Equal(0.5f, SourceOf(relay.moveAudioClip).pitch, 3);
 	}
 
 	[Fact]

@@ -90,14 +90,6 @@ public static class CreatureRig {
 		egg.sleepZpS = Particles("SleepZ", go.transform);
 		egg.smackPS = Particles("Smack", go.transform);
 		egg.eggLandPS = Particles("EggLand", go.transform);
-		egg.pickUpSound = Clip("PickUp");
-		egg.putDownSound = Clip("PutDown");
-		egg.dropEggSound = Clip("DropEgg");
-		egg.stickHitSound = Clip("StickHit");
-		egg.hitSound = Clip("Hit");
-		egg.fallAsleepSound = Clip("FallAsleep");
-		egg.wakeupFromSleep = Clip("WakeUp");
-		egg.wakupFromKnocked = Clip("WakeUpKnocked");
 		egg.sleepAudioSource = Add<AudioSource>(go);
 		egg.sleepAudioSource.clip = Clip("Snore");
 		egg.sleepAudioSource.loop = true;
@@ -187,8 +179,6 @@ public static class CreatureRig {
 		spore.seedAnimCurve.AddKey(1, 1);
 		spore.SporeBurstPS = Particles("SporeBurst", go.transform);
 		spore.seedAudioSource = Add<AudioSource>(go);
-		spore.seedAudioSource.clip = Clip("SporeHum");
-		spore.diveIntoCapselSound = Clip("DiveIntoCapsule");
 		HeadlessHost.RegisterAsset("FuelSpore", go);
 	}
 
@@ -214,10 +204,8 @@ public static class CreatureRig {
 		murmel.shadowTransform = Obj("Shadow", position, go.transform).transform;
 		murmel.listenerObjects = new[] { Hook("SeedBagGivenHook").gameObject };
 		murmel.funktionNames = new[] { "PuzzleProgress" };
-		murmel.giveSeedBagSound = Clip("GiveSeedBag");
 		murmel.greetSound = Clip("Greet");
 		murmel.hitSounds = new[] { Clip("Ouch") };
-		murmel.stickHitSound = Clip("StickHit");
 
 		var room = murmel.roomStuffScript = Add<SeedBagMurmelRoomStuff>(Obj("RoomStuff", position));
 		room.seedBagMurmelScrip = murmel;
@@ -243,10 +231,7 @@ public static class CreatureRig {
 		door.obstaclesTransform = Obj("Obstacles", position, go.transform).transform;
 		door.doorAnimation = Anim(go, "Smack", "SmackOpen");
 		door.seedBagMurmelScript = murmel;
-		door.smackOpenDoorSound = Clip("SmackOpen");
-		door.smackDoorSound = Clip("Smack");
 		door.murmelSmackReact1 = Clip("React1");
-		door.murmelSmackReact2 = Clip("React2");
 		Saved(go, "ruin-door");
 		go.SetActive(true);
 		return door;
@@ -293,9 +278,6 @@ public static class CreatureRig {
 		robot.robotEngineAudioSource.clip = Clip("Engine");
 		robot.robotEngineAudioSource.loop = true;
 		robot.robotEngineAudioSource.volume = 0;
-		robot.robotStartSound = Clip("RobotStart");
-		robot.robotDoorOpen = Clip("RobotDoorOpen");
-		robot.robotDoorNudge = Clip("RobotDoorNudge");
 		Saved(go, "battery-robot");
 		go.SetActive(true);
 		return robot;
@@ -319,7 +301,6 @@ public static class CreatureRig {
 		pit.outCord = Obj("OutCord", position, go.transform);
 		Add<Renderer>(pit.outCord);
 		pit.elevatorAnimation = Anim(go, "ElevatorUp");
-		pit.elevatorUpSound = Clip("ElevatorUp");
 		Saved(go, "pit-elevator");
 		go.SetActive(true);
 		return pit;
@@ -486,9 +467,6 @@ public static class CreatureRig {
 		crab.hideFX = Particles("HideFX", go.transform);
 		crab.alertFX = Particles("AlertFX", go.transform);
 		crab.walkDustFX = Particles("WalkDust", go.transform);
-		crab.hideSound = Clip("CrabHide");
-		crab.revealSound = Clip("CrabReveal");
-		crab.hitScared = Clip("CrabScared");
 		go.SetActive(true);
 		return crab;
 	}
