@@ -12,6 +12,7 @@ public class CreatureTests : GameTest {
 		var rig = PlayerRig.Build(new Vector3(20, 0, 20));
 		var creature = CreatureRig.EggCreature(rig, Vector3.zero);
 		var egg = creature.eggObjects[0].transform;
+		CreatureRig.StartWorld(rig);
 		HeadlessHost.Run(2);
 		Assert.Equal(EggCreature.BehaviorState.sleeping, creature.CurrentBehaviorState);
 		Assert.True(creature.sleepAudioSource.isPlaying);
@@ -28,6 +29,7 @@ public class CreatureTests : GameTest {
 		Assert.True(Vector3.Distance(egg.position, new Vector3(1.5f, 0, 0)) < 0.5f);
 		Assert.Equal(rig.carryObjectsGroup, egg.parent);
 		Assert.True(creature.sleepAudioSource.isPlaying);
+		Assert.True(Played(creature.eggObjects[0].GetComponent<CarryObjectSoundFx>().CarryObjectsFxData.stdImpactAudioClip));
 		Assert.Single(SteamUserStats.AchievementsSet, a => a == "EGG_THIEF");
 	}
 
