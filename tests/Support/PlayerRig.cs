@@ -423,4 +423,5 @@ public sealed class MessageLog : MonoBehaviour {
 	void GotObject(GameObject value) { got.Add("GotObject " + value.name); }
 	void GotPosition(Vector3 value) { got.Add("GotPosition " + value); }
 	void Ping() { got.Add("Ping"); }
+	void PlayStinger(int value) { got.Add("PlayStinger " + value); }
 }
