@@ -5,9 +5,6 @@ using Xunit;
 /// <summary>J36-J41 (issue 13): fruit tree and frog, gas-tank raft, water-tower crane, propeller cube, mimic creatures, carry crab.</summary>
 public class PuzzleTwoTests : GameTest {
 
-	static MessageLog Told() { return Add<MessageLog>(Obj("Listener")); }
-	static bool On(Component c) { return c.gameObject.activeSelf; }
-	static bool On(GameObject go) { return go.activeSelf; }
 	static bool Near(Transform t, Vector3 point, float within = 0.1f) { return Vector3.Distance(t.position, point) < within; }
 	static float Yaw(Transform t) { return Mathf.Round(t.localEulerAngles.y); }
 	static string[] Played(string prefix) { return HeadlessHost.PlayedSounds.Select(c => c.name).Where(n => n.StartsWith(prefix)).ToArray(); }
@@ -15,7 +12,7 @@ public class PuzzleTwoTests : GameTest {
 	[Fact]
 	public void WateredTreeDropsItsFruitWhenHitAndTheFrogEatsItAndOpensThePath() {
 		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
-		var told = Told();
+		var told = PuzzleRig.Log();
 		var (tree, frog, fruit) = PuzzleTwoRig.FrogScene(rig, told.gameObject);
 		rig.Load();
 
@@ -36,7 +33,7 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Run(2);
 		Assert.Equal(tree.fruitDropLandTransform.position, fruit.position);
 		Assert.True(fruit.GetComponent<Collider>().enabled);
-		Assert.False(On(tree.appleAnimation));
+		Assert.False(tree.appleAnimation.IsOn());
 		tree.SendMessage("Damage", 1);
 		Assert.True(tree.treeAnimation.IsPlaying("GreenSmack"));
 		Assert.Single(told.got);
@@ -55,28 +52,25 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Step(2);
 		Assert.Equal(2, told.got.Count);
 		HeadlessHost.Run(5.2f);
-		Assert.False(On(frog.frogObject) || On(fruit) || frog.navObstacle.enabled);
-		Assert.True(On(frog.lidObject));
+		Assert.False(frog.frogObject.activeSelf || fruit.IsOn() || frog.navObstacle.enabled);
+		Assert.True(frog.lidObject.activeSelf);
 		Assert.Equal(0, angry.weight);
 
 		// Both saved: a new run shows the bare tree and the fed frog.
-		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		rig = PlayerRig.Build(new Vector3(0, 0, 7));
-		(tree, frog, fruit) = PuzzleTwoRig.FrogScene(rig, Told().gameObject);
-		rig.Load();
-		Assert.False(On(tree.appleAnimation) || On(tree.dropLocationPlaceBlocker));
+		PuzzleRig.SaveAndReload(dataFolder, () => (tree, frog, fruit) = PuzzleTwoRig.FrogScene(PlayerRig.Build(new Vector3(0, 0, 7)), PuzzleRig.Log().gameObject));
+		Assert.False(tree.appleAnimation.IsOn() || tree.dropLocationPlaceBlocker.IsOn());
 		Assert.Equal(1, tree.treeAnimation["AppleTreeSmackDrop2"].normalizedTime);
-		Assert.False(On(frog.frogObject) || frog.growlAudioSource.isPlaying);
-		Assert.True(On(frog.lidObject));
+		Assert.False(frog.frogObject.activeSelf || frog.growlAudioSource.isPlaying);
+		Assert.True(frog.lidObject.activeSelf);
 	}
 
 	[Fact]
 	public void RaftWithTheTankOnBoardFloatsAcrossWhenThePlayerStepsOn() {
 		Sounds();
-		var told = Told();
+		var told = PuzzleRig.Log();
 		var raft = PuzzleTwoRig.Raft(told.gameObject);
-		PuzzleTwoRig.StartScene();
-		Assert.True(On(raft.raftStartCollisionGround) && raft.bubblesPS.isPlaying);
+		PuzzleRig.Load();
+		Assert.True(raft.raftStartCollisionGround.IsOn() && raft.bubblesPS.isPlaying);
 		var player = Body("Player", "Player", new Vector3(0, 0, -1.5f));
 		HeadlessHost.Step(2);
 		Assert.Empty(told.got);
@@ -90,8 +84,8 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Step(2);
 		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
 		Assert.Equal(raft.raftGroup, tank.parent);
-		Assert.False(tank.GetComponent<Collider>().enabled || On(raft.raftStartCollisionGround));
-		Assert.True(On(raft.raftShadowColliderTransform) && On(raft.raftEndCollisionGround));
+		Assert.False(tank.GetComponent<Collider>().enabled || raft.raftStartCollisionGround.IsOn());
+		Assert.True(raft.raftShadowColliderTransform.IsOn() && raft.raftEndCollisionGround.IsOn());
 
 		// After 3 s it floats the 40 m across in 50 s, bubbling at first, then lets the tank go.
 		HeadlessHost.Run(5);
@@ -103,14 +97,12 @@ public class PuzzleTwoTests : GameTest {
 		Assert.Equal(90, Yaw(raft.raftGroup));
 		Assert.Equal(raft.carryObjectsGroup, tank.parent);
 		Assert.True(tank.GetComponent<Collider>().enabled);
-		Assert.False(On(raft.raftShadowColliderTransform) || raft.bubblesAudioSource.isPlaying);
+		Assert.False(raft.raftShadowColliderTransform.IsOn() || raft.bubblesAudioSource.isPlaying);
 
 		// Saved: a new run finds the raft across.
-		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		raft = PuzzleTwoRig.Raft(Told().gameObject);
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.SaveAndReload(dataFolder, () => raft = PuzzleTwoRig.Raft(PuzzleRig.Log().gameObject));
 		Assert.Equal(new Vector3(0, 0, 40), raft.raftGroup.position);
-		Assert.True(On(raft.raftEndCollisionGround) && !On(raft.raftStartCollisionGround));
+		Assert.True(raft.raftEndCollisionGround.IsOn() && !raft.raftStartCollisionGround.IsOn());
 	}
 
 	[Fact]
@@ -118,8 +110,8 @@ public class PuzzleTwoTests : GameTest {
 		Sounds();
 		var crane = PuzzleTwoRig.Crane();
 		var panel = crane.rightWaterTowerCranePanelScript;
-		PuzzleTwoRig.StartScene();
-		Assert.True(On(crane.leftBridgeNavStop) && On(crane.rightBridgeNavStop));
+		PuzzleRig.Load();
+		Assert.True(crane.leftBridgeNavStop.IsOn() && crane.rightBridgeNavStop.IsOn());
 
 		// Each press (its standing button's message) moves the panel on: bridge 0, crane to the other side, bridge 90.
 		panel.SendMessage("ButtonInput", 1);
@@ -134,30 +126,27 @@ public class PuzzleTwoTests : GameTest {
 		crane.SendMessage("CallCraneButtonAction", 1);
 		HeadlessHost.Run(0.6f);
 		Assert.True(crane.craneAnimation.IsPlaying("RotateCraneRight_copy") && crane.craneAudioSource.isPlaying);
-		Assert.True(On(crane.rightBridgeNavStop));
+		Assert.True(crane.rightBridgeNavStop.IsOn());
 		HeadlessHost.Run(3);
 		Assert.Equal(90, Yaw(crane.craneBridgeTransform));
 		Assert.Equal(90, Yaw(crane.craneBridgeWaterTransform));
-		Assert.False(On(crane.rightBridgeNavStop));
-		Assert.True(On(crane.leftBridgeNavStop));
+		Assert.False(crane.rightBridgeNavStop.IsOn());
+		Assert.True(crane.leftBridgeNavStop.IsOn());
 
 		// Saved: a new run shows the panel's models, the crane right and the bridge open to the right.
-		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		Sounds();
-		crane = PuzzleTwoRig.Crane();
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); crane = PuzzleTwoRig.Crane(); });
 		panel = crane.rightWaterTowerCranePanelScript;
 		Assert.Equal(0, panel.panelState);
 		Assert.Equal(new[] { 180f, 90f, 90f }, new[] { Yaw(panel.craneRotGroup), Yaw(panel.bridgeRotGroup), Yaw(crane.craneBridgeTransform) });
 		Assert.Equal(1, crane.craneAnimation["RotateCraneRight_copy"].normalizedTime);
-		Assert.True(On(crane.leftBridgeNavStop) && !On(crane.rightBridgeNavStop));
+		Assert.True(crane.leftBridgeNavStop.IsOn() && !crane.rightBridgeNavStop.IsOn());
 	}
 
 	[Fact]
 	public void CraneIgnoresCallsWhileTurningAndOpensTheLeftEndOnlyWithCraneLeftAndBridgeAtZero() {
 		Sounds();
 		var crane = PuzzleTwoRig.Crane();
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.Load();
 		var right = crane.rightWaterTowerCranePanelScript;
 		right.SendMessage("ButtonInput", 1);
 		right.SendMessage("ButtonInput", 1);
@@ -169,7 +158,7 @@ public class PuzzleTwoTests : GameTest {
 		crane.SendMessage("CallCraneButtonAction", 1);
 		HeadlessHost.Run(4);
 		Assert.Equal(0, Yaw(crane.craneBridgeTransform));
-		Assert.True(On(crane.leftBridgeNavStop) && On(crane.rightBridgeNavStop));
+		Assert.True(crane.leftBridgeNavStop.IsOn() && crane.rightBridgeNavStop.IsOn());
 
 		// Called from the left (any other value), whose panel wants the crane left and the bridge at 0: the left end opens.
 		crane.leftWaterTowerCranePanelScript.SendMessage("ButtonInput", 1);
@@ -177,15 +166,15 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Run(0.6f);
 		Assert.True(crane.craneAnimation.IsPlaying("RotateCraneLeft_copy"));
 		HeadlessHost.Run(3);
-		Assert.True(On(crane.rightBridgeNavStop) && !On(crane.leftBridgeNavStop));
+		Assert.True(crane.rightBridgeNavStop.IsOn() && !crane.leftBridgeNavStop.IsOn());
 	}
 
 	[Fact]
 	public void PropellerCubeSwimsItsRoundAndPlatformTwoOpenedInItsWindowFlingsItAshore() {
 		Sounds();
-		var told = Told();
+		var told = PuzzleRig.Log();
 		var cube = PuzzleTwoRig.PropellerCube(told.gameObject);
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.Load();
 		var swimmer = cube.underwaterCube;
 		var landed = cube.propellerCarryCube;
 		Assert.False(landed.GetComponent<Collider>().enabled);
@@ -199,10 +188,10 @@ public class PuzzleTwoTests : GameTest {
 		var platform = cube.platformScript1;
 		cube.SendMessage("WaterPlatformButton", 1);
 		Assert.True(platform.animationObject.IsPlaying("PlatformUp") && platform.upPsSystems[0].isPlaying);
-		Assert.True(On(platform.collisionGround) && platform.offMeshLinks[0].activated);
+		Assert.True(platform.collisionGround.IsOn() && platform.offMeshLinks[0].activated);
 		cube.SendMessage("WaterPlatformButton", 1);
 		Assert.True(platform.animationObject.IsPlaying("PlatformDown"));
-		Assert.False(On(platform.collisionGround) || platform.offMeshLinks[0].activated);
+		Assert.False(platform.collisionGround.IsOn() || platform.offMeshLinks[0].activated);
 		Assert.Equal(new[] { "PlatformUp", "PlatformDown" }, Played("Platform"));
 
 		// Platform 2 opened just as the cube leaves waypoint 2: it flies out onto the bush ashore.
@@ -210,7 +199,7 @@ public class PuzzleTwoTests : GameTest {
 		HeadlessHost.Run(0.5f);
 		cube.SendMessage("WaterPlatformButton", 2);
 		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
-		Assert.False(On(swimmer) || cube.audioSource1.isPlaying);
+		Assert.False(swimmer.IsOn() || cube.audioSource1.isPlaying);
 		Assert.True(landed.GetComponent<Collider>().enabled && cube.propellerCarryCubeAudioSource.isPlaying);
 		HeadlessHost.Run(0.5f);
 		Assert.True(landed.position.y > 1);
@@ -219,27 +208,24 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(cube.landOnBush.IsPlaying("LandOn"));
 
 		// Saved: a new run finds it ashore and platform 2 up, set up without a sound.
-		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		Sounds();
-		cube = PuzzleTwoRig.PropellerCube(Told().gameObject);
-		PuzzleTwoRig.StartScene();
-		Assert.False(On(cube.underwaterCube));
+		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); cube = PuzzleTwoRig.PropellerCube(PuzzleRig.Log().gameObject); });
+		Assert.False(cube.underwaterCube.IsOn());
 		Assert.Equal(1, cube.landOnBush["LandOn"].normalizedTime);
 		Assert.True(cube.propellerCarryCubeAudioSource.isPlaying);
-		Assert.True(On(cube.platformScript2.collisionGround) && !On(cube.platformScript1.collisionGround));
+		Assert.True(cube.platformScript2.collisionGround.IsOn() && !cube.platformScript1.collisionGround.IsOn());
 		Assert.Empty(Played("Platform"));
 	}
 
 	[Fact]
 	public void PlatformTwoOpenedOutsideTheWindowLeavesTheCubeSwimmingAndSendsItRoundTheDetour() {
 		Sounds();
-		var told = Told();
+		var told = PuzzleRig.Log();
 		var cube = PuzzleTwoRig.PropellerCube(told.gameObject);
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.Load();
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[2]), 5));
 		HeadlessHost.Run(2);
 		cube.SendMessage("WaterPlatformButton", 2);
-		Assert.True(On(cube.platformScript2.collisionGround) && cube.isSwimming);
+		Assert.True(cube.platformScript2.collisionGround.IsOn() && cube.isSwimming);
 
 		// Next round, with platform 2 up, the cube goes from waypoint 1 round the detour point to waypoint 4.
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[1]), 10));
@@ -252,11 +238,11 @@ public class PuzzleTwoTests : GameTest {
 	public void MimicKeepsAwayTillThePadsAreHeldThenHidesAndHitItHandsOverTheProtopack() {
 		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
 		var forest = PuzzleTwoRig.HiddenForest();
-		var told = Told();
+		var told = PuzzleRig.Log();
 		var (mimic, hidden) = PuzzleTwoRig.MimicScene(rig, told.gameObject);
 		rig.Load();
 		hidden.SendMessage("Damage", 1); // before the mimic has fled, a hit finds nothing
-		Assert.False(On(hidden.creatureTransform) || hidden.isPuzzleDone);
+		Assert.False(hidden.creatureTransform.IsOn() || hidden.isPuzzleDone);
 
 		// The player walks into its area onto one pad: the creature keeps to the opposite side, onto the other pad.
 		rig.Click(new Vector3(-4, 0, -4));
@@ -267,7 +253,7 @@ public class PuzzleTwoTests : GameTest {
 		// Solved: the ladder opens, the creature runs off and hides, and its hidden self shows up.
 		Assert.True(mimic.ladderAnimation.IsPlaying("LadderOpen") && mimic.ladderOffMeshLink.activated);
 		Assert.False(mimic.GetComponent<Collider>().enabled);
-		Assert.True(On(hidden.creatureTransform) && hidden.animationObject.IsPlaying("Hidden"));
+		Assert.True(hidden.creatureTransform.IsOn() && hidden.animationObject.IsPlaying("Hidden"));
 		HeadlessHost.Run(4.4f);
 		Assert.True(Near(mimic.creatureTransform, mimic.startTransform.position));
 		HeadlessHost.Run(4.2f);
@@ -284,25 +270,24 @@ public class PuzzleTwoTests : GameTest {
 		Assert.Equal(WorldMusicManager.MusicType.forest_found, forest.musicCrossfadeTrigger2.musicType);
 		Assert.Equal(WorldColorOverlay.ColorSet.woodForrest_light, forest.lightCrossfadeTrigger1.colorSet);
 		HeadlessHost.Run(4);
-		Assert.True(On(hidden.protopack));
+		Assert.True(hidden.protopack.IsOn());
 		HeadlessHost.Run(5);
-		Assert.False(On(hidden.protopack));
-		Assert.True(On(rig.protopack.protopackGraphics));
+		Assert.False(hidden.protopack.IsOn());
+		Assert.True(rig.protopack.protopackGraphics.IsOn());
 		Assert.Equal(rig.stick.holsterTransform, rig.stick.transform.parent);
 		Assert.Equal("TalkToMe", hidden.tag);
 		HeadlessHost.Run(3);
 		Assert.True(rig.infoHolder.hasProtopack);
 
 		// Saved: a new run finds the ladder open, the creature hidden and its hidden self found.
-		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		rig = PlayerRig.Build(new Vector3(0, 0, -20));
-		forest = PuzzleTwoRig.HiddenForest();
-		(mimic, hidden) = PuzzleTwoRig.MimicScene(rig, Told().gameObject);
-		rig.Load();
+		PuzzleRig.SaveAndReload(dataFolder, () => {
+			forest = PuzzleTwoRig.HiddenForest();
+			(mimic, hidden) = PuzzleTwoRig.MimicScene(PlayerRig.Build(new Vector3(0, 0, -20)), PuzzleRig.Log().gameObject);
+		});
 		Assert.Equal(1, mimic.ladderAnimation["LadderOpen"].normalizedTime);
 		Assert.True(mimic.ladderOffMeshLink.activated);
 		Assert.Equal(mimic.hideTransform.position, mimic.creatureTransform.position);
-		Assert.True(On(hidden.creatureTransform) && hidden.animationObject.IsPlaying("Idle2"));
+		Assert.True(hidden.creatureTransform.IsOn() && hidden.animationObject.IsPlaying("Idle2"));
 		Assert.Equal("TalkToMe", hidden.tag);
 		Assert.Equal(WorldMusicManager.MusicType.forest_found, forest.musicCrossfadeTrigger1.musicType);
 		Assert.Empty(Played("MimicPad"));
@@ -313,7 +298,7 @@ public class PuzzleTwoTests : GameTest {
 		Sounds();
 		Add<LerpManager>(Obj("LerpManager"));
 		var (puzzle, crab) = PuzzleTwoRig.CrabScene();
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.Load();
 		HeadlessHost.Run(6);
 		Assert.True(crab.transform.position.magnitude > 2);
 
@@ -339,10 +324,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(Near(crab.transform, link.endTransform.position, 0.3f));
 
 		// Saved: a new run puts it across at once and keeps the link shut.
-		PuzzleTwoRig.SaveAndRestart(dataFolder);
-		Sounds();
-		(puzzle, crab) = PuzzleTwoRig.CrabScene();
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); (puzzle, crab) = PuzzleTwoRig.CrabScene(); });
 		Assert.Equal(puzzle.offMeshLink.endTransform.position, crab.transform.position);
 		Assert.False(puzzle.offMeshLink.activated);
 		HeadlessHost.Run(6);
@@ -353,7 +335,7 @@ public class PuzzleTwoTests : GameTest {
 	public void ChasedCrabTurnsBackAtALinkOfAnotherName() {
 		Sounds();
 		var (puzzle, crab) = PuzzleTwoRig.CrabScene("Ladder");
-		PuzzleTwoRig.StartScene();
+		PuzzleRig.Load();
 		Body("Player", "Player", new Vector3(0, 0, -4));
 		HeadlessHost.Run(3);
 		Assert.InRange(crab.transform.position.z, 4, 5);

@@ -3,56 +3,26 @@ using static GameTest;
 
 /// <summary>
 /// Issue 13's puzzles as the world scene wires them (placeholder art, clips with lengths), each saved through a UniqueId
-/// and telling "PuzzleProgress" to the listener given; the scene start's load (PlayerRig.Load where the player is built)
-/// and a save across a restart.
+/// and telling "PuzzleProgress" to the listener given. Load and save across a restart with PuzzleRig's (PlayerRig.Load where
+/// the player is built).
 /// </summary>
 public static class PuzzleTwoRig {
 
-	public static AnimationCurve Linear() {
-		var curve = new AnimationCurve();
-		curve.AddKey(0, 0);
-		curve.AddKey(1, 1);
-		return curve;
-	}
-
 	static AudioClip Clip(string name) { return HeadlessHost.Sound(name, 1); }
 	static AudioSource Source(GameObject go, string clip) { var source = Add<AudioSource>(go); source.clip = HeadlessHost.Sound(clip, 600); return source; }
-	static Transform Part(string name, Transform parent, Vector3 position, bool active = true) { return Obj(name, position, parent, active).transform; }
-	static T Part<T>(string name, Transform parent, Vector3 position = default(Vector3)) where T : Component { return Add<T>(Obj(name, position, parent)); }
-	static T Trigger<T>(string name, Transform parent, Vector3 position, Vector3 size) where T : Component {
-		var box = Part<BoxCollider>(name, parent, position);
-		box.isTrigger = true;
-		box.size = size;
-		return Add<T>(box.gameObject);
-	}
+	static T Part<T>(string name, Transform parent, Vector3? position = null) where T : Component { return Add<T>(parent.gameObject.Child(name, position).gameObject); }
 
-	/// <summary>Marks go's scripts as saved under id, as the editor's id tool leaves a UniqueId; then go is activated.</summary>
+	/// <summary>Marks go's scripts as saved under id (PuzzleRig's) and activates it, as the scene's load does.</summary>
 	static void Saved(GameObject go, string id) {
-		var unique = Add<UniqueId>(go);
-		unique.uniqueId = id;
-		unique.currentSaveType = UniqueId.saveType.ObjectScript;
-		unique.listernerObject = go;
+		PuzzleRig.Saved(go, id);
 		go.SetActive(true);
 	}
 
-	/// <summary>The world scene's first frame loads the slot; with none saved OnDeserialized still comes.</summary>
-	public static void StartScene() {
-		Singleton<SaveLoadManager>.Instance.LoadGame();
-		HeadlessHost.Step();
-	}
-
-	/// <summary>Saves the slot and starts a new run on the same save folder (the caller builds the scene again).</summary>
-	public static void SaveAndRestart(string dataFolder) {
-		Singleton<SaveLoadManager>.Instance.SaveGame();
-		HeadlessHost.Reset(dataFolder);
-	}
-
-	/// <summary>A floor pad (2 m) that tells listener's funktion, only for the carry object with that ID when one is given.</summary>
-	static void Pad(GameObject listener, string funktion, Vector3 position, string id = null, Transform parent = null) {
-		var pad = Trigger<FloorButton>("Pad", parent, position, new Vector3(2, 1, 2));
-		pad.listenerObject = listener;
+	/// <summary>A floor pad that tells listener's funktion, only for the carry object with that ID.</summary>
+	static void Pad(GameObject listener, string funktion, Vector3 position, string id, Transform parent = null) {
+		var pad = PuzzleRig.Pad(listener, position, parent);
 		pad.funktionName = funktion;
-		pad.listenForObjectID = id != null;
+		pad.listenForObjectID = true;
 		pad.listenForID = id;
 	}
 
@@ -72,10 +42,10 @@ public static class PuzzleTwoRig {
 		var apple = Obj("Apple", new Vector3(10, 3, 0), go.transform);
 		tree.appleAnimation = Anim(apple, "DryIdle", "TreeAppleGrow:2");
 		tree.appleRenderer = Add<Renderer>(apple);
-		tree.fruitDropLandTransform = Part("FruitLand", go.transform, new Vector3(12, 0, 0));
-		tree.dropLocationPlaceBlocker = Part("PlaceBlocker", go.transform, new Vector3(12, 0, 0));
+		tree.fruitDropLandTransform = go.Child("FruitLand", new Vector3(12, 0, 0));
+		tree.dropLocationPlaceBlocker = go.Child("PlaceBlocker", new Vector3(12, 0, 0));
 		tree.fruitCarryObjectTransform = fruit;
-		tree.fallAnimationCurve = Linear();
+		tree.fallAnimationCurve = PuzzleRig.Linear();
 		tree.dropFruitSound = Clip("DropFruit");
 		tree.listenerObject = new[] { listener };
 		tree.funktionName = new[] { "PuzzleProgress" };
@@ -92,8 +62,8 @@ public static class PuzzleTwoRig {
 		frog.lidObject = Obj("Lid", at, go.transform, active: false);
 		frog.navObstacle = Part<NavMeshObstacle>("NavObstacle", go.transform, at);
 		frog.frogFruitObject = fruit.gameObject;
-		frog.frogFruitTargetPos = Part("Mouth", go.transform, at + Vector3.up);
-		frog.frogFruitFinnishedPos = Part("FruitEaten", go.transform, at - Vector3.up);
+		frog.frogFruitTargetPos = go.Child("Mouth", at + Vector3.up);
+		frog.frogFruitFinnishedPos = go.Child("FruitEaten", at - Vector3.up);
 		frog.playerTransform = rig.playerObject.transform;
 		frog.navPlayerScript = rig.player;
 		frog.growlAudioSource = Source(go, "Growl");
@@ -113,23 +83,21 @@ public static class PuzzleTwoRig {
 		var raft = Add<GasTankRaftPuzzle>(go);
 		raft.carryObjectsGroup = Obj("CarryObjects").transform;
 		raft.gasTankCarryObject = CarryObject("GasTank", new Vector3(6, 0, 0), raft.carryObjectsGroup);
-		raft.raftGroup = Part("Raft", go.transform, Vector3.zero);
-		raft.raftStartTransform = Part("RaftStart", go.transform, Vector3.zero);
-		raft.raftEndTransform = Part("RaftEnd", go.transform, new Vector3(0, 0, 40));
+		raft.raftGroup = go.Child("Raft");
+		raft.raftStartTransform = go.Child("RaftStart");
+		raft.raftEndTransform = go.Child("RaftEnd", new Vector3(0, 0, 40));
 		raft.raftEndTransform.rotation = Quaternion.Euler(0, 90, 0);
-		raft.raftStartCollisionGround = Part("StartGround", go.transform, Vector3.zero);
-		raft.raftEndCollisionGround = Part("EndGround", go.transform, new Vector3(0, 0, 40));
-		raft.raftShadowColliderTransform = Part("ShadowCollider", raft.raftGroup, Vector3.zero, active: false);
-		raft.floatAnimationCurve = Linear();
+		raft.raftStartCollisionGround = go.Child("StartGround");
+		raft.raftEndCollisionGround = go.Child("EndGround", new Vector3(0, 0, 40));
+		raft.raftShadowColliderTransform = raft.raftGroup.gameObject.Child("ShadowCollider", Vector3.zero, active: false);
+		raft.floatAnimationCurve = PuzzleRig.Linear();
 		raft.puzzleDoneMessageReciever = listener.transform;
 		raft.puzzleDoneMessage = "PuzzleProgress";
 		raft.bubblesPS = Part<ParticleSystem>("Bubbles", go.transform);
 		raft.bubblesAudioSource = Source(go, "Bubbles");
 		raft.loosingSound = Clip("Loosing");
 		Pad(go, "RaftHasTank", new Vector3(0, 0, 1.5f), "GasTank", raft.raftGroup);
-		var step = Trigger<OnCollisionTrigger>("StepOn", raft.raftGroup, new Vector3(0, 0, -1.5f), new Vector3(2, 1, 2));
-		step.listenerObject = new[] { go };
-		step.funktionName = new[] { "TriggerEntered" };
+		PuzzleRig.Gate(new Vector3(0, 0, -1.5f), go, "TriggerEntered", parent: raft.raftGroup);
 		Saved(go, "gas-tank-raft");
 		return raft;
 	}
@@ -140,10 +108,10 @@ public static class PuzzleTwoRig {
 		var go = Obj("WaterTowerCranePuzzle", active: false);
 		var crane = Add<WaterTowerCranePuzzle>(go);
 		crane.craneAnimation = Anim(Obj("Crane", parent: go.transform), "RotateCraneRight_copy:2", "RotateCraneLeft_copy:2");
-		crane.craneBridgeTransform = Part("Bridge", go.transform, Vector3.zero);
-		crane.craneBridgeWaterTransform = Part("BridgeReflection", go.transform, Vector3.zero);
-		crane.leftBridgeNavStop = Part("LeftNavStop", go.transform, new Vector3(-5, 0, 0));
-		crane.rightBridgeNavStop = Part("RightNavStop", go.transform, new Vector3(5, 0, 0));
+		crane.craneBridgeTransform = go.Child("Bridge");
+		crane.craneBridgeWaterTransform = go.Child("BridgeReflection");
+		crane.leftBridgeNavStop = go.Child("LeftNavStop", new Vector3(-5, 0, 0));
+		crane.rightBridgeNavStop = go.Child("RightNavStop", new Vector3(5, 0, 0));
 		crane.craneAudioSource = Source(go, "CraneTurn");
 		crane.bridgeTurnSound = Clip("BridgeTurn");
 		crane.leftWaterTowerCranePanelScript = Panel("LeftPanel", new Vector3(-10, 0, 0));
@@ -155,8 +123,8 @@ public static class PuzzleTwoRig {
 	static WaterTowerCranePanel Panel(string name, Vector3 position) {
 		var go = Obj(name, position, active: false);
 		var panel = Add<WaterTowerCranePanel>(go);
-		panel.craneRotGroup = Part("ModelCrane", go.transform, position);
-		panel.bridgeRotGroup = Part("ModelBridge", go.transform, position);
+		panel.craneRotGroup = go.Child("ModelCrane", position);
+		panel.bridgeRotGroup = go.Child("ModelBridge", position);
 		panel.turnSound = Clip("PanelTurn");
 		Saved(go, name);
 		return panel;
@@ -170,20 +138,20 @@ public static class PuzzleTwoRig {
 	public static PropellerCubePuzzle PropellerCube(GameObject listener) {
 		var go = Obj("PropellerCubePuzzle", active: false);
 		var cube = Add<PropellerCubePuzzle>(go);
-		cube.underwaterCube = Part("UnderwaterCube", go.transform, SwimPoints[0]);
-		cube.propellerJoint = Part("Propeller", cube.underwaterCube, SwimPoints[0]);
+		cube.underwaterCube = go.Child("UnderwaterCube", SwimPoints[0]);
+		cube.propellerJoint = cube.underwaterCube.gameObject.Child("Propeller", SwimPoints[0]);
 		cube.audioSource1 = Source(cube.underwaterCube.gameObject, "PropellerSwim");
-		cube.swimWaypoints = System.Array.ConvertAll(SwimPoints, p => Part("Waypoint", go.transform, p));
-		cube.detourPoint = Part("DetourPoint", go.transform, new Vector3(3, -1, 3));
+		cube.swimWaypoints = System.Array.ConvertAll(SwimPoints, p => go.Child("Waypoint", p));
+		cube.detourPoint = go.Child("DetourPoint", new Vector3(3, -1, 3));
 		var land = new Vector3(12, 0, 3);
-		cube.landSpotTransform = Part("LandSpot", go.transform, land);
+		cube.landSpotTransform = go.Child("LandSpot", land);
 		cube.propellerCarryCube = CarryObject("PropellerCube", land, Obj("CarryObjects").transform);
 		cube.propellerCarryCubeAudioSource = Source(cube.propellerCarryCube.gameObject, "PropellerIdle");
-		cube.propellerCarryCubeRotGroup = Part("RotGroup", cube.propellerCarryCube, land);
+		cube.propellerCarryCubeRotGroup = cube.propellerCarryCube.gameObject.Child("RotGroup", land);
 		cube.propellerCarryCubeFlyPS = Part<ParticleSystem>("FlyPS", cube.propellerCarryCube);
 		cube.landOnBush = Anim(Obj("Bush", land, go.transform), "LandOn");
 		cube.landOnBushPS = Part<ParticleSystem>("BushPS", go.transform);
-		cube.flipJumpAnimationCurve = Linear();
+		cube.flipJumpAnimationCurve = PuzzleRig.Linear();
 		cube.flyOutSound = Clip("FlyOut");
 		cube.platformScript1 = Platform(go.transform, new Vector3(-4, 0, 0));
 		cube.platformScript2 = Platform(go.transform, new Vector3(4, 0, 8));
@@ -195,10 +163,10 @@ public static class PuzzleTwoRig {
 
 	static PropellerCubeWaterPlatform Platform(Transform parent, Vector3 position) {
 		var platform = Part<PropellerCubeWaterPlatform>("Platform", parent, position);
-		platform.collisionGround = Part("CollisionGround", platform.transform, position);
+		platform.collisionGround = platform.transform.gameObject.Child("CollisionGround", position);
 		var link = Part<OffMeshLink>("Link", platform.transform, position);
-		link.startTransform = Part("LinkStart", link.transform, position - new Vector3(0, 0, 2));
-		link.endTransform = Part("LinkEnd", link.transform, position);
+		link.startTransform = link.transform.gameObject.Child("LinkStart", position - new Vector3(0, 0, 2));
+		link.endTransform = link.transform.gameObject.Child("LinkEnd", position);
 		platform.offMeshLinks = new[] { link };
 		platform.animationObject = Anim(Obj("PlatformModel", position, platform.transform), "PlatformUp", "PlatformDown");
 		platform.upPsSystems = new[] { Part<ParticleSystem>("UpPS", platform.transform) };
@@ -246,10 +214,10 @@ public static class PuzzleTwoRig {
 		hidden.itembuttonScript = rig.itemButton;
 		hidden.navPlayerScript = rig.player;
 		hidden.playerTransform = rig.playerObject.transform;
-		hidden.creatureTransform = Part("HiddenCreature", go.transform, at, active: false);
+		hidden.creatureTransform = go.Child("HiddenCreature", at, active: false);
 		hidden.animationObject = Anim(hidden.creatureTransform.gameObject, "Hidden", "LookOut", "Reviled:6", "AttachProtopack", "Idle2", "Smacked", "Greet");
 		hidden.headLookControllerScript = Add<HeadLookController>(hidden.creatureTransform.gameObject);
-		hidden.protopack = Part("HandedProtopack", hidden.creatureTransform, at + Vector3.up, active: false);
+		hidden.protopack = hidden.creatureTransform.gameObject.Child("HandedProtopack", at + Vector3.up, active: false);
 		hidden.smackPS = Part<ParticleSystem>("SmackPS", go.transform);
 		hidden.giveProtopackSound = Clip("GiveProtopack");
 		hidden.listenerObject = new[] { listener };
@@ -262,8 +230,8 @@ public static class PuzzleTwoRig {
 		area.size = new Vector3(16, 4, 16);
 		var mimic = Add<MimicCreaturePuzzle>(go);
 		mimic.mimicCreatureHiddenPuzzleScript = hidden;
-		mimic.agentTarget = Part("AgentTarget", go.transform, Vector3.zero);
-		mimic.mimicLowerLocalTarget = Part("PlayerMirror", go.transform, Vector3.zero);
+		mimic.agentTarget = go.Child("AgentTarget");
+		mimic.mimicLowerLocalTarget = go.Child("PlayerMirror");
 		var creature = Obj("MimicCreature", new Vector3(0, 0, 4), go.transform);
 		creature.tag = "NPC";
 		Add<BoxCollider>(creature);
@@ -271,14 +239,14 @@ public static class PuzzleTwoRig {
 		mimic.agent = Add<NavMeshAgent>(creature);
 		mimic.creatureAnimation = Anim(creature, "Idle", "Run");
 		mimic.headLookController = Add<HeadLookController>(creature);
-		mimic.startTransform = Part("FleeStart", go.transform, new Vector3(0, 0, 6));
-		mimic.hidingTransform = Part("HidingSpot", go.transform, new Vector3(10, 0, 10));
-		mimic.hideTransform = Part("Hide", go.transform, new Vector3(12, 0, 12));
+		mimic.startTransform = go.Child("FleeStart", new Vector3(0, 0, 6));
+		mimic.hidingTransform = go.Child("HidingSpot", new Vector3(10, 0, 10));
+		mimic.hideTransform = go.Child("Hide", new Vector3(12, 0, 12));
 		mimic.ladderAnimation = Anim(Obj("Ladder", new Vector3(-8, 0, 0), go.transform), "LadderOpen");
 		mimic.ladderSound = Clip("LadderOpen");
 		var ladder = mimic.ladderOffMeshLink = Part<OffMeshLink>("LadderLink", go.transform, new Vector3(-8, 0, 0));
-		ladder.startTransform = Part("LadderBottom", ladder.transform, new Vector3(-8, 0, 1));
-		ladder.endTransform = Part("LadderTop", ladder.transform, new Vector3(-8, 4, -1));
+		ladder.startTransform = ladder.transform.gameObject.Child("LadderBottom", new Vector3(-8, 0, 1));
+		ladder.endTransform = ladder.transform.gameObject.Child("LadderTop", new Vector3(-8, 4, -1));
 		ladder.activated = false;
 		var link = Part<PuzzleLink>("MimicPadsLink", go.transform);
 		link.PuzzleElements = 2;
@@ -288,7 +256,7 @@ public static class PuzzleTwoRig {
 			var relay = Part<MimicPuzzleFloorButton>("MimicPadRelay", go.transform, pad);
 			relay.puzzleLinkScript = link;
 			relay.progressAudioClip = new[] { Clip("MimicPad1"), Clip("MimicPad2") };
-			Pad(relay.gameObject, "PuzzleProgress", pad, parent: go.transform);
+			PuzzleRig.Pad(relay.gameObject, pad, go.transform);
 		}
 		Saved(go, "mimic");
 		return (mimic, hidden);
@@ -299,16 +267,16 @@ public static class PuzzleTwoRig {
 	public static (CarryCrabPuzzle puzzle, CarryCrabCreature crab) CrabScene(string linkName = "CrabOffMeshLink") {
 		var go = Obj("CarryCrabPuzzle", active: false);
 		var puzzle = Add<CarryCrabPuzzle>(go);
-		puzzle.carryCrabsGroup = Part("CarryCrabs", go.transform, Vector3.zero);
+		puzzle.carryCrabsGroup = go.Child("CarryCrabs");
 		var link = puzzle.offMeshLink = Part<OffMeshLink>(linkName, go.transform, new Vector3(0, 0, 5));
-		link.startTransform = Part("LinkStart", link.transform, new Vector3(0, 0, 5));
-		link.endTransform = Part("LinkEnd", link.transform, new Vector3(0, 0, 12));
+		link.startTransform = link.transform.gameObject.Child("LinkStart", new Vector3(0, 0, 5));
+		link.endTransform = link.transform.gameObject.Child("LinkEnd", new Vector3(0, 0, 12));
 		var crab = Part<CarryCrabCreature>("CarryCrab", puzzle.carryCrabsGroup);
 		crab.carryCrabPuzzleObject = go.transform;
 		crab.agent = Add<NavMeshAgent>(crab.gameObject);
 		crab.animationObject = Anim(Obj("CrabModel", parent: crab.transform), "Idle", "Walk_copy", "Hide", "Reveal");
-		crab.moveToRotGroup = Part("MoveToRot", crab.transform, Vector3.zero);
-		crab.moveHereTransform = Part("MoveHere", crab.moveToRotGroup, Vector3.forward);
+		crab.moveToRotGroup = crab.transform.gameObject.Child("MoveToRot");
+		crab.moveHereTransform = crab.moveToRotGroup.gameObject.Child("MoveHere", Vector3.forward);
 		crab.moveCollider = CrabZone(crab, "TriggerMove", 5);
 		CrabZone(crab, "TriggerHide", 1.5f);
 		crab.hideFX = Part<ParticleSystem>("HideFX", crab.transform);
