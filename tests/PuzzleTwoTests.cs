@@ -332,14 +332,31 @@ public class PuzzleTwoTests : GameTest {
 	}
 
 	[Fact]
-	public void ChasedCrabTurnsBackAtALinkOfAnotherName() {
+	public void CrabTakesItsLinkOnlyWhenChasedAndNoOtherLinkAtAll() {
 		Sounds();
-		var (puzzle, crab) = PuzzleTwoRig.CrabScene("Ladder");
+		var (puzzle, crab) = PuzzleTwoRig.CrabScene();
 		PuzzleRig.Load();
-		Body("Player", "Player", new Vector3(0, 0, -4));
+		const string turnsBack = "crab Ignores Unsuported Off Mesh Link!";
+
+		// Its link laid across the way it wanders: not chased, it turns back there.
+		Assert.True(HeadlessHost.RunUntil(() => crab.transform.position != Vector3.zero, 6));
+		var from = crab.transform.position;
+		var way = (crab.moveHereTransform.position - from).normalized;
+		puzzle.offMeshLink.startTransform.position = from + way * 2;
+		puzzle.offMeshLink.endTransform.position = from + way * 9;
+		HeadlessHost.Run(2);
+		Assert.Single(HeadlessHost.Log, turnsBack);
+		Assert.True(Near(crab.transform, puzzle.offMeshLink.startTransform.position, 0.5f));
+
+		// Chased onto a link of another name, it turns back there too.
+		from = crab.transform.position;
+		var ladder = Add<OffMeshLink>(Obj("Ladder", from + Vector3.forward * 4));
+		ladder.startTransform = ladder.transform;
+		ladder.endTransform = Obj("LadderTop", from + Vector3.forward * 8).transform;
+		Body("Player", "Player", from - Vector3.forward * 4);
 		HeadlessHost.Run(3);
-		Assert.InRange(crab.transform.position.z, 4, 5);
-		Assert.Contains("crab Ignores Unsuported Off Mesh Link!", HeadlessHost.Log);
+		Assert.Equal(2, HeadlessHost.Log.Count(line => line == turnsBack));
+		Assert.InRange(crab.transform.position.z - from.z, 3, 4);
 		Assert.True(puzzle.finishedCrabID == -1 && puzzle.offMeshLink.activated);
 	}
 }

@@ -263,12 +263,12 @@ public static class PuzzleTwoRig {
 	}
 
 	// J41: the crab puzzle with one crab (id 0) at the origin, the crab's scare zone (radius 5, its move collider) and hide
-	// zone (radius 1.5) round it, each telling it who came, and its link (named as given) from (0, 0, 5) to (0, 0, 12).
-	public static (CarryCrabPuzzle puzzle, CarryCrabCreature crab) CrabScene(string linkName = "CrabOffMeshLink") {
+	// zone (radius 1.5) round it, each telling it who came, and its link "CrabOffMeshLink" from (0, 0, 5) to (0, 0, 12).
+	public static (CarryCrabPuzzle puzzle, CarryCrabCreature crab) CrabScene() {
 		var go = Obj("CarryCrabPuzzle", active: false);
 		var puzzle = Add<CarryCrabPuzzle>(go);
 		puzzle.carryCrabsGroup = go.Child("CarryCrabs");
-		var link = puzzle.offMeshLink = Part<OffMeshLink>(linkName, go.transform, new Vector3(0, 0, 5));
+		var link = puzzle.offMeshLink = Part<OffMeshLink>("CrabOffMeshLink", go.transform, new Vector3(0, 0, 5));
 		link.startTransform = link.transform.gameObject.Child("LinkStart", new Vector3(0, 0, 5));
 		link.endTransform = link.transform.gameObject.Child("LinkEnd", new Vector3(0, 0, 12));
 		var crab = Part<CarryCrabCreature>("CarryCrab", puzzle.carryCrabsGroup);
