@@ -30,6 +30,11 @@ public sealed class PlayerRig {
 	public MouseCursor3D cursor;
 	public SoundManager sounds;
 	public BoxCollider ground;
+	// Added by AddMenus.
+	public CameraFade cameraFade;
+	public AudioMixerManager mixerManager;
+	public UnityEngine.Audio.AudioMixer mixer;
+	public FogOfWar fogOfWar;
 
 	/// <summary>Every clip NavPlayer (and CrashingShip through PlayAnimation) plays, one second long.</summary>
 	public static readonly string[] Clips = {
@@ -214,6 +219,91 @@ public sealed class PlayerRig {
 	/// <summary>Clicks a world point as the player does: the mouse over it on the main camera, pressed for a frame and released.</summary>
 	public void Click(Vector3 worldPoint) {
 		HeadlessHost.MousePosition = mainCamera.WorldToScreenPoint(worldPoint);
+		HeadlessHost.PressMouse(0);
+		HeadlessHost.Step();
+		HeadlessHost.ReleaseMouse(0);
+		HeadlessHost.Step();
+	}
+
+	/// <summary>
+	/// Optional: the in-game GUI's menus as the world scene wires them. The in-game buttons (the quit button), the quit,
+	/// save and demo screens with their message buttons (GUI colliders in front of the GUI camera, sending to InGameGUI),
+	/// the input blocker behind them, the swipe catcher's group, and what the menus call: the camera fade (clear), the
+	/// audio mixer manager with its mixer, and the fog of war a save stores. Screens start hidden.
+	/// </summary>
+	public void AddMenus() {
+		var gui = inGameGui;
+		var root = gui.transform;
+		var fadeGo = Obj("CameraFade", active: false);
+		cameraFade = Add<CameraFade>(fadeGo);
+		cameraFade.fadeGUI = Add<GUITexture>(fadeGo);
+		cameraFade.fadeGUI.color = new Color(0, 0, 0, 0);
+		fadeGo.SetActive(true);
+		var mixerGo = Obj("AudioMixerManager", active: false);
+		mixerManager = Add<AudioMixerManager>(mixerGo);
+		mixerManager.audioMixer = mixer = HeadlessHost.Mixer("MasterMixer");
+		mixerGo.SetActive(true);
+		var fogGo = Obj("FogOfWar", active: false);
+		fogOfWar = Add<FogOfWar>(fogGo);
+		fogOfWar.renderTextureCamera = Add<Camera>(Obj("FowCamera", new Vector3(0, 50, 0), fogGo.transform));
+		fogOfWar.gameCameraGroup = gameCamera.transform;
+		fogOfWar.fowDrawObject = Obj("FowDraw", parent: fogGo.transform, active: false).transform;
+		fogOfWar.fowWorldPlane = Obj("FowPlane", parent: fogGo.transform).transform;
+		fogOfWar.renderTexture = new RenderTexture(128, 128, 0);
+		fogOfWar.loadFOW = Obj("LoadFow", parent: fogGo.transform).transform;
+		Add<Renderer>(fogOfWar.loadFOW.gameObject);
+		fogGo.SetActive(true);
+
+		gui.cameraFadeScript = cameraFade;
+		gui.fogOfWarScript = fogOfWar;
+		gui.ingameButtons = Obj("IngameButtons", parent: root).transform;
+		MenuButton("quit", new Vector3(-7, 4, 10), gui.ingameButtons);
+		var blocker = Obj("InputBlocker", parent: root, active: false);
+		blocker.transform.localPosition = new Vector3(0, 0, 12);
+		blocker.tag = "GUICollider";
+		Add<BoxCollider>(blocker).size = new Vector3(20, 12, 0.1f);
+		gui.gameCameraInputBlocker = blocker.transform;
+		gui.swipeCatcherGroup = Obj("SwipeCatcherGroup", parent: root).transform;
+		gameCamera.SwipeCatchObject.transform.SetParent(gui.swipeCatcherGroup);
+		Transform MenuScreen(string name) { return Obj(name, parent: root, active: false).transform; }
+		gui.quitConfirmScreen = MenuScreen("QuitConfirmScreen");
+		gui.quitConfirmUiGroup = MenuScreen("QuitConfirmUi");
+		MenuButton("DoQuit", new Vector3(-2, 0, 10), gui.quitConfirmUiGroup);
+		MenuButton("DoNotQuit", new Vector3(2, 0, 10), gui.quitConfirmUiGroup);
+		gui.saveConfirmScreen = MenuScreen("SaveConfirmScreen");
+		gui.saveConfirmUiGroup = MenuScreen("SaveConfirmUi");
+		var save = gui.saveConfirmUiGroup;
+		gui.saveUiText = Obj("SaveText", parent: save).transform;
+		gui.saveDoneUiText = Obj("SaveDoneText", parent: save).transform;
+		gui.confirmSaveButton = MenuButton("DoSave", new Vector3(-2, -2, 10), save).transform;
+		gui.cancelSaveButton = MenuButton("DoNotSave", new Vector3(2, -2, 10), save).transform;
+		gui.saveDoneButton = MenuButton("SaveDone", new Vector3(0, -3, 10), save).transform;
+		gui.loadingRing = Obj("LoadingRing", parent: save).transform;
+		gui.saveConfirmScreen_demo = MenuScreen("DemoSaveScreen");
+		gui.saveConfirmUiGroup_demo = MenuScreen("DemoSaveUi");
+		gui.demoDoneScreen_demo = MenuScreen("DemoDoneScreen");
+		gui.demoDoneUiGroup_demo = MenuScreen("DemoDoneUi");
+		gui.allMenuScreens = new[] { gui.quitConfirmScreen, gui.quitConfirmUiGroup, gui.saveConfirmScreen, gui.saveConfirmUiGroup,
+			gui.saveConfirmScreen_demo, gui.saveConfirmUiGroup_demo, gui.demoDoneScreen_demo, gui.demoDoneUiGroup_demo };
+	}
+
+	MessageButtonBehavior MenuButton(string message, Vector3 localPosition, Transform parent) {
+		var go = Obj(message + "Button", parent: parent, active: false);
+		go.transform.localPosition = localPosition;
+		go.tag = "GUICollider";
+		Add<BoxCollider>(go).size = new Vector3(1.5f, 0.8f, 0.5f);
+		var button = Add<MessageButtonBehavior>(go);
+		button.GUICamera = guiCamera;
+		button.sentMessage = message;
+		button.receiverObject = inGameGui.gameObject;
+		go.SetActive(true);
+		return button;
+	}
+
+	/// <summary>Clicks the menu button that sends message, as the player does: the mouse over it on the GUI camera, pressed and released.</summary>
+	public void PressButton(string message) {
+		var button = System.Array.Find(Object.FindObjectsOfType<MessageButtonBehavior>(), b => b.sentMessage == message);
+		HeadlessHost.MousePosition = guiCamera.WorldToScreenPoint(button.transform.position);
 		HeadlessHost.PressMouse(0);
 		HeadlessHost.Step();
 		HeadlessHost.ReleaseMouse(0);
