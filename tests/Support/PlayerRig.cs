@@ -32,14 +32,16 @@ public sealed class PlayerRig {
 	public MouseCursor3D cursor;
 	public SoundManager sounds;
 	public BoxCollider ground;
+	public StickItem stick;
+	public Protopack protopack;
+	public SeedBag seedBag;
 	// Added by AddMenus.
 	public CameraFade cameraFade;
 	public AudioMixerManager mixerManager;
 	public UnityEngine.Audio.AudioMixer mixer;
 	public FogOfWar fogOfWar;
-	public StickItem stick;
-	public Protopack protopack;
-	public SeedBag seedBag;
+	// Added by AddItemButton.
+	public ItemButton itemButton;
 
 	/// <summary>Every clip NavPlayer (and CrashingShip through PlayAnimation) plays, one second long.</summary>
 	public static readonly string[] Clips = {
@@ -370,6 +372,25 @@ public sealed class PlayerRig {
 		return button;
 	}
 
+	/// <summary>
+	/// Optional: the item button in the in-game GUI's item button group (shown once the player has the stick): the switch
+	/// panel with hand and stick art, its pointing circle and its highlight ("Select").
+	/// </summary>
+	public void AddItemButton() {
+		var go = Obj("ItemButton", parent: inGameGui.itemButtonGroupTransform, active: false);
+		itemButton = inGameGui.itemButtonScript = Add<ItemButton>(go);
+		itemButton.navPlayerScript = player;
+		itemButton.switchTransform = Obj("Switch", parent: go.transform).transform;
+		itemButton.handArtTransform = Obj("HandArt", parent: itemButton.switchTransform).transform;
+		itemButton.stickArtTransform = Obj("StickArt", parent: itemButton.switchTransform).transform;
+		itemButton.downAnimationCurve = new AnimationCurve();
+		itemButton.upAnimationCurve = new AnimationCurve();
+		itemButton.pointingCircleLookAtTarget = Obj("PointingTarget", new Vector3(0, 5, 0), go.transform).transform;
+		itemButton.buttonPointingCircleTransform = Obj("PointingCircle", parent: go.transform).transform;
+		itemButton.highlightItemButton = Anim(Obj("Highlight", parent: go.transform, active: false), "Select");
+		go.SetActive(true);
+	}
+
 	/// <summary>Clicks the menu button that sends message, as the player does: the mouse over it on the GUI camera, pressed and released.</summary>
 	public void PressButton(string message) {
 		var button = System.Array.Find(Object.FindObjectsOfType<MessageButtonBehavior>(), b => b.sentMessage == message);
@@ -398,4 +419,9 @@ public sealed class MessageLog : MonoBehaviour {
 	void PuzzleProgress(int value) { got.Add("PuzzleProgress " + value); }
 	void Damage(int value) { got.Add("Damage " + value); }
 	void HitByStick(Transform player) { got.Add("HitByStick"); }
+	void StartCinematicCamera(int value) { got.Add("StartCinematicCamera " + value); }
+	void GotObject(GameObject value) { got.Add("GotObject " + value.name); }
+	void GotPosition(Vector3 value) { got.Add("GotPosition " + value); }
+	void Ping() { got.Add("Ping"); }
+	void PlayStinger(int value) { got.Add("PlayStinger " + value); }
 }
