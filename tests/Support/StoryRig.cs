@@ -1,23 +1,19 @@
+using System.Linq;
 using UnityEngine;
 using static GameTest;
 
 /// <summary>
-/// The story's world objects as the world scene wires them around a PlayerRig (with its menus): the world music (a
-/// crash-site track and a wake-up stinger on the menus' mixer), the colour overlay (standard and shipCrash sets), the
-/// crash intro's cinematic camera node, stinger node and crashing ship with its crash site, the crash-site music trigger
-/// around the player, and SceneStartLoad. The start menu's music manager is built by MenuMusic.
+/// The story's objects as the scenes wire them around a PlayerRig: the world (music, colour overlay, the crash intro and
+/// SceneStartLoad), the start menu's music, the broken ship, the world credits and the credits scene.
 /// </summary>
 public sealed class StoryRig {
 	public PlayerRig rig;
-	public SaveLoadManager saves;
 	public WorldMusicManager music;
 	public WorldColorOverlay overlay;
 	public CinematicCamera cinematic;
 	public Transform cinematicAngle;
-	public MusicStingerNode stinger;
 	public CrashingShip crash;
 	public GameObject crashSiteMusicTrigger;
-	public SceneStartLoad sceneStart;
 
 	public static readonly Color StandardSky = Color.white, CrashSky = Color.red;
 
@@ -35,21 +31,19 @@ public sealed class StoryRig {
 		return manager;
 	}
 
-	/// <summary>The world around rig; newGame is what the start menu leaves in SaveLoadManager (a new game or a continued one).</summary>
+	/// <summary>
+	/// The world around rig (menus added): SoundRig's music with a crash-site track and a wake-up stinger, the overlay's
+	/// standard and shipCrash sets, the crash cinematic, stinger node and crash site, the crash-site music trigger around
+	/// the player and SceneStartLoad. newGame is what the start menu leaves in SaveLoadManager.
+	/// </summary>
 	public static StoryRig World(PlayerRig rig, bool newGame) {
 		if (rig.cameraFade == null) rig.AddMenus();
 		var w = new StoryRig { rig = rig };
-		w.saves = Singleton<SaveLoadManager>.Instance;
-		w.saves.startNewGameSequence = newGame;
-
-		var musicGo = Obj("WorldMusicManager", active: false);
-		w.music = Add<WorldMusicManager>(musicGo);
-		w.music.audioSource = new[] { Add<AudioSource>(Obj("Music0", parent: musicGo.transform)), Add<AudioSource>(Obj("Music1", parent: musicGo.transform)) };
-		w.music.musicTypes = new[] { new WorldMusicManager.MusicTypeClass { musicType = WorldMusicManager.MusicType.crashSite, musicAudioClip = Clip("CrashSite", 60) } };
-		w.music.musicAudioMixer = rig.mixer;
-		w.music.stingerAudioSource = Add<AudioSource>(Obj("Stinger", parent: musicGo.transform));
+		Singleton<SaveLoadManager>.Instance.startNewGameSequence = newGame;
+		w.music = SoundRig.Music();
+		w.music.musicTypes = w.music.musicTypes.Append(
+			new WorldMusicManager.MusicTypeClass { musicType = WorldMusicManager.MusicType.crashSite, musicAudioClip = SoundRig.Track("CrashSite") }).ToArray();
 		w.music.stingerTypes = new[] { new WorldMusicManager.StingerTypeClass { stingerType = WorldMusicManager.StingerType.wakeUp, stingerAudioClip = Clip("WakeUpStinger", 2), stingerLength = 2 } };
-		musicGo.SetActive(true);
 
 		var overlayGo = Obj("WorldColorOverlay", active: false);
 		w.overlay = Add<WorldColorOverlay>(overlayGo);
@@ -61,19 +55,8 @@ public sealed class StoryRig {
 		overlayGo.SetActive(true);
 
 		// One angle over the crash site, reached in 2 s and held 1 s; then 2 s back to the player.
-		var cinematicGo = Obj("CrashCinematic", active: false);
-		w.cinematic = Add<CinematicCamera>(cinematicGo);
-		w.cinematic.playerCameraGroup = rig.gameCamera.gameObject;
-		w.cinematicAngle = Obj("CrashAngle", new Vector3(60, 10, -200)).transform;
-		w.cinematicAngle.localScale = new Vector3(30, 1, 1);
-		w.cinematic.cameraTransforms = new[] { new CameraAnglesType { camera = w.cinematicAngle, panTime = 2, endDelay = 1 } };
-		w.cinematic.cameraShakes = new CameraShakeType[0];
-		cinematicGo.SetActive(true);
-
-		var stingerGo = Obj("WakeUpStingerNode", active: false);
-		w.stinger = Add<MusicStingerNode>(stingerGo);
-		w.stinger.stingerTypeToPlay = WorldMusicManager.StingerType.wakeUp;
-		stingerGo.SetActive(true);
+		w.cinematic = CameraRig.Cinematic(rig, new CameraShakeType[0], CameraRig.Angle(new Vector3(60, 10, -200), 0, 30, 0, 2, 1));
+		w.cinematicAngle = w.cinematic.cameraTransforms[0].camera;
 
 		// The crash site: the ship (a 3 s crash), rock wall, crater and grounds; the regular ground shows until the crash.
 		var crashGo = Obj("CrashingShip", new Vector3(80, 0, -220), active: false);
@@ -88,9 +71,10 @@ public sealed class StoryRig {
 		c.regularGroundGroup = Obj("RegularGround", parent: t).transform;
 		c.navPlayerScript = rig.player;
 		c.cinematicCameraScript = w.cinematic;
-		c.cinemaCameraNodeObject = cinematicGo;
+		c.cinemaCameraNodeObject = w.cinematic.gameObject;
 		c.cinemaNodeSendMesage = "StartCinematicCamera";
-		c.musicStingerNode = stingerGo;
+		c.musicStingerNode = Obj("WakeUpStingerNode");
+		Add<MusicStingerNode>(c.musicStingerNode).stingerTypeToPlay = WorldMusicManager.StingerType.wakeUp;
 		c.cameraFadeScript = rig.cameraFade;
 		c.inGameGuiScript = rig.inGameGui;
 		c.playerFireFlyCollider = Obj("PlayerFireFlyCollider", parent: rig.playerObject.transform, active: false).transform;
@@ -109,18 +93,107 @@ public sealed class StoryRig {
 		box.size = new Vector3(40, 10, 40);
 		Add<MusicCrossfadeTrigger>(trigger).musicType = WorldMusicManager.MusicType.crashSite;
 
-		var startGo = Obj("SceneStartLoad", active: false);
-		w.sceneStart = Add<SceneStartLoad>(startGo);
-		w.sceneStart.crashingShipScript = c;
-		w.sceneStart.crashSiteMusicTriggerTransform = trigger.transform;
-		startGo.SetActive(true);
+		var start = Add<SceneStartLoad>(Obj("SceneStartLoad"));
+		start.crashingShipScript = c;
+		start.crashSiteMusicTriggerTransform = trigger.transform;
 		return w;
 	}
 
 	/// <summary>The world music source now playing clip, or null.</summary>
 	public AudioSource Playing(string clip) {
-		return System.Array.Find(music.audioSource, s => s.isPlaying && s.clip != null && s.clip.name == clip);
+		return music.audioSource.FirstOrDefault(s => s.isPlaying && s.clip != null && s.clip.name == clip);
 	}
 
 	public Color Sky { get { return overlay.skyPlaneRenderer.material.GetColor("_GradientColor"); } }
+
+	/// <summary>
+	/// The broken ship (saved as "broken-ship"): static parts showing, moving ones hidden (FixStart 2 s), ladder link and
+	/// entry collider off, the gas sound, the player's hiding spot and the world credits it starts.
+	/// </summary>
+	public static BrokenShip Ship(PlayerRig rig, GameFinishedWorldCredits credits = null) {
+		var go = Obj("BrokenShip", new Vector3(0, 0, 30), active: false);
+		var ship = Add<BrokenShip>(go);
+		var t = go.transform;
+		ship.staticShip = Obj("StaticShip", parent: t);
+		ship.ship = Anim(Obj("Ship", parent: t), "FixStart:2", "FixHatchOpen", "FixHatchClose", "FixFlyAwayStart").gameObject;
+		ship.staticTube = Obj("StaticTube", parent: t);
+		ship.tube = Anim(Obj("Tube", parent: t), "DetachTube").gameObject;
+		ship.staticConstruction = Obj("StaticConstruction", parent: t);
+		ship.construction = Anim(Obj("Construction", parent: t), "FallApart").gameObject;
+		ship.bottomSteamPS = Particles("BottomSteam", t);
+		ship.bottomDustPS = Particles("BottomDust", t);
+		ship.insideShipGroundPlane = Obj("InsideShipGround", parent: t);
+		ship.hidePlayerGroundPlane = Obj("HidePlayerGround", parent: t);
+		ship.hidePlayerTransform = Obj("HidePlayerSpot", new Vector3(0, -20, 30), t).transform;
+		ship.shipLadder = Add<OffMeshLink>(Obj("ShipLadder", parent: t));
+		ship.shipLadder.activated = false;
+		ship.enterCollider = Add<BoxCollider>(Obj("EnterCollider", parent: t));
+		ship.enterCollider.enabled = false;
+		ship.navPlayerScript = rig.player;
+		ship.cameraFadeScript = rig.cameraFade;
+		ship.worldCreditsScript = credits;
+		ship.fixGasAudioSource = Add<AudioSource>(go);
+		ship.fixGasAudioSource.clip = SoundRig.Track("FixGas");
+		ship.repairSound = Clip("Repair", 3);
+		ship.flyAwaySound = Clip("FlyAway", 5);
+		var id = Add<UniqueId>(go);
+		id.uniqueId = "broken-ship";
+		id.currentSaveType = UniqueId.saveType.ObjectScript;
+		id.listernerObject = go;
+		go.SetActive(true);
+		return ship;
+	}
+
+	/// <summary>The credits scene with its default times: the ship (material blue) rising on a linear curve, "The End", the fade.</summary>
+	public static GameCredits CreditsScene() {
+		var go = Obj("GameCredits", active: false);
+		var credits = Add<GameCredits>(go);
+		credits.ship = Obj("CreditsShip", parent: go.transform);
+		credits.shipRenderer = Add<Renderer>(credits.ship);
+		credits.shipRenderer.material.color = Color.blue;
+		credits.shipAnimationCurve = new AnimationCurve();
+		credits.shipAnimationCurve.AddKey(0, 0);
+		credits.shipAnimationCurve.AddKey(1, 1);
+		credits.cameraFadeScript = Add<CameraFade>(go);
+		credits.cameraFadeScript.fadeGUI = Add<GUITexture>(Obj("Fade", parent: go.transform));
+		credits.cameraFadeScript.fadeGUI.color = new Color(0, 0, 0, 0);
+		credits.TheEndText = Obj("TheEnd", parent: go.transform).transform;
+		go.SetActive(true);
+		return credits;
+	}
+
+	/// <summary>
+	/// The credits music (two tracks) and world credits: entry 0 jumps to A and pans to B (1 s wait, 8 s pan, 1 s hold)
+	/// with UI art, firing the egg creature's babies; entry 1 jumps to C and pans to D (6 s), then stays black 1 s.
+	/// </summary>
+	public static GameFinishedWorldCredits WorldCredits(PlayerRig rig, EggCreature egg) {
+		var musicGo = Obj("CreditsMusic", active: false);
+		var music = Add<CreditsMusic>(musicGo);
+		music.creditsMusicSource = Add<AudioSource>(musicGo);
+		music.creditsMusicClips = new[] { SoundRig.Track("Credits0"), SoundRig.Track("Credits1") };
+		musicGo.SetActive(true);
+
+		var babiesGo = Obj("CreditsEggCreatureBabies", active: false);
+		var babies = Add<CreditsEggCreatureBabies>(babiesGo);
+		babies.carryEggs = new[] { Obj("CarryEgg0", parent: babiesGo.transform).transform, Obj("CarryEgg1", parent: babiesGo.transform).transform };
+		babies.babyGroup = Obj("Babies", parent: babiesGo.transform, active: false).transform;
+		babies.babyAnimation = new[] { 0, 1, 2 }.Select(i => Anim(Obj("Baby" + i, parent: babies.babyGroup), "Scream:2")).ToArray();
+		babies.eggCreatureScript = egg;
+		babiesGo.SetActive(true);
+
+		var go = Obj("GameFinishedWorldCredits", active: false);
+		var credits = Add<GameFinishedWorldCredits>(go);
+		credits.mouseCursor3dScript = rig.cursor;
+		credits.cameraFadeScript = rig.cameraFade;
+		credits.gameCameraScript = rig.gameCamera;
+		Transform Angle(string name, Vector3 position) { return Obj(name, position, go.transform).transform; }
+		credits.ixmevikCreditSequence = new[] {
+			new GameFinishedWorldCredits.CreditsSequence { jumpToCameraTransform = Angle("A", new Vector3(100, 0, 0)), panToCameraTransform = Angle("B", new Vector3(120, 0, 0)),
+				startDelay = 1, panTime = 8, endDelay = 1, uiGroup = Add<CanvasGroup>(Obj("CreditsArt", parent: go.transform, active: false)),
+				triggerLogic = babiesGo.transform, functionName = "ActivateBabies" },
+			new GameFinishedWorldCredits.CreditsSequence { jumpToCameraTransform = Angle("C", new Vector3(0, 0, 100)), panToCameraTransform = Angle("D", new Vector3(0, 0, 120)),
+				panTime = 6, stayBlackTime = 1 } };
+		go.SetActive(true);
+		return credits;
+	}
 }
