@@ -1,0 +1,66 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>J15 (stick container, stick and item button), J16 (fuel spores, seed bag, seed collector) and J50 (grass).</summary>
+public class ItemTests : GameTest {
+
+	class Listener : MonoBehaviour {
+		public int progress;
+		void PuzzleProgress(int value) { progress += value; }
+	}
+
+	static Listener NewListener() { return Add<Listener>(Obj("Listener")); }
+
+	static void PressItemButton(PlayerRig rig) { rig.inGameGui.itemButtonScript.SendMessage("ButtonPressed", "ItemButtonPressed"); }
+
+	[Fact]
+	public void TakingTheStickFromTheOpenedContainerGivesTheItemButtonThatSwitchesHandAndStick() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		ItemRig.Items(rig);
+		var stick = rig.player.stickItemScript;
+		var button = rig.inGameGui.itemButtonScript;
+		var listener = NewListener();
+		var container = ItemRig.StickContainer(new Vector3(0, 0, 6), listener.gameObject, "stick-container");
+		HeadlessHost.Step(2);
+		container.SendMessage("OpenContainer", 1);
+		HeadlessHost.Run(4.2f);
+		Assert.True(container.fullyOpen);
+		Assert.True(container.stickKeyRenderScript.onRenderObjects[0].enabled);
+
+		// Walking up to it takes the stick: the listeners are told, the stick leaves the container for the player.
+		rig.Click(container.transform.position + new Vector3(0, 0.5f, 0));
+		Assert.True(HeadlessHost.RunUntil(() => listener.progress == 1, 3));
+		Assert.True(HeadlessHost.RunUntil(() => !container.stickTransform.gameObject.activeSelf, 4));
+		Assert.True(stick.stick.gameObject.activeSelf);
+		Assert.False(container.containsStick);
+		Assert.True(HeadlessHost.RunUntil(() => button.gameObject.activeInHierarchy, 10));
+		Assert.True(rig.infoHolder.hasStickItem);
+		Assert.Equal(stick.holsterTransform, stick.transform.parent);
+		Assert.True(HeadlessHost.RunUntil(() => button.highlightItemButton.IsPlaying("Select"), 1.5f));
+		HeadlessHost.Run(1);
+		Assert.False(button.highlightItemButton.gameObject.activeSelf);
+
+		// The item button takes the stick into the hand and puts it back.
+		PressItemButton(rig);
+		HeadlessHost.Run(1);
+		Assert.Equal(stick.handTransform, stick.transform.parent);
+		Assert.Equal(Vector3.zero, stick.transform.localPosition);
+		Assert.True(button.stickArtTransform.gameObject.activeSelf);
+		Assert.False(button.handArtTransform.gameObject.activeSelf);
+		PressItemButton(rig);
+		HeadlessHost.Run(1);
+		Assert.Equal(stick.holsterTransform, stick.transform.parent);
+		Assert.True(button.handArtTransform.gameObject.activeSelf);
+
+		// A new run restores the container open and empty.
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+		HeadlessHost.Reset(dataFolder);
+		container = ItemRig.StickContainer(new Vector3(0, 0, 6), NewListener().gameObject, "stick-container");
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		Assert.True(container.isOpen && container.fullyOpen);
+		Assert.False(container.containsStick);
+		Assert.False(container.stickTransform.gameObject.activeSelf);
+		Assert.True(container.stickKeyRenderScript.onRenderObjects[0].enabled);
+		Assert.Equal(1, container.containerAnimation["OpenContainer"].normalizedTime);
+	}
+}
