@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -62,5 +63,35 @@ public class ItemTests : GameTest {
 		Assert.False(container.stickTransform.gameObject.activeSelf);
 		Assert.True(container.stickKeyRenderScript.onRenderObjects[0].enabled);
 		Assert.Equal(1, container.containerAnimation["OpenContainer"].normalizedTime);
+	}
+
+	[Fact]
+	public void ClosedOrStillOpeningContainerKeepsItsStickAndClosingStopsTheOpening() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		ItemRig.Items(rig);
+		var listener = NewListener();
+		var container = ItemRig.StickContainer(new Vector3(0, 0, 6), listener.gameObject, "stick-container");
+		System.Func<int> refusals = () => HeadlessHost.Log.Count(l => l == "Stick Container is closed, not ready or empty");
+		HeadlessHost.Step(2);
+		rig.Click(container.transform.position + new Vector3(0, 0.5f, 0));
+		Assert.True(HeadlessHost.RunUntil(() => refusals() == 1, 3));
+
+		// Opening takes four seconds; the stick cannot be had before.
+		container.SendMessage("OpenContainer", 1);
+		HeadlessHost.Run(1);
+		rig.Click(container.transform.position + new Vector3(0, 0.5f, 0));
+		Assert.True(HeadlessHost.RunUntil(() => refusals() == 2, 1));
+		container.SendMessage("OpenContainer", -1);
+		Assert.True(container.containerAnimation.IsPlaying("CloseContainer"));
+		Assert.False(container.stickKeyRenderScript.onRenderObjects[0].enabled);
+		HeadlessHost.Run(4);
+		Assert.False(container.isOpen || container.fullyOpen);
+		Assert.Equal(0, listener.progress);
+		Assert.True(container.containsStick && container.stickTransform.gameObject.activeSelf);
+		// Closed again, the stick bobs between 0.95 and 1.45 above the container.
+		var heights = new System.Collections.Generic.List<float>();
+		for (int i = 0; i < 400; i++) { HeadlessHost.Step(); heights.Add(container.StickParentTransform.localPosition.y); }
+		Assert.InRange(heights.Min(), 0.95f, 1f);
+		Assert.InRange(heights.Max(), 1.4f, 1.45f);
 	}
 }
