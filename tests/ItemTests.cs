@@ -94,4 +94,35 @@ public class ItemTests : GameTest {
 		Assert.InRange(heights.Min(), 0.95f, 1f);
 		Assert.InRange(heights.Max(), 1.4f, 1.45f);
 	}
+
+	static FuelSporeShell[] Shells() { return Object.FindObjectsOfType<FuelSporeShell>(); }
+
+	[Fact]
+	public void FlowerGrowsAShellWhoseSporeFliesIntoTheBagWhenThePlayerTouchesIt() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		ItemRig.Items(rig);
+		ItemRig.SporeAssets();
+		var flower = ItemRig.Flower(new Vector3(0, 0, 6));
+		HeadlessHost.Step(2);
+		rig.player.HasSeedBag(true);
+		HeadlessHost.Run(5.5f);
+		var shell = Assert.Single(Shells());
+		Assert.Equal(flower.transform.position + new Vector3(0, 0.1f, 0), shell.transform.position);
+		Assert.Equal(Vector3.one, shell.graphicsGroup.localScale);
+		Assert.True(shell.GetComponent<Collider>().enabled);
+
+		rig.Click(shell.transform.position);
+		Assert.True(HeadlessHost.RunUntil(() => Object.FindObjectsOfType<FuelSpore>().Length == 1, 3));
+		HeadlessHost.Run(2);
+		Assert.True(rig.player.seedBagScript.seedsInBag[0].gameObject.activeSelf);
+		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
+		Assert.Equal(1, Steamworks.SteamUserStats.Stats["fuel"]);
+		HeadlessHost.Run(3);
+		Assert.Empty(Object.FindObjectsOfType<FuelSpore>());
+
+		// The opened shell breaks up and goes; the flower then grows a new one.
+		rig.Click(Vector3.zero);
+		Assert.True(HeadlessHost.RunUntil(() => Shells().Length == 0, 6));
+		Assert.True(HeadlessHost.RunUntil(() => Shells().Length == 1, 4.5f));
+	}
 }
