@@ -125,4 +125,44 @@ public class ItemTests : GameTest {
 		Assert.True(HeadlessHost.RunUntil(() => Shells().Length == 0, 6));
 		Assert.True(HeadlessHost.RunUntil(() => Shells().Length == 1, 4.5f));
 	}
+
+	[Fact]
+	public void WithoutTheBagSporesFollowThePlayerToACollectorThatCountsToItsTargetAndSavesIt() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		ItemRig.Items(rig);
+		ItemRig.SporeAssets();
+		var listener = NewListener();
+		var collector = ItemRig.Collector(new Vector3(-3, 0, 0), 2, listener.gameObject, "collector");
+		ItemRig.Flower(new Vector3(3, 0, 0));
+		ItemRig.Flower(new Vector3(3, 0, 3));
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		HeadlessHost.Run(5.5f);
+		var shells = Shells();
+		Assert.Equal(2, shells.Length);
+		Assert.False(collector.seedEnergy.gameObject.activeSelf);
+
+		foreach (var shell in shells) {
+			int before = collector.numberOfseedsCollected;
+			rig.Click(shell.transform.position);
+			Assert.True(HeadlessHost.RunUntil(() => Object.FindObjectsOfType<FuelSpore>().Length == 1, 3));
+			rig.Click(collector.transform.position + new Vector3(0, 0.5f, 0));
+			Assert.True(HeadlessHost.RunUntil(() => collector.numberOfseedsCollected == before + 1, 5));
+			Assert.True(HeadlessHost.RunUntil(() => Object.FindObjectsOfType<FuelSpore>().Length == 0, 4));
+			Assert.Equal(before == 0 ? 0 : 1, listener.progress);
+		}
+		HeadlessHost.Run(3);
+		Assert.Equal(Vector3.one, collector.seedEnergy.localScale);
+		Assert.True(collector.antennaLight.gameObject.activeSelf);
+		Assert.Equal(0, rig.infoHolder.numberOfFuelSeeds);
+
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+		HeadlessHost.Reset(dataFolder);
+		listener = NewListener();
+		collector = ItemRig.Collector(new Vector3(-3, 0, 0), 2, listener.gameObject, "collector");
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		Assert.Equal(2, collector.numberOfseedsCollected);
+		Assert.True(collector.puzzleDone);
+		Assert.Equal(1, listener.progress);
+		Assert.Equal(1, collector.collectorAnimation["AllCollected"].normalizedTime);
+	}
 }
