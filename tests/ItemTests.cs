@@ -165,4 +165,33 @@ public class ItemTests : GameTest {
 		Assert.Equal(1, listener.progress);
 		Assert.Equal(1, collector.collectorAnimation["AllCollected"].normalizedTime);
 	}
+
+	[Fact]
+	public void UnloadingTheBagAtACollectorAddsOnlyWhatItStillNeeds() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		ItemRig.Items(rig);
+		var listener = NewListener();
+		var collector = ItemRig.Collector(new Vector3(0, 0, 6), 2, listener.gameObject, "collector");
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		HeadlessHost.Step(2);
+		var bag = rig.player.seedBagScript;
+		rig.player.HasSeedBag(true);
+		for (int i = 0; i < 3; i++) rig.player.AddFuelSeed();
+		Assert.All(bag.seedsInBag, seed => Assert.True(seed.gameObject.activeSelf));
+		Assert.Equal(3, Steamworks.SteamUserStats.Stats["fuel"]);
+
+		rig.Click(collector.transform.position + new Vector3(0, 0.5f, 0));
+		Assert.True(HeadlessHost.RunUntil(() => collector.numberOfseedsCollected == 2, 4));
+		Assert.True(collector.puzzleDone);
+		Assert.Equal(1, listener.progress);
+		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
+		Assert.Equal(new[] { true, false, false }, bag.seedsInBag.Select(seed => seed.gameObject.activeSelf));
+		HeadlessHost.Run(4);
+
+		// Full, it takes no more.
+		rig.Click(collector.transform.position + new Vector3(0, 0.5f, 0));
+		Assert.True(HeadlessHost.RunUntil(() => HeadlessHost.Log.Contains("Player has no seeds collected or the collector is full"), 2));
+		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
+		Assert.Equal(2, collector.numberOfseedsCollected);
+	}
 }
