@@ -135,7 +135,7 @@ public class ItemTests : GameTest {
 		var collector = ItemRig.Collector(new Vector3(-3, 0, 0), 2, listener.gameObject, "collector");
 		ItemRig.Flower(new Vector3(3, 0, 0));
 		ItemRig.Flower(new Vector3(3, 0, 3));
-		Singleton<SaveLoadManager>.Instance.LoadGame();
+		ItemRig.Load(rig);
 		HeadlessHost.Run(5.5f);
 		var shells = Shells();
 		Assert.Equal(2, shells.Length);
@@ -172,8 +172,7 @@ public class ItemTests : GameTest {
 		ItemRig.Items(rig);
 		var listener = NewListener();
 		var collector = ItemRig.Collector(new Vector3(0, 0, 6), 2, listener.gameObject, "collector");
-		Singleton<SaveLoadManager>.Instance.LoadGame();
-		HeadlessHost.Step(2);
+		ItemRig.Load(rig);
 		var bag = rig.player.seedBagScript;
 		rig.player.HasSeedBag(true);
 		for (int i = 0; i < 3; i++) rig.player.AddFuelSeed();
@@ -193,5 +192,55 @@ public class ItemTests : GameTest {
 		Assert.True(HeadlessHost.RunUntil(() => HeadlessHost.Log.Contains("Player has no seeds collected or the collector is full"), 2));
 		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
 		Assert.Equal(2, collector.numberOfseedsCollected);
+	}
+
+	[Fact]
+	public void GrassSwaysAwayFromThePassingPlayerWithASoundPitchedAndLoudByItsSpeed() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		ItemRig.Items(rig);
+		var swaySound = HeadlessHost.Sound("Sway", 1);
+		var grass = ItemRig.Grass(new Vector3(0, 0, 5), swaySound);
+		ItemRig.Load(rig);
+		rig.Click(new Vector3(0, 0, 10));
+		Assert.True(HeadlessHost.RunUntil(() => Quaternion.Angle(grass.grassObject.transform.localRotation, Quaternion.identity) > 1, 1));
+		Assert.Equal(rig.playerObject.transform.position.z, grass.waveDirectionTransform.position.z, 1);
+		// Running at full speed (10) the sway sounds at full volume and half pitch.
+		var source = Object.FindObjectsOfType<AudioSource>().Single(s => s.clip == swaySound);
+		Assert.Equal(1f, source.volume, 3);
+		Assert.Equal(0.5f, source.pitch, 3);
+		HeadlessHost.Run(2.1f);
+		Assert.Equal(Quaternion.identity, grass.grassObject.transform.localRotation);
+	}
+
+	[Fact]
+	public void GrassCutByTheStickShowsItsStubSometimesDropsASporeShellAndRegrows() {
+		var rig = PlayerRig.Build(Vector3.zero);
+		ItemRig.Items(rig);
+		ItemRig.SporeAssets();
+		var tufts = Enumerable.Range(0, 24).Select(i => ItemRig.Grass(new Vector3(0, 0, 3 + i), HeadlessHost.Sound("Sway", 1))).ToArray();
+		HeadlessHost.Step(2);
+		rig.player.HasStickItem(true);
+		PressItemButton(rig);
+		HeadlessHost.Run(0.5f);
+		rig.Click(new Vector3(0, 0, 28));
+		Assert.True(HeadlessHost.RunUntil(() => !tufts[0].GetComponent<Collider>().enabled, 1));
+		Assert.True(rig.animation.IsPlaying("Swing1Item"));
+		HeadlessHost.Run(3.5f);
+		foreach (var grass in tufts) {
+			Assert.False(grass.grassObject.activeSelf);
+			Assert.True(grass.cutGrassObject.activeSelf);
+			Assert.True(new Vector3(0.35f, 0.35f, 0.35f) == grass.blobShadowTransform.localScale);
+			Assert.False(grass.GetComponent<Collider>().enabled);
+		}
+		Assert.InRange(Shells().Length, 4, 12);
+
+		HeadlessHost.Run(21);
+		foreach (var grass in tufts) {
+			Assert.True(grass.grassObject.activeSelf);
+			Assert.False(grass.cutGrassObject.activeSelf);
+			Assert.True(grass.cutGrassObject.transform.localScale == grass.grassObject.transform.localScale);
+			Assert.True(Vector3.one == grass.blobShadowTransform.localScale);
+			Assert.True(grass.GetComponent<Collider>().enabled);
+		}
 	}
 }

@@ -78,6 +78,17 @@ public static class ItemRig {
 		}
 	}
 
+	/// <summary>
+	/// The world's first frames: the slot is loaded (OnDeserialized reaches every saved object) and the 3D sounds, muted
+	/// by PlayerInfoHolder until it has restored the player, are unmuted as it does (a rig whose holder is not saved never
+	/// gets there). Give the player items after this.
+	/// </summary>
+	public static void Load(PlayerRig rig) {
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		HeadlessHost.Step(4);
+		rig.sounds.Mute3DSounds(false);
+	}
+
 	/// <summary>The stick container holding the stick, closed; taking the stick tells listener "PuzzleProgress" 1.</summary>
 	public static StickContainer StickContainer(Vector3 position, GameObject listener, string id) {
 		var go = Obj("StickContainer", position, active: false);
