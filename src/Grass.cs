@@ -109,7 +109,7 @@ public class Grass : MonoBehaviour {
 		// goes above 0.5.
 		float volume = Mathf.Clamp(playerInfo.playerSpeed / 10f, 0.4f, 1f);
 		float pitch = Mathf.Clamp(playerInfo.playerSpeed / 10f / 2f, 0.01f, 0.5f);
-		SoundManager.instance.PlayRandom3DSound(transform.position, swaySounds, volume, pitch, SoundManager.AudioMixerGroupType.fxSounds);
+		SoundManager.instance.PlayRandom3DSound(transform.position, swaySounds, pitch, volume, SoundManager.AudioMixerGroupType.fxSounds);
 	}
 
 	IEnumerator SwayCoroutine(float playerSpeed) {
