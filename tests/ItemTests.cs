@@ -167,6 +167,29 @@ public class ItemTests : GameTest {
 	}
 
 	[Fact]
+	public void AHalfFilledCollectorComesBackWithItsCountAndBar() {
+		var listener = NewListener();
+		var collector = ItemRig.Collector(Vector3.zero, 3, listener.gameObject, "collector");
+		Sounds();
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		collector.AddSeed();
+		Singleton<SaveLoadManager>.Instance.SaveGame();
+
+		HeadlessHost.Reset(dataFolder);
+		Sounds();
+		listener = NewListener();
+		collector = ItemRig.Collector(Vector3.zero, 3, listener.gameObject, "collector");
+		Singleton<SaveLoadManager>.Instance.LoadGame();
+		Assert.Equal(1, collector.numberOfseedsCollected);
+		Assert.False(collector.puzzleDone);
+		Assert.True(collector.seedEnergy.gameObject.activeSelf);
+		Assert.Equal(1f / 3, collector.seedEnergy.localScale.y, 3);
+		Assert.True(collector.suckPS.isPlaying);
+		Assert.False(collector.antennaLight.gameObject.activeSelf);
+		Assert.Equal(0, listener.progress);
+	}
+
+	[Fact]
 	public void UnloadingTheBagAtACollectorAddsOnlyWhatItStillNeeds() {
 		var rig = PlayerRig.Build(Vector3.zero);
 		ItemRig.Items(rig);
