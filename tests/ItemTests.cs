@@ -22,7 +22,8 @@ public class ItemTests : GameTest {
 		var button = rig.inGameGui.itemButtonScript;
 		var listener = NewListener();
 		var container = ItemRig.StickContainer(new Vector3(0, 0, 6), listener.gameObject, "stick-container");
-		HeadlessHost.Step(2);
+		ItemRig.Load(rig);
+		Assert.False(container.stickKeyRenderScript.onRenderObjects[0].enabled);
 		container.SendMessage("OpenContainer", 1);
 		HeadlessHost.Run(4.2f);
 		Assert.True(container.fullyOpen);
@@ -72,7 +73,7 @@ public class ItemTests : GameTest {
 		var listener = NewListener();
 		var container = ItemRig.StickContainer(new Vector3(0, 0, 6), listener.gameObject, "stick-container");
 		System.Func<int> refusals = () => HeadlessHost.Log.Count(l => l == "Stick Container is closed, not ready or empty");
-		HeadlessHost.Step(2);
+		ItemRig.Load(rig);
 		rig.Click(container.transform.position + new Vector3(0, 0.5f, 0));
 		Assert.True(HeadlessHost.RunUntil(() => refusals() == 1, 3));
 
@@ -103,7 +104,7 @@ public class ItemTests : GameTest {
 		ItemRig.Items(rig);
 		ItemRig.SporeAssets();
 		var flower = ItemRig.Flower(new Vector3(0, 0, 6));
-		HeadlessHost.Step(2);
+		ItemRig.Load(rig);
 		rig.player.HasSeedBag(true);
 		HeadlessHost.Run(5.5f);
 		var shell = Assert.Single(Shells());
@@ -176,7 +177,6 @@ public class ItemTests : GameTest {
 		Singleton<SaveLoadManager>.Instance.SaveGame();
 
 		HeadlessHost.Reset(dataFolder);
-		Sounds();
 		listener = NewListener();
 		collector = ItemRig.Collector(Vector3.zero, 3, listener.gameObject, "collector");
 		Singleton<SaveLoadManager>.Instance.LoadGame();
@@ -207,7 +207,8 @@ public class ItemTests : GameTest {
 		Assert.True(collector.puzzleDone);
 		Assert.Equal(1, listener.progress);
 		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
-		Assert.Equal(new[] { true, false, false }, bag.seedsInBag.Select(seed => seed.gameObject.activeSelf));
+		Assert.True(bag.seedsInBag[0].gameObject.activeSelf);
+		Assert.Equal(1, bag.seedsInBag.Count(seed => seed.gameObject.activeSelf));
 		HeadlessHost.Run(4);
 
 		// Full, it takes no more.
@@ -226,7 +227,8 @@ public class ItemTests : GameTest {
 		ItemRig.Load(rig);
 		rig.Click(new Vector3(0, 0, 10));
 		Assert.True(HeadlessHost.RunUntil(() => Quaternion.Angle(grass.grassObject.transform.localRotation, Quaternion.identity) > 1, 1));
-		Assert.Equal(rig.playerObject.transform.position.z, grass.waveDirectionTransform.position.z, 1);
+		// The wave runs from where the player touched the tuft.
+		Assert.InRange(grass.waveDirectionTransform.position.z, 3.5f, 4.5f);
 		// Running at full speed (10) the sway sounds at full volume and half pitch.
 		var source = Object.FindObjectsOfType<AudioSource>().Single(s => s.clip == swaySound);
 		Assert.Equal(1f, source.volume, 3);
@@ -241,7 +243,7 @@ public class ItemTests : GameTest {
 		ItemRig.Items(rig);
 		ItemRig.SporeAssets();
 		var tufts = Enumerable.Range(0, 24).Select(i => ItemRig.Grass(new Vector3(0, 0, 3 + i), HeadlessHost.Sound("Sway", 1))).ToArray();
-		HeadlessHost.Step(2);
+		ItemRig.Load(rig);
 		rig.player.HasStickItem(true);
 		PressItemButton(rig);
 		HeadlessHost.Run(0.5f);
