@@ -5,12 +5,7 @@ using Xunit;
 /// <summary>J15 (stick container, stick and item button), J16 (fuel spores, seed bag, seed collector) and J50 (grass).</summary>
 public class ItemTests : GameTest {
 
-	class Listener : MonoBehaviour {
-		public int progress;
-		void PuzzleProgress(int value) { progress += value; }
-	}
-
-	static Listener NewListener() { return Add<Listener>(Obj("Listener")); }
+	static MessageLog NewListener() { return Add<MessageLog>(Obj("Listener")); }
 
 	static void PressItemButton(PlayerRig rig) { rig.inGameGui.itemButtonScript.SendMessage("ButtonPressed", "ItemButtonPressed"); }
 
@@ -22,7 +17,7 @@ public class ItemTests : GameTest {
 		var button = rig.inGameGui.itemButtonScript;
 		var listener = NewListener();
 		var container = ItemRig.StickContainer(new Vector3(0, 0, 6), listener.gameObject, "stick-container");
-		ItemRig.Load(rig);
+		rig.Load();
 		Assert.False(container.stickKeyRenderScript.onRenderObjects[0].enabled);
 		container.SendMessage("OpenContainer", 1);
 		HeadlessHost.Run(4.2f);
@@ -31,7 +26,7 @@ public class ItemTests : GameTest {
 
 		// Walking up to it takes the stick: the listeners are told, the stick leaves the container for the player.
 		rig.Click(container.transform.position + new Vector3(0, 0.5f, 0));
-		Assert.True(HeadlessHost.RunUntil(() => listener.progress == 1, 3));
+		Assert.True(HeadlessHost.RunUntil(() => listener.got.Count == 1, 3));
 		Assert.True(HeadlessHost.RunUntil(() => !container.stickTransform.gameObject.activeSelf, 4));
 		Assert.True(stick.stick.gameObject.activeSelf);
 		Assert.False(container.containsStick);
@@ -39,7 +34,7 @@ public class ItemTests : GameTest {
 		Assert.True(rig.infoHolder.hasStickItem);
 		Assert.Equal(stick.holsterTransform, stick.transform.parent);
 		Assert.True(HeadlessHost.RunUntil(() => button.highlightItemButton.IsPlaying("Select"), 1.5f));
-		HeadlessHost.Run(1);
+		HeadlessHost.Run(1.2f);
 		Assert.False(button.highlightItemButton.gameObject.activeSelf);
 
 		// The item button takes the stick into the hand and puts it back.
@@ -73,7 +68,7 @@ public class ItemTests : GameTest {
 		var listener = NewListener();
 		var container = ItemRig.StickContainer(new Vector3(0, 0, 6), listener.gameObject, "stick-container");
 		System.Func<int> refusals = () => HeadlessHost.Log.Count(l => l == "Stick Container is closed, not ready or empty");
-		ItemRig.Load(rig);
+		rig.Load();
 		rig.Click(container.transform.position + new Vector3(0, 0.5f, 0));
 		Assert.True(HeadlessHost.RunUntil(() => refusals() == 1, 3));
 
@@ -87,7 +82,7 @@ public class ItemTests : GameTest {
 		Assert.False(container.stickKeyRenderScript.onRenderObjects[0].enabled);
 		HeadlessHost.Run(4);
 		Assert.False(container.isOpen || container.fullyOpen);
-		Assert.Equal(0, listener.progress);
+		Assert.Empty(listener.got);
 		Assert.True(container.containsStick && container.stickTransform.gameObject.activeSelf);
 		// Closed again, the stick bobs between 0.95 and 1.45 above the container.
 		var heights = new System.Collections.Generic.List<float>();
@@ -104,7 +99,7 @@ public class ItemTests : GameTest {
 		ItemRig.Items(rig);
 		ItemRig.SporeAssets();
 		var flower = ItemRig.Flower(new Vector3(0, 0, 6));
-		ItemRig.Load(rig);
+		rig.Load();
 		rig.player.HasSeedBag(true);
 		HeadlessHost.Run(5.5f);
 		var shell = Assert.Single(Shells());
@@ -136,7 +131,7 @@ public class ItemTests : GameTest {
 		var collector = ItemRig.Collector(new Vector3(-3, 0, 0), 2, listener.gameObject, "collector");
 		ItemRig.Flower(new Vector3(3, 0, 0));
 		ItemRig.Flower(new Vector3(3, 0, 3));
-		ItemRig.Load(rig);
+		rig.Load();
 		HeadlessHost.Run(5.5f);
 		var shells = Shells();
 		Assert.Equal(2, shells.Length);
@@ -149,7 +144,7 @@ public class ItemTests : GameTest {
 			rig.Click(collector.transform.position + new Vector3(0, 0.5f, 0));
 			Assert.True(HeadlessHost.RunUntil(() => collector.numberOfseedsCollected == before + 1, 5));
 			Assert.True(HeadlessHost.RunUntil(() => Object.FindObjectsOfType<FuelSpore>().Length == 0, 4));
-			Assert.Equal(before == 0 ? 0 : 1, listener.progress);
+			Assert.Equal(before, listener.got.Count);
 		}
 		HeadlessHost.Run(3);
 		Assert.Equal(Vector3.one, collector.seedEnergy.localScale);
@@ -163,7 +158,7 @@ public class ItemTests : GameTest {
 		Singleton<SaveLoadManager>.Instance.LoadGame();
 		Assert.Equal(2, collector.numberOfseedsCollected);
 		Assert.True(collector.puzzleDone);
-		Assert.Equal(1, listener.progress);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.got);
 		Assert.Equal(1, collector.collectorAnimation["AllCollected"].normalizedTime);
 	}
 
@@ -186,7 +181,7 @@ public class ItemTests : GameTest {
 		Assert.Equal(1f / 3, collector.seedEnergy.localScale.y, 3);
 		Assert.True(collector.suckPS.isPlaying);
 		Assert.False(collector.antennaLight.gameObject.activeSelf);
-		Assert.Equal(0, listener.progress);
+		Assert.Empty(listener.got);
 	}
 
 	[Fact]
@@ -195,7 +190,7 @@ public class ItemTests : GameTest {
 		ItemRig.Items(rig);
 		var listener = NewListener();
 		var collector = ItemRig.Collector(new Vector3(0, 0, 6), 2, listener.gameObject, "collector");
-		ItemRig.Load(rig);
+		rig.Load();
 		var bag = rig.player.seedBagScript;
 		rig.player.HasSeedBag(true);
 		for (int i = 0; i < 3; i++) rig.player.AddFuelSeed();
@@ -205,7 +200,7 @@ public class ItemTests : GameTest {
 		rig.Click(collector.transform.position + new Vector3(0, 0.5f, 0));
 		Assert.True(HeadlessHost.RunUntil(() => collector.numberOfseedsCollected == 2, 4));
 		Assert.True(collector.puzzleDone);
-		Assert.Equal(1, listener.progress);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.got);
 		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
 		Assert.True(bag.seedsInBag[0].gameObject.activeSelf);
 		Assert.Equal(1, bag.seedsInBag.Count(seed => seed.gameObject.activeSelf));
@@ -224,7 +219,7 @@ public class ItemTests : GameTest {
 		ItemRig.Items(rig);
 		var swaySound = HeadlessHost.Sound("Sway", 1);
 		var grass = ItemRig.Grass(new Vector3(0, 0, 5), swaySound);
-		ItemRig.Load(rig);
+		rig.Load();
 		rig.Click(new Vector3(0, 0, 10));
 		Assert.True(HeadlessHost.RunUntil(() => Quaternion.Angle(grass.grassObject.transform.localRotation, Quaternion.identity) > 1, 1));
 		// The wave runs from where the player touched the tuft.
@@ -243,7 +238,7 @@ public class ItemTests : GameTest {
 		ItemRig.Items(rig);
 		ItemRig.SporeAssets();
 		var tufts = Enumerable.Range(0, 24).Select(i => ItemRig.Grass(new Vector3(0, 0, 3 + i), HeadlessHost.Sound("Sway", 1))).ToArray();
-		ItemRig.Load(rig);
+		rig.Load();
 		rig.player.HasStickItem(true);
 		PressItemButton(rig);
 		HeadlessHost.Run(0.5f);

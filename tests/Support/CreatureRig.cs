@@ -170,7 +170,8 @@ public static class CreatureRig {
 		var go = Obj("FuelSpore", parent: assets.transform);
 		var spore = Add<FuelSpore>(go);
 		spore.seedTransform = Obj("Seed", parent: go.transform).transform;
-		Add<SphereCollider>(spore.seedTransform.gameObject);
+		Add<SphereCollider>(spore.seedTransform.gameObject).isTrigger = true;
+		Add<FuelSporeChildTrigger>(spore.seedTransform.gameObject).fuelSporeScript = spore;
 		spore.followTransform = Obj("Follow", parent: go.transform).transform;
 		spore.seedBallTransform = Obj("SeedBall", parent: spore.seedTransform).transform;
 		spore.seedTrail = Add<TrailRenderer>(spore.seedTransform.gameObject);

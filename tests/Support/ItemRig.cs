@@ -2,9 +2,9 @@ using UnityEngine;
 using static GameTest;
 
 /// <summary>
-/// The items as the world scene holds them: the player's stick, seed bag and item button (wired onto a PlayerRig where it
-/// has not wired them itself), the stick container, the fuel spore prefabs in the asset store, spore flowers, seed
-/// collectors and grass. Art is blank placeholders; clips and sounds have lengths.
+/// The items as the world scene holds them: what the player's item actions need beyond PlayerRig, the stick container,
+/// the fuel spore prefabs in the asset store, spore flowers, seed collectors and grass. Art is blank placeholders; clips
+/// and sounds have lengths.
 /// </summary>
 public static class ItemRig {
 	static int Layer(string name) { return LayerMask.NameToLayer(name); }
@@ -18,75 +18,15 @@ public static class ItemRig {
 		return go;
 	}
 
-	/// <summary>Saved through UniqueId under id, as the scene's objects with state are.</summary>
-	public static void Saved(GameObject go, string id) {
-		var uid = Add<UniqueId>(go);
-		uid.uniqueId = id;
-		uid.currentSaveType = UniqueId.saveType.ObjectScript;
-		uid.listernerObject = go;
-	}
-
 	/// <summary>
-	/// The stick (holstered on the back), the seed bag (on the hip), the item button in the in-game GUI's item group, and
-	/// the player's item sounds, each where the rig has none yet. Call after Build, before the first frame.
+	/// What the item jobs need on the player beyond the rig: the item button, the sounds the item actions play (grass
+	/// cut, deny) and the stick collect clip as long as the game's (the stick goes to the holster 9 s into it).
 	/// </summary>
 	public static void Items(PlayerRig rig) {
-		var p = rig.player;
-		var fx = rig.soundFx;
-		if (fx.grassCutClips.Length == 0) fx.grassCutClips = new[] { Sound("GrassCut") };
-		if (fx.voiceDenySounds.Length == 0) fx.voiceDenySounds = new[] { Sound("Deny") };
-		if (fx.takeOutStick == null) fx.takeOutStick = Sound("TakeOutStick");
-		if (fx.putBackStick == null) fx.putBackStick = Sound("PutBackStick");
-		if (fx.fuelSeedCollectClip == null) fx.fuelSeedCollectClip = Sound("SeedCollect");
-		// The collect clip is as long as the game's: the stick goes to the holster 9 s into it.
-		if (rig.animation["CollectStick"].length < 9.5f) HeadlessHost.AddClip(rig.animation, "CollectStick", 10);
-		if (p.stickItemScript == null) {
-			var back = Child("Back", rig.carryMix, new Vector3(0, 0.3f, -0.3f)).transform;
-			p.stickItemScript = Add<StickItem>(Child("StickItem", back));
-			p.stickItemScript.stick = Child("Stick", p.stickItemScript.transform, active: false).transform;
-			p.stickItemScript.handTransform = Child("RightHand", rig.carryMix, new Vector3(0.5f, 0.2f, 0)).transform;
-			p.stickItemScript.holsterTransform = back;
-		}
-		if (p.seedBagScript == null) {
-			var hip = Child("Hip", rig.carryMix, new Vector3(0, 0, -0.3f)).transform;
-			var bag = p.seedBagScript = Add<SeedBag>(Child("SeedBagItem", hip));
-			bag.seedBag = Child("SeedBag", bag.transform, active: false).transform;
-			bag.stencilLight = Child("SeedLight", bag.seedBag).transform;
-			bag.glassFlashRenderer = Add<Renderer>(Child("GlassFlash", bag.seedBag, active: false));
-			bag.seedsInBag = new Transform[3];
-			for (int i = 0; i < 3; i++) {
-				bag.seedsInBag[i] = Child("Seed" + i, bag.seedBag, active: false).transform;
-				Add<SeedInBag>(bag.seedsInBag[i].gameObject);
-			}
-			bag.handTransform = Child("LeftHand", rig.carryMix, new Vector3(-0.5f, 0.2f, 0)).transform;
-			bag.holsterTransform = hip;
-			bag.playerSoundFxScript = fx;
-		}
-		if (rig.inGameGui.itemButtonScript == null) {
-			var button = rig.inGameGui.itemButtonScript = Add<ItemButton>(Child("ItemButton", rig.inGameGui.itemButtonGroupTransform));
-			button.navPlayerScript = p;
-			button.switchTransform = Child("Switch", button.transform).transform;
-			button.handArtTransform = Child("HandArt", button.switchTransform).transform;
-			button.stickArtTransform = Child("StickArt", button.switchTransform, active: false).transform;
-			button.downAnimationCurve = Ramp();
-			button.upAnimationCurve = Ramp();
-			button.pointingCircleLookAtTarget = Child("PointAt", button.transform, new Vector3(0, 2, 0)).transform;
-			button.buttonPointingCircleTransform = Child("PointingCircle", button.transform).transform;
-			button.highlightItemButton = Anim(Child("Highlight", button.transform, active: false), "Select:0.5");
-			button.stickItemButtonSound = Sound("StickButton");
-			button.handItemButtonSound = Sound("HandButton");
-		}
-	}
-
-	/// <summary>
-	/// The world's first frames: the slot is loaded (OnDeserialized reaches every saved object) and the 3D sounds, muted
-	/// by PlayerInfoHolder until it has restored the player, are unmuted as it does (a rig whose holder is not saved never
-	/// gets there). Give the player items after this.
-	/// </summary>
-	public static void Load(PlayerRig rig) {
-		Singleton<SaveLoadManager>.Instance.LoadGame();
-		HeadlessHost.Step(4);
-		rig.sounds.Mute3DSounds(false);
+		rig.AddItemButton();
+		rig.soundFx.grassCutClips = new[] { Sound("GrassCut") };
+		rig.soundFx.voiceDenySounds = new[] { Sound("Deny") };
+		HeadlessHost.AddClip(rig.animation, "CollectStick", 10);
 	}
 
 	/// <summary>The stick container holding the stick, closed; taking the stick tells listener "PuzzleProgress" 1.</summary>
@@ -106,14 +46,14 @@ public static class ItemRig {
 		container.openSound = Sound("ContainerOpen");
 		container.closeSound = Sound("ContainerClose");
 		container.grabStickSound = Sound("GrabStick");
-		Saved(go, id);
+		PuzzleRig.Saved(go, id);
 		go.SetActive(true);
 		return container;
 	}
 
 	/// <summary>
-	/// The "FuelSporeShell" and "FuelSpore" prefabs as the asset store holds them (kept under an inactive root, so only
-	/// their copies live), and the scene's InstancesParent they are put under.
+	/// The "FuelSporeShell" prefab as the asset store holds it (kept under an inactive root, so only its copies live), with
+	/// the "FuelSpore" one (CreatureRig's) and the scene's InstancesParent they are put under.
 	/// </summary>
 	public static void SporeAssets() {
 		if (InstancesParent.instance == null) Add<InstancesParent>(Obj("Instances"));
@@ -148,22 +88,7 @@ public static class ItemRig {
 		shell.spawnFromGrassSound = Sound("ShellFromGrass");
 		HeadlessHost.RegisterAsset("FuelSporeShell", shellGo);
 
-		var sporeGo = Child("FuelSpore", assets);
-		var spore = Add<FuelSpore>(sporeGo);
-		spore.seedTransform = Child("Seed", sporeGo.transform).transform;
-		var seedCollider = Add<SphereCollider>(spore.seedTransform.gameObject);
-		seedCollider.isTrigger = true;
-		seedCollider.radius = 0.3f;
-		Add<FuelSporeChildTrigger>(spore.seedTransform.gameObject).fuelSporeScript = spore;
-		spore.seedTrail = Add<TrailRenderer>(spore.seedTransform.gameObject);
-		spore.seedBallTransform = Child("SeedBall", spore.seedTransform).transform;
-		spore.followTransform = Child("Follow", sporeGo.transform).transform;
-		spore.seedAnimCurve = Ramp();
-		spore.SporeBurstPS = Particles("SporeBurst", sporeGo.transform);
-		spore.seedAudioSource = Add<AudioSource>(sporeGo);
-		spore.seedAudioSource.clip = HeadlessHost.Sound("SporeHum", 30);
-		spore.diveIntoCapselSound = Sound("DiveIntoCapsule");
-		HeadlessHost.RegisterAsset("FuelSpore", sporeGo);
+		CreatureRig.FuelSporeAsset();
 	}
 
 	public static FuelSporeFlower Flower(Vector3 position) {
@@ -195,7 +120,7 @@ public static class ItemRig {
 		collector.allCollectedSound = Sound("AllCollected");
 		collector.seedDiveSound = Sound("SeedDive");
 		collector.suckPS = Particles("Suck", go.transform);
-		Saved(go, id);
+		PuzzleRig.Saved(go, id);
 		go.SetActive(true);
 		return collector;
 	}
