@@ -7,6 +7,7 @@ using System.Linq;
 namespace UnityEngine {
 
 	public class Component : Object {
+		internal Component() { }
 		internal GameObject owner;
 
 		public GameObject gameObject { get { return owner; } }
@@ -26,6 +27,7 @@ namespace UnityEngine {
 	}
 
 	public class Behaviour : Component {
+		internal Behaviour() { }
 		bool isEnabled = true;
 		public bool enabled {
 			get { return isEnabled; }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public sealed class GUILayoutOption { }
+	public sealed class GUILayoutOption { internal GUILayoutOption() { } }
 
 	public static class GUI {
 		internal static readonly List<string> drawn = new List<string>();

@@ -26,7 +26,7 @@ namespace UnityEngine {
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public int layer { get { return objectLayer; } set { objectLayer = value; } }
-		public string tag { get { return objectTag; } set { objectTag = value; } }
+		public string tag { get { return objectTag; } internal set { objectTag = value; } }
 		public bool isStatic { get; set; }
 		public bool activeSelf { get { return active; } }
 		internal bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }

@@ -6,6 +6,7 @@ using System.Linq;
 namespace UnityEngine {
 
 	public class Object {
+		internal Object() { }
 		string objectName = "";
 		internal bool destroyed;
 

@@ -60,7 +60,7 @@ namespace UnityEngine {
 			new Resolution { w = 1600, h = 900 }, new Resolution { w = 1920, h = 1080 } };
 		public static int width { get { return w; } }
 		public static int height { get { return h; } }
-		public static bool fullScreen { get { return full; } set { full = value; } }
+		public static bool fullScreen { get { return full; } internal set { full = value; } }
 		public static Resolution currentResolution { get { return new Resolution { w = w, h = h }; } }
 		public static Resolution[] resolutions { get { return (Resolution[])all.Clone(); } }
 		public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; full = fullscreen; }
@@ -69,7 +69,7 @@ namespace UnityEngine {
 	public static class QualitySettings {
 		internal static int vSync = 1;
 		public static int antiAliasing { get; set; }
-		public static int vSyncCount { get { return vSync; } set { vSync = value; } }
+		public static int vSyncCount { internal get { return vSync; } set { vSync = value; } }
 	}
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }

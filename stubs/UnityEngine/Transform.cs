@@ -6,6 +6,7 @@ using System.Linq;
 namespace UnityEngine {
 
 	public class Transform : Component, IEnumerable {
+		internal Transform() { }
 		internal Vector3 localPos;
 		internal Quaternion localRot = Quaternion.identity;
 		internal Vector3 localScl = Vector3.one;
