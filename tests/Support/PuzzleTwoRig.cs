@@ -203,7 +203,7 @@ public static class PuzzleTwoRig {
 	// (10, 0, 10), hiding at (12, 0, 12); and the hidden creature at (14, 0, -4), clickable, with the protopack it hands
 	// over (and the player's item button, which its reveal presses).
 	public static (MimicCreaturePuzzle mimic, MimicCreatureHiddenPuzzle hidden) MimicScene(PlayerRig rig, GameObject listener) {
-		Add<SteamAchievmentFriendFoeDetector>(Obj("FriendFoeDetector"));
+		CreatureRig.FriendFoe();
 		rig.AddItemButton();
 		rig.soundFx.stickHitClips = new[] { Clip("StickHit") };
 		var at = new Vector3(14, 0, -4);
