@@ -15,7 +15,6 @@ namespace UnityEngine {
 		static List<Object> toDestroy = new List<Object>();
 		internal static int frame;
 		internal static string pendingScene;
-		internal static event Action Frame;
 
 		// Everything of the previous run counts as destroyed, so static references to it read as null. As when a player
 		// quits, its enabled behaviours get OnDisable first (so static events drop their handlers).
@@ -109,7 +108,7 @@ namespace UnityEngine {
 
 			List<MonoBehaviour> pending;
 			while ((pending = Live<MonoBehaviour>().Where(m => m.enabled && !m.started).ToList()).Count > 0)
-				foreach (var mb in pending) if (mb.isActiveAndEnabled && !mb.started) { mb.started = true; Messages.CallStart(mb); }
+				foreach (var mb in pending) if (mb.isActiveAndEnabled && !mb.started) { mb.started = true; Messages.Call(mb, "Start"); }
 
 			foreach (var mb in Live<MonoBehaviour>().ToList()) if (mb.isActiveAndEnabled && mb.started) Messages.Call(mb, "Update");
 
@@ -123,7 +122,6 @@ namespace UnityEngine {
 			}
 
 			foreach (var c in Live<Component>().ToList()) if (!c.destroyed) c.EngineUpdate();
-			if (Frame != null) Frame();
 
 			foreach (var mb in Live<MonoBehaviour>().ToList()) if (mb.isActiveAndEnabled && mb.started) Messages.Call(mb, "LateUpdate");
 

@@ -55,7 +55,6 @@ namespace UnityEngine {
 		public static void Seed(int seed) { Random.Seed(seed); }
 
 		// Media assets (their constructors are internal in the stand-in): animation clips, sounds, materials, meshes, audio mixers.
-		public static AnimationClip Clip(string name, float length, bool loop = false) { return AnimationClip.MakeClip(name, length, loop); }
 		public static AnimationClip AddClip(Animation animation, string name, float length, bool loop = false) { return animation.AddClip(name, length, loop); }
 		public static AudioClip Sound(string name, float length, int frequency = 44100) { return AudioClip.Make(name, length, frequency); }
 		public static Material MaterialAsset(string name, Color? color = null) { return Material.Make(name, color); }

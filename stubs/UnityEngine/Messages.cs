@@ -57,8 +57,6 @@ namespace UnityEngine {
 			if (m != null) Invoke(mb, m, args.Length > 0 ? args[0] : null);
 		}
 
-		internal static void CallStart(MonoBehaviour mb) { Call(mb, "Start"); }
-
 		internal static bool CallWithValue(Component c, string name, object value, bool hasValue) {
 			var m = Pick(c, name, value, hasValue);
 			if (m == null) return false;

@@ -11,7 +11,7 @@ namespace UnityEngine {
 	internal static class Serialization {
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
+		internal static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
 
 		internal static IEnumerable<FieldInfo> Fields(Type type) {
 			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
@@ -79,7 +79,7 @@ namespace UnityEngine {
 			go.tag = src.gameObject.tag; go.layer = src.gameObject.layer; go.isStatic = src.gameObject.isStatic;
 			go.active = src.gameObject.activeSelf;
 			foreach (var c in src.gameObject.components) {
-				var copy = (Component)(IsEngine(c) ? RuntimeHelpers.GetUninitializedObject(c.GetType()) : Activator.CreateInstance(c.GetType(), true));
+				var copy = (Component)(Serialization.IsEngineType(c.GetType()) ? RuntimeHelpers.GetUninitializedObject(c.GetType()) : Activator.CreateInstance(c.GetType(), true));
 				copy.owner = go;
 				go.components.Add(copy);
 				map[c] = copy;
@@ -93,10 +93,8 @@ namespace UnityEngine {
 			return go;
 		}
 
-		static bool IsEngine(object o) { return o.GetType().Assembly == typeof(Object).Assembly; }
-
 		static void CopyFields(Component src, Component dst, Dictionary<object, object> map) {
-			bool engine = IsEngine(src);
+			bool engine = Serialization.IsEngineType(src.GetType());
 			foreach (var f in Serialization.Fields(src.GetType())) {
 				if (f.DeclaringType == typeof(Object) || f.DeclaringType == typeof(Component)) continue;
 				if (f.DeclaringType == typeof(Transform) && (f.Name == "children" || f.Name == "parentTransform")) continue;
@@ -132,7 +130,7 @@ namespace UnityEngine {
 				foreach (DictionaryEntry e in (IDictionary)value) b.Add(e.Key, Copy(e.Value, map, engine));
 				return b;
 			}
-			if (value.GetType().IsSerializable || IsEngine(value)) {
+			if (value.GetType().IsSerializable || Serialization.IsEngineType(value.GetType())) {
 				object b = RuntimeHelpers.GetUninitializedObject(value.GetType());
 				map[value] = b;
 				foreach (var f in Serialization.Fields(value.GetType())) f.SetValue(b, Copy(f.GetValue(value), map, engine));
