@@ -101,13 +101,13 @@ public class AudioMixerManager : MonoBehaviour {
 		if (volume <= 0) {
 			return -80;
 		}
-		return Mathf.Clamp(20 * (float)System.Math.Log10(volume), -80, 0);
+		return Mathf.Clamp(20 * Mathf.Log10(volume), -80, 0);
 	}
 
 	float DecibelToVolume (float decibel) {
 		if (decibel <= -80) {
 			return 0;
 		}
-		return Mathf.Clamp01((float)System.Math.Pow(10, decibel / 20));
+		return Mathf.Clamp01(Mathf.Pow(10, decibel / 20));
 	}
 }

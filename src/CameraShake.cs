@@ -117,7 +117,7 @@ public class CameraShake : MonoBehaviour {
 		float randomSpeed = Random.Range(1f,2f);
 		// Y swings 1 to 2 times slower than X. For example, 8 shakes / 1.6 gives 5, so a 0.5 s
 		// shake gives 0.1 s for each Y swing.
-		int shakeCount = Mathf.Clamp((int)(shakeCountPassed/randomSpeed), 1, shakeCountPassed);
+		int shakeCount = Mathf.Max(1, (int)(shakeCountPassed/randomSpeed));
 		
 		float timeToNextShake = shakeDuration/shakeCount;
 

@@ -59,7 +59,7 @@ public class HeadLookController : MonoBehaviour {
 
 			// The reference directions are kept in the space of the chain's parent, so they follow the
 			// animated body.
-			Quaternion toParentSpace = Inverse(ParentRotation(segment.firstTransform));
+			Quaternion toParentSpace = Quaternion.Inverse(ParentRotation(segment.firstTransform));
 			segment.referenceLookDir = toParentSpace * (rootNode.rotation * headLookVector);
 			segment.referenceLookDir.Normalize();
 			segment.referenceUpDir = toParentSpace * (rootNode.rotation * headUpVector);
@@ -82,7 +82,7 @@ public class HeadLookController : MonoBehaviour {
 		for (int i = 0; i < segments.Length; i++) {
 			for (int j = 0; j < segments[i].chainLength; j++) {
 				Transform t = segmentChains[i][j];
-				if (!SameRotation(t.localRotation, writtenRotations[i][j])) {
+				if (t.localRotation != writtenRotations[i][j]) {
 					segments[i].origRotations[j] = t.localRotation;
 				}
 				t.localRotation = segments[i].origRotations[j];
@@ -90,7 +90,7 @@ public class HeadLookController : MonoBehaviour {
 		}
 		for (int i = 0; i < nonAffectedJoints.Length; i++) {
 			Transform joint = nonAffectedJoints[i].joint;
-			if (!SameRotation(joint.localRotation, jointWrittenRotations[i])) {
+			if (joint.localRotation != jointWrittenRotations[i]) {
 				jointAnimatedRotations[i] = joint.localRotation;
 			}
 			joint.localRotation = jointAnimatedRotations[i];
@@ -131,13 +131,13 @@ public class HeadLookController : MonoBehaviour {
 		upDir.Normalize();
 
 		Vector3 targetDir = targetObject.position - segment.lastTransform.position;
-		float x = Dot(targetDir, rightDir);
-		float y = Dot(targetDir, upDir);
-		float z = Dot(targetDir, lookDir);
+		float x = Vector3.Dot(targetDir, rightDir);
+		float y = Vector3.Dot(targetDir, upDir);
+		float z = Vector3.Dot(targetDir, lookDir);
 
 		// Horizontal and vertical angles to the target, less the threshold.
-		float targetH = (float)(System.Math.Atan2(x, z) * 180.0 / System.Math.PI);
-		float targetV = (float)(System.Math.Atan2(y, System.Math.Sqrt(x * x + z * z)) * 180.0 / System.Math.PI);
+		float targetH = Mathf.Atan2(x, z) * Mathf.Rad2Deg;
+		float targetV = Mathf.Atan2(y, Mathf.Sqrt(x * x + z * z)) * Mathf.Rad2Deg;
 		targetH = ApplyThreshold(targetH, segment.thresholdAngleDifference);
 		targetV = ApplyThreshold(targetV, segment.thresholdAngleDifference);
 
@@ -155,10 +155,11 @@ public class HeadLookController : MonoBehaviour {
 		Quaternion turn = Quaternion.AngleAxis(bendH, upDir);
 		Quaternion bend = Quaternion.AngleAxis(-bendV, turn * rightDir) * turn;
 
-		// Share the weighted bend out evenly along the chain.
+		// Share the weighted bend out evenly along the chain, turning the short way.
 		float angle;
 		Vector3 axis;
-		ToAngleAxis(bend, out angle, out axis);
+		bend.ToAngleAxis(out angle, out axis);
+		angle = Mathf.DeltaAngle(0, angle);
 		Quaternion step = Quaternion.AngleAxis(angle * weight / chain.Length, axis);
 		for (int j = 0; j < chain.Length; j++) {
 			chain[j].rotation = step * chain[j].rotation;
@@ -174,34 +175,5 @@ public class HeadLookController : MonoBehaviour {
 
 	static Quaternion ParentRotation (Transform t) {
 		return t.parent != null ? t.parent.rotation : Quaternion.identity;
-	}
-
-	static float Dot (Vector3 a, Vector3 b) {
-		return a.x * b.x + a.y * b.y + a.z * b.z;
-	}
-
-	static bool SameRotation (Quaternion a, Quaternion b) {
-		return a.x == b.x && a.y == b.y && a.z == b.z && a.w == b.w;
-	}
-
-	// The inverse of a unit rotation.
-	static Quaternion Inverse (Quaternion q) {
-		q.x = -q.x;
-		q.y = -q.y;
-		q.z = -q.z;
-		return q;
-	}
-
-	static void ToAngleAxis (Quaternion q, out float angle, out Vector3 axis) {
-		if (q.w < 0) {
-			q.x = -q.x;
-			q.y = -q.y;
-			q.z = -q.z;
-			q.w = -q.w;
-		}
-		axis = new Vector3(q.x, q.y, q.z);
-		float sinHalf = axis.magnitude;
-		angle = (float)(2.0 * System.Math.Atan2(sinHalf, q.w) * 180.0 / System.Math.PI);
-		axis.Normalize();
 	}
 }

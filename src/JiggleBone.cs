@@ -36,7 +36,7 @@ public class JiggleBone : MonoBehaviour {
 
 	void LateUpdate () {
 		Quaternion current = transform.localRotation;
-		if (current.x != writtenLocalRotation.x || current.y != writtenLocalRotation.y || current.z != writtenLocalRotation.z || current.w != writtenLocalRotation.w) {
+		if (current != writtenLocalRotation) {
 			animatedLocalRotation = current;
 		}
 		transform.localRotation = animatedLocalRotation;

@@ -10,6 +10,8 @@ public class LerpManager : MonoBehaviour {
 
 	public static LerpManager instance;
 
+	public enum LoopType {once}
+
 	private MyVector3LerpDelegate myVector3LerpDelegate;
 	private MyQuaternionLerpDelegate myQuaternionLerpDelegate;
 
@@ -21,8 +23,10 @@ public class LerpManager : MonoBehaviour {
 	public void LerpVector3(Transform gameobjectTransform, Vector3 source, Vector3 target , float overTime, int easeType, MyVector3LerpDelegate callFunction){
 		instance.StartCoroutine(PerformCoroutine(gameobjectTransform, source, target , overTime, easeType, callFunction));	
 	}
-	public enum LoopType {once}
-	public void LerpVector3(Transform gameobjectTransform, Vector3 source, Vector3 target , float overTime, LoopType loopType, MyVector3LerpDelegate callFunction){ LerpVector3(gameobjectTransform, source, target, overTime, 0, callFunction); }
+
+	public void LerpVector3(Transform gameobjectTransform, Vector3 source, Vector3 target , float overTime, LoopType loopType, MyVector3LerpDelegate callFunction){
+		LerpVector3(gameobjectTransform, source, target, overTime, 0, callFunction);
+	}
 
 	IEnumerator PerformCoroutine( Transform affectedObjectTransform, Vector3 source, Vector3 target , float overTime, int easeType, MyVector3LerpDelegate callFunction) {
 		float lerpTime=0f;

@@ -27,13 +27,13 @@ public class SoundReverbCrossfadeTrigger : MonoBehaviour {
 		// Lerps in 0..1 from the mixer's current level; the mixer takes dB, 0 being -80 dB.
 		float startDecibel;
 		audioMixer.GetFloat(reverbParameterName, out startDecibel);
-		float startMagnitude = startDecibel <= -80 ? 0 : Mathf.Clamp01((float)System.Math.Pow(10, startDecibel / 20));
+		float startMagnitude = startDecibel <= -80 ? 0 : Mathf.Clamp01(Mathf.Pow(10, startDecibel / 20));
 
 		float t = 0;
 		while (t <= 1) {
 			t += Time.deltaTime / fadeTime;
 			float magnitude = Mathf.Lerp(startMagnitude, targetMagnitude, t);
-			float decibel = magnitude <= 0 ? -80 : Mathf.Clamp(20 * (float)System.Math.Log10(magnitude), -80, 0);
+			float decibel = magnitude <= 0 ? -80 : Mathf.Clamp(20 * Mathf.Log10(magnitude), -80, 0);
 			audioMixer.SetFloat(reverbParameterName, decibel);
 			yield return null;
 		}
@@ -43,10 +43,4 @@ public class SoundReverbCrossfadeTrigger : MonoBehaviour {
 		}
 	}
 
-	void OnDrawGizmos(){
-		Gizmos.matrix = transform.localToWorldMatrix;
-		// Grey shade shows the magnitude: black is dry, white is full reverb.
-		Gizmos.color = Color.Lerp(Color.black, Color.white, Mathf.Clamp(reverbMagnitude,0,1));
-		Gizmos.DrawWireCube(Vector3.zero, Vector3.one);
-	}
 }

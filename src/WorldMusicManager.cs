@@ -14,6 +14,9 @@ public class WorldMusicManager : MonoBehaviour {
 	public AudioSource[] audioSource;
 	private int mainAudioSource;
 
+	// Each source's running fade; a new fade on the source stops the old one.
+	private Dictionary<AudioSource, Coroutine> sourceFades = new Dictionary<AudioSource, Coroutine>();
+
 	private MusicType activeMusicType;
 
 	public ShipMusicManager shipMusicManagerScript;
@@ -99,9 +102,6 @@ public class WorldMusicManager : MonoBehaviour {
 		}
 	}
 	
-
-	// Each source's running fade; a new fade on the source stops the old one.
-	private Dictionary<AudioSource, Coroutine> sourceFades = new Dictionary<AudioSource, Coroutine>();
 
 	void FadeSource (AudioSource source, float targetVolume, bool randomStartTime = false) {
 		if (sourceFades.ContainsKey(source)) {

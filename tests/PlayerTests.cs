@@ -169,9 +169,9 @@ public class PlayerTests : GameTest {
 		Assert.True(rig.protopack.jumpPS.isPlaying);
 		Assert.Equal(10, rig.protopack.jumpGroundPS.particleCount);
 		runUntil(() => false, 0.5f);
-		var trail = rig.protopack.smokeTrailScript;
-		Assert.Equal(trail.transform.position, trail.positions[0]);
-		Assert.True(trail.positions[0].z < trail.positions[5].z - 0.5f);
+		var line = rig.protopack.lineRenderer;
+		Assert.Equal(line.transform.position, line.positions[0]);
+		Assert.True(line.positions[0].z < line.positions[5].z - 0.5f);
 		Assert.True(runUntil(() => rig.playerObject.transform.position.z < 0.01f, 4));
 		Assert.InRange(highest, 0.3f, 1);
 		Assert.False(rig.protopack.smokeTrailScript.enabled);

@@ -116,7 +116,15 @@ namespace UnityEngine {
 		}
 
 		internal static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+
+		// Angle in degrees, 0..360, and the unit axis; the identity gives 0 around x.
+		public void ToAngleAxis(out float angle, out Vector3 axis) {
+			Quaternion q = Normalize(this);
+			double s = Math.Sqrt((double)q.x * q.x + (double)q.y * q.y + (double)q.z * q.z);
+			angle = (float)(2 * Math.Atan2(s, q.w) * (180.0 / Math.PI));
+			axis = s < 1e-10 ? Vector3.right : new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
+		}
 
 		// Angle in degrees between two rotations.
 		internal static float Angle(Quaternion a, Quaternion b) {
@@ -148,6 +156,13 @@ namespace UnityEngine {
 				v.y + q.w * ty + (q.z * tx - q.x * tz),
 				v.z + q.w * tz + (q.x * ty - q.y * tx));
 		}
+
+		// Equal when they turn the same way to within about 0.2 degrees, as in Unity.
+		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - 1e-6f; }
+		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
+
+		public override bool Equals(object other) { return other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w); }
+		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 
 		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}

@@ -57,8 +57,11 @@ namespace UnityEngine {
 
 	public sealed class LineRenderer : Renderer {
 		internal float startWidth = 1f, endWidth = 1f;
+		internal Vector3[] positions = new Vector3[0];
 		internal LineRenderer() { }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
+		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 	}
 
 	public class Material : Object {

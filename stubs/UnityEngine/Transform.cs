@@ -8,13 +8,13 @@ namespace UnityEngine {
 	public class Transform : Component, IEnumerable {
 		internal Transform() { }
 		internal Vector3 localPos;
-		internal Quaternion localRot = Quaternion.identity;
+		internal Quaternion localRot = Quaternion.identity;   // kept normalized, as Unity keeps it
 		internal Vector3 localScl = Vector3.one;
 		internal Transform parentTransform;
 		internal List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+		public Quaternion localRotation { get { return localRot; } set { localRot = Quaternion.Normalize(value); } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } }
 
@@ -28,7 +28,7 @@ namespace UnityEngine {
 		}
 		public Quaternion rotation {
 			get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
-			set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+			set { localRot = Quaternion.Normalize(parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value); }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
@@ -84,8 +84,8 @@ namespace UnityEngine {
 		}
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers.x, eulers.y, eulers.z); }
-		public void Rotate(float x, float y, float z) { localRot = localRot * Quaternion.Euler(x, y, z); }
-		public void Rotate(Vector3 axis, float angle) { localRot = localRot * Quaternion.AngleAxis(angle, axis); }
+		public void Rotate(float x, float y, float z) { localRotation = localRot * Quaternion.Euler(x, y, z); }
+		public void Rotate(Vector3 axis, float angle) { localRotation = localRot * Quaternion.AngleAxis(angle, axis); }
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
 			Quaternion q = Quaternion.AngleAxis(angle, axis);

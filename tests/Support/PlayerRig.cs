@@ -245,8 +245,9 @@ public sealed class PlayerRig {
 		pack.transform.SetParent(rig.carryMix, false);
 		rig.protopack = Add<Protopack>(pack);
 		rig.protopack.protopackGraphics = Obj("ProtopackGraphics", parent: pack.transform, active: false).transform;
-		rig.protopack.lineRenderer = Add<LineRenderer>(Obj("Line", parent: pack.transform));
-		rig.protopack.smokeTrailScript = Add<SmokeTrail>(Obj("SmokeTrail", parent: pack.transform));
+		var trail = Obj("SmokeTrail", parent: pack.transform);
+		rig.protopack.lineRenderer = Add<LineRenderer>(trail);
+		rig.protopack.smokeTrailScript = Add<SmokeTrail>(trail);
 		rig.protopack.jumpGroundPS = Add<ParticleSystem>(Obj("JumpGroundPS", parent: pack.transform));
 		rig.protopack.jumpPS = Add<ParticleSystem>(Obj("JumpPS", parent: pack.transform));
 		pack.SetActive(true);
