@@ -186,8 +186,13 @@ public class CreatureTests : GameTest {
 		Assert.True(murmel.bodyAnimation.IsPlaying("LostIdle"));
 		door.SendMessage("Damage", 1);
 		Assert.True(murmel.bodyAnimation.IsPlaying("DoorAlert0"));
+		Assert.True(door.objectCollider.enabled && door.doorAnimation.IsPlaying("Smack"));
+		Assert.Empty(Heard(door.listenerObject[0]));
 		door.SendMessage("Damage", 1);
 		Assert.True(murmel.bodyAnimation.IsPlaying("DoorOpen"));
+		Assert.True(door.doorAnimation.IsPlaying("SmackOpen"));
+		Assert.False(door.objectCollider.enabled || door.obstaclesTransform.gameObject.activeSelf);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, Heard(door.listenerObject[0]));
 		Assert.True(murmel.roomStuffScript.throwMapAnimation.IsPlaying("ThrowHoloMap"));
 		Assert.Equal(murmel.roomStuffScript.throwParentTransform, murmel.roomStuffScript.handMapTransform.parent);
 		HeadlessHost.Run(4);
@@ -223,9 +228,14 @@ public class CreatureTests : GameTest {
 		HeadlessHost.Reset(dataFolder);
 		rig = PlayerRig.Build(new Vector3(0, 0, -3));
 		murmel = CreatureRig.SeedBagMurmel(rig, Vector3.zero);
-		CreatureRig.RuinDoor(murmel, new Vector3(0, 0, -1.5f));
+		door = CreatureRig.RuinDoor(murmel, new Vector3(0, 0, -1.5f));
 		CreatureRig.FriendFoe(murmel.transform.GetChild(0));
 		CreatureRig.StartWorld(rig);
+		// The door is shown open at once, and more hits no longer open it.
+		Assert.Equal(1f, door.doorAnimation["SmackOpen"].normalizedTime);
+		Assert.False(door.objectCollider.enabled || door.obstaclesTransform.gameObject.activeSelf);
+		door.SendMessage("Damage", 1);
+		Assert.Empty(Heard(door.listenerObject[0]));
 		var room = murmel.roomStuffScript;
 		Assert.True(murmel.bodyAnimation.IsPlaying("AfterSeedBagIdle"));
 		Assert.False(room.murmelSeedBagTransform.gameObject.activeSelf);

@@ -341,57 +341,6 @@ public class RoomPuzzleTests : GameTest {
 		Assert.False(collider.enabled || block.navObstacle.enabled);
 	}
 
-	static BreakableDesertRuinDoor RuinDoor(GameObject listener) {
-		var murmelGo = Obj("SeedBagMurmel", active: false);
-		var murmel = Add<SeedBagMurmel>(murmelGo);
-		murmel.bodyAnimation = Anim(murmelGo.Child("Body").gameObject, "LostIdle", "DoorAlert", "DoorOpen", "DoorOpenIdle");
-		murmel.faceAnimation = Anim(murmelGo.Child("Face").gameObject, "Blink", "Hit");
-		murmel.shadowTransform = murmelGo.Child("Shadow");
-		var room = murmel.roomStuffScript = murmelGo.Part<SeedBagMurmelRoomStuff>("MurmelRoom");
-		room.throwMapAnimation = Anim(room.gameObject, "ThrowHoloMap");
-		room.throwParentTransform = room.mapLight = room.mapRoom = room.gameObject.Child("MapParts");
-		room.handMapTransform = murmelGo.Child("HandMap");
-		murmelGo.SetActive(true);
-
-		var go = Obj("RuinDoor", active: false);
-		var door = Add<BreakableDesertRuinDoor>(go);
-		door.objectCollider = Add<BoxCollider>(go);
-		door.obstaclesTransform = go.Child("Obstacles");
-		door.doorAnimation = Anim(go.Child("DoorMesh").gameObject, "Smack", "SmackOpen");
-		door.seedBagMurmelScript = murmel;
-		door.listenerObject = new[] { listener };
-		door.funktionName = new[] { "PuzzleProgress" };
-		Saved(go, "RuinDoor");
-		go.SetActive(true);
-		return door;
-	}
-
-	[Fact]
-	public void RuinDoorOpensOnTheThirdHitTellsItsCreatureAndIsRestoredOpen() {
-		Sounds();
-		Add<LerpManager>(Obj("LerpManager"));
-		var listener = Log();
-		var door = RuinDoor(listener.gameObject);
-		var murmel = door.seedBagMurmelScript;
-		Load();
-		HeadlessHost.Step();
-
-		door.Tell("Damage", 1);
-		Assert.True(door.doorAnimation.IsPlaying("Smack") && murmel.bodyAnimation.IsPlaying("DoorAlert1"));
-		door.Tell("Damage", 1);
-		Assert.True(door.objectCollider.enabled && listener.got.Count == 0);
-		door.Tell("Damage", 1, 1);
-		Assert.True(door.doorAnimation.IsPlaying("SmackOpen") && murmel.isDoorOpen && murmel.bodyAnimation.IsPlaying("DoorOpen"));
-		Assert.False(door.objectCollider.enabled || door.obstaclesTransform.IsOn());
-		Assert.Equal(new[] { "PuzzleProgress 1" }, listener.got);
-
-		SaveAndReload(dataFolder, () => door = RuinDoor((listener = Log()).gameObject));
-		Assert.Equal(1f, door.doorAnimation["SmackOpen"].normalizedTime);
-		Assert.False(door.objectCollider.enabled || door.obstaclesTransform.IsOn());
-		door.Tell("Damage", 1);
-		Assert.Empty(listener.got);
-	}
-
 	static GlobeDoorPuzzleColliderHandler Globe() {
 		var go = Obj("GlobeDoor", active: false);
 		var globe = Add<GlobeDoorPuzzleColliderHandler>(go);

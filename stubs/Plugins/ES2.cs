@@ -109,15 +109,12 @@ public static class ES2 {
 		return entries;
 	}
 
-	// Written beside the file and moved over it, so an interrupted save leaves the old file whole.
 	static void Write(string file, List<Entry> entries) {
 		var text = new StringBuilder();
 		foreach (var e in entries) text.Append(Escape(e.key)).Append('\t').Append(e.type).Append('\t').Append(e.value).Append('\n');
 		string dir = Path.GetDirectoryName(file);
 		if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
-		string temp = file + ".tmp";
-		File.WriteAllText(temp, text.ToString(), new UTF8Encoding(false));
-		File.Move(temp, file, true);
+		File.WriteAllText(file, text.ToString(), new UTF8Encoding(false));
 	}
 
 	// ---- the values ----

@@ -12,7 +12,5 @@ namespace SmartLocalization {
 			this.englishName = englishName;
 			this.nativeName = nativeName;
 		}
-
-		public override string ToString() { return languageCode + " (" + englishName + ")"; }
 	}
 }

@@ -224,7 +224,7 @@ public static class CreatureRig {
 		return murmel;
 	}
 
-	/// <summary>The ruin door in front of the seed-bag creature, saved as "ruin-door".</summary>
+	/// <summary>The ruin door in front of the seed-bag creature, saved as "ruin-door", its opening heard by a hook.</summary>
 	public static BreakableDesertRuinDoor RuinDoor(SeedBagMurmel murmel, Vector3 position) {
 		var go = Obj("RuinDoor", position, active: false);
 		var door = Add<BreakableDesertRuinDoor>(go);
@@ -233,6 +233,8 @@ public static class CreatureRig {
 		door.doorAnimation = Anim(go, "Smack", "SmackOpen");
 		door.seedBagMurmelScript = murmel;
 		door.murmelSmackReact1 = Clip("React1");
+		door.listenerObject = new[] { Hook("RuinDoorOpenedHook").gameObject };
+		door.funktionName = new[] { "PuzzleProgress" };
 		Saved(go, "ruin-door");
 		go.SetActive(true);
 		return door;
