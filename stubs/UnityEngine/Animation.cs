@@ -28,38 +28,32 @@ namespace UnityEngine {
 		internal int lay;
 		internal bool on;
 		internal WrapMode wrap;
-		internal readonly List<Transform> mixingTransforms = new List<Transform>();
-		internal readonly List<bool> mixingRecursive = new List<bool>();
 
 		internal AnimationState(AnimationClip clip, string name) { this.clip = clip; stateName = name; }
 
-		internal string name { get { return stateName; } }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float speed { get { return spd; } set { spd = value; } }
 		public float weight { get { return w; } set { w = value; } }
-		public int layer { internal get { return lay; } set { lay = value; } }
+		public int layer { set { lay = value; } }
 		public bool enabled { internal get { return on; } set { on = value; } }
 		public float time { internal get { return t; } set { t = value; } }
 		public float normalizedTime { internal get { return length > 0f ? t / length : 0f; } set { t = value * length; } }
-		internal WrapMode wrapMode { get { return wrap; } set { wrap = value; } }
 		internal bool looping { get { var m = wrap == WrapMode.Default && clip != null ? clip.wrapMode : wrap; return m == WrapMode.Loop || m == WrapMode.PingPong || m == WrapMode.ClampForever; } }
 		internal bool clampForever { get { return (wrap == WrapMode.Default && clip != null ? clip.wrapMode : wrap) == WrapMode.ClampForever; } }
 
 		public void AddMixingTransform(Transform mix) { AddMixingTransform(mix, true); }
-		public void AddMixingTransform(Transform mix, bool recursive) { mixingTransforms.Add(mix); mixingRecursive.Add(recursive); }
+		public void AddMixingTransform(Transform mix, bool recursive) { }
 	}
 
 	public sealed class Animation : Behaviour {
 		internal readonly List<AnimationState> states = new List<AnimationState>();
 		internal readonly List<AnimationState> queued = new List<AnimationState>();
 		internal AnimationClip clip;
-		internal AnimationCullingType culling = AnimationCullingType.BasedOnRenderers;
 		internal bool playAutomatically, autoPlayed;
-		internal int sampleCount;
 
 		internal Animation() { }
 
-		public AnimationCullingType cullingType { internal get { return culling; } set { culling = value; } }
+		public AnimationCullingType cullingType { set { } }
 
 		public AnimationState this[string name] { get { return Find(name); } }
 		internal AnimationState Find(string name) { return states.FirstOrDefault(s => s.stateName == name); }
@@ -72,12 +66,10 @@ namespace UnityEngine {
 			states.Add(new AnimationState(clip, newName));
 			if (this.clip == null) this.clip = clip;
 		}
-		internal void AddClip(AnimationClip clip) { AddClip(clip, clip.name); }
 		internal AnimationClip AddClip(string name, float length, bool loop = false) { var c = AnimationClip.MakeClip(name, length, loop); AddClip(c, name); return c; }
 
 		public AnimationClip GetClip(string name) { var s = Find(name); return s != null ? s.clip : null; }
 		public bool IsPlaying(string name) { var s = Find(name); return s != null && s.on; }
-		internal bool isPlaying { get { return states.Any(s => s.on); } }
 
 		public bool Play() {
 			if (clip == null) return false;
@@ -121,9 +113,7 @@ namespace UnityEngine {
 		}
 
 		public void Rewind(string name) { var s = Find(name); if (s != null) s.t = 0f; }
-		internal void Rewind() { foreach (var s in states) s.t = 0f; }
-		public void Sample() { sampleCount++; }
-		public void Stop() { foreach (var s in states) { s.on = false; s.t = 0f; } queued.Clear(); }
+		public void Sample() { }
 		public void Stop(string name) { var s = Find(name); if (s == null) return; s.on = false; s.t = 0f; queued.Remove(s); }
 
 		internal override void EngineUpdate() {

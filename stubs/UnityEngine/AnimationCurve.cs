@@ -13,13 +13,6 @@ namespace UnityEngine {
 		// Adds a key with smooth tangents; returns its index, or -1 if a key already sits at that time.
 		public int AddKey(float time, float value) { return Insert(new Key { time = time, value = value, auto = true }); }
 
-		// A key with fixed tangents (slopes), for curves the host builds.
-		internal int AddKey(float time, float value, float inTangent, float outTangent) {
-			return Insert(new Key { time = time, value = value, inTangent = inTangent, outTangent = outTangent });
-		}
-
-		internal int length { get { return keys.Count; } }
-
 		int Insert(Key k) {
 			int i = 0;
 			while (i < keys.Count && keys[i].time < k.time) i++;

@@ -8,7 +8,7 @@ namespace UnityEngine {
 
 	public sealed class AudioClip : Object {
 		internal float clipLength;
-		internal int frequency = 44100, channels = 2;
+		internal int frequency = 44100;
 
 		internal AudioClip() { }
 		internal static AudioClip Make(string name, float length, int frequency = 44100) {
@@ -16,7 +16,6 @@ namespace UnityEngine {
 		}
 
 		public float length { get { return clipLength; } }
-		internal int samples { get { return (int)Math.Round(clipLength * frequency); } }
 	}
 
 	public static class AudioSettings {
@@ -24,20 +23,15 @@ namespace UnityEngine {
 	}
 
 	public sealed class AudioSource : Behaviour {
-		internal sealed class OneShot { internal AudioClip clip; internal float volumeScale, time; }
-
 		// Every clip that started playing (Play, PlayScheduled when it starts, PlayOneShot), in order; cleared by HeadlessHost.Reset.
 		internal static readonly List<AudioClip> played = new List<AudioClip>();
 		internal static void Reset() { played.Clear(); }
 
 		internal AudioClip audioClip;
 		internal float vol = 1f, pitchValue = 1f, position, minDist = 1f, maxDist = 500f;
-		internal int priorityValue = 128;
 		internal bool loop, playOnAwake, awakePlayed, playing, seekPending, scheduled;
 		internal double scheduledTime;
 		internal AudioMixerGroup mixerGroup;
-		internal readonly List<OneShot> oneShots = new List<OneShot>();
-		internal int playCount;
 
 		internal AudioSource() { }
 
@@ -46,14 +40,13 @@ namespace UnityEngine {
 		public float pitch { internal get { return pitchValue; } set { pitchValue = value; } }
 		public float minDistance { get { return minDist; } set { minDist = Math.Max(0f, value); } }
 		public float maxDistance { get { return maxDist; } set { maxDist = Math.Max(0f, value); } }
-		public int priority { internal get { return priorityValue; } set { priorityValue = Math.Min(256, Math.Max(0, value)); } }
+		public int priority { set { } }
 		public AudioMixerGroup outputAudioMixerGroup { get { return mixerGroup; } set { mixerGroup = value; } }
 
 		// Playing until the clip has played through (at its pitch), unless looping; a scheduled play counts from its start time.
 		public bool isPlaying { get { return playing && isActiveAndEnabled; } }
 
 		public float time {
-			internal get { return position; }
 			set { position = Math.Max(0f, value); if (!playing) seekPending = true; }
 		}
 		public int timeSamples {
@@ -67,7 +60,7 @@ namespace UnityEngine {
 			if (!isActiveAndEnabled || audioClip == null) { playing = false; return; }
 			if (!seekPending) position = 0f;
 			seekPending = false;
-			playing = true; playCount++;
+			playing = true;
 			played.Add(audioClip);
 		}
 
@@ -82,7 +75,7 @@ namespace UnityEngine {
 			scheduled = false;
 			position = seekPending ? position : 0f;
 			seekPending = false;
-			playing = true; playCount++;
+			playing = true;
 			played.Add(audioClip);
 		}
 
@@ -91,7 +84,6 @@ namespace UnityEngine {
 		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 		public void PlayOneShot(AudioClip clip, float volumeScale) {
 			if (clip == null || !isActiveAndEnabled) return;
-			oneShots.Add(new OneShot { clip = clip, volumeScale = volumeScale, time = Time.unscaledTime });
 			played.Add(clip);
 		}
 
@@ -128,8 +120,7 @@ namespace UnityEngine.Audio {
 	}
 
 	public sealed class AudioMixerGroup : Object {
-		internal AudioMixer audioMixer;
 		internal AudioMixerGroup() { }
-		internal static AudioMixerGroup Make(AudioMixer mixer, string name) { return new AudioMixerGroup { name = name, audioMixer = mixer }; }
+		internal static AudioMixerGroup Make(string name) { return new AudioMixerGroup { name = name }; }
 	}
 }

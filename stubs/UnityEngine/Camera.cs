@@ -5,17 +5,15 @@ using System.Linq;
 
 namespace UnityEngine {
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Nothing = 4 }
 
 	public sealed class Camera : Behaviour {
 		internal Camera() { }
 		// Perspective by default, as in Unity; the host sets orthographic.
 		internal bool orthographic;
-		internal float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
+		internal float fieldOfView = 60f, nearClipPlane = 0.3f;
 		float orthoSize = 5f;
 		Color background = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0.019607844f);
-		CameraClearFlags clear = CameraClearFlags.Skybox;
-		RenderTexture target;
 
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main {
@@ -28,8 +26,8 @@ namespace UnityEngine {
 		public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 		public float orthographicSize { get { return orthoSize; } set { orthoSize = value; } }
 		public Color backgroundColor { get { return background; } set { background = value; } }
-		public CameraClearFlags clearFlags { internal get { return clear; } set { clear = value; } }
-		public RenderTexture targetTexture { internal get { return target; } set { target = value; } }
+		public CameraClearFlags clearFlags { set { } }
+		public RenderTexture targetTexture { set { } }
 
 		public void Render() { }
 

@@ -58,7 +58,6 @@ namespace UnityEngine {
 			return Coroutine.Start(this, (IEnumerator)method.Invoke(this, args), methodName);
 		}
 		public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToList()) if (c.methodName == methodName) c.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.ToList()) if (c.routine == routine) c.Stop(); }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		internal void StopAllCoroutines() { foreach (var c in coroutines.ToList()) c.Stop(); }
 

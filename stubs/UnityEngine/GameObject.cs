@@ -39,7 +39,6 @@ namespace UnityEngine {
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponentInternal(typeof(T), true); }
-		internal Component AddComponent(Type type) { return AddComponentInternal(type, true); }
 
 		Component AddComponentInternal(Type type, bool applyDefaults) {
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -59,22 +58,14 @@ namespace UnityEngine {
 		public void SendMessage(string methodName, SendMessageOptions options) { Messages.Send(this, methodName, null, false, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Messages.Send(this, methodName, value, true, options); }
 
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver, false); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver, true); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options, false); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { SendMessageUpwards(methodName, value, options, true); }
-		void SendMessageUpwards(string methodName, object value, SendMessageOptions options, bool hasValue) {
+		public void SendMessageUpwards(string methodName) {
 			var targets = new List<GameObject>();
 			for (Transform t = transform; t != null; t = t.parent) targets.Add(t.gameObject);
-			Messages.SendTo(targets, methodName, value, hasValue, options);
+			Messages.SendTo(targets, methodName, null, false, SendMessageOptions.RequireReceiver);
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver, false); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver, true); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options, false); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { BroadcastMessage(methodName, value, options, true); }
-		void BroadcastMessage(string methodName, object value, SendMessageOptions options, bool hasValue) {
-			Messages.SendTo(transform.SelfAndDescendants().Select(t => t.gameObject).ToList(), methodName, value, hasValue, options);
+		public void BroadcastMessage(string methodName) {
+			Messages.SendTo(transform.SelfAndDescendants().Select(t => t.gameObject).ToList(), methodName, null, false, SendMessageOptions.RequireReceiver);
 		}
 	}
 

@@ -9,8 +9,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine {
 
 	public static class HeadlessHost {
-		public static float FixedStep { get { return Time.step; } set { Time.step = value; } }
-
 		// A fresh engine: no objects, time 0, no input, no scenes, assets or clicks; saves go to dataFolder.
 		public static void Reset(string dataFolder = null) {
 			Engine.Reset(); Time.Reset(); Input.Reset(); GUI.clicks.Clear(); GUI.lastFrame.Clear();
@@ -37,7 +35,7 @@ namespace UnityEngine {
 		public static void ReleaseKey(KeyCode key) { Input.Release(key); }
 		public static void PressMouse(int button) { Input.Press(KeyCode.Mouse0 + button); }
 		public static void ReleaseMouse(int button) { Input.Release(KeyCode.Mouse0 + button); }
-		public static Vector3 MousePosition { get { return Input.mouse; } set { Input.mouse = value; } }
+		public static Vector3 MousePosition { set { Input.mouse = value; } }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 		public static void SetTouches(params (int fingerId, TouchPhase phase, Vector2 position)[] touches) {
 			Input.SetTouches(touches.Select(t => Input.MakeTouch(t.fingerId, t.phase, t.position)).ToArray());
@@ -52,7 +50,6 @@ namespace UnityEngine {
 		// A box of navmesh area: NavMesh.SamplePosition inside it (or nearest within its maxDistance) gives areaMask as hit.mask.
 		public static void AddNavMeshArea(Vector3 center, Vector3 size, int areaMask) { NavMesh.RegisterArea(center - size * 0.5f, center + size * 0.5f, areaMask); }
 		public static DeviceType DeviceType { set { SystemInfo.type = value; } }
-		public static void Seed(int seed) { Random.Seed(seed); }
 
 		// Media assets (their constructors are internal in the stand-in): animation clips, sounds, materials, meshes, audio mixers.
 		public static AnimationClip AddClip(Animation animation, string name, float length, bool loop = false) { return animation.AddClip(name, length, loop); }
@@ -60,7 +57,7 @@ namespace UnityEngine {
 		public static Material MaterialAsset(string name, Color? color = null) { return Material.Make(name, color); }
 		public static Mesh MeshAsset(string name, Vector3[] vertices, Color[] colors = null) { return Mesh.Make(name, vertices, colors); }
 		public static Audio.AudioMixer Mixer(string name) { return Audio.AudioMixer.Make(name); }
-		public static Audio.AudioMixerGroup MixerGroup(Audio.AudioMixer mixer, string name) { return Audio.AudioMixerGroup.Make(mixer, name); }
+		public static Audio.AudioMixerGroup MixerGroup(Audio.AudioMixer mixer, string name) { return Audio.AudioMixerGroup.Make(name); }
 		public static T ScriptableAsset<T>() where T : ScriptableObject { return ScriptableObject.CreateInstance<T>(); }
 		// Every clip that started playing on an AudioSource (Play, PlayScheduled, PlayOneShot) since Reset.
 		public static IList<AudioClip> PlayedSounds { get { return AudioSource.played; } }

@@ -6,9 +6,9 @@ namespace UnityEngine {
 
 	public enum KeyCode { None = 0, Space = 32, A = 97, D = 100, J = 106, N = 110, S = 115, U = 117, W = 119,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, F1 = 282, F2 = 283,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
+		Mouse0 = 323 }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended = 3 }
 
 	public struct Touch {
 		internal int id; internal TouchPhase touchPhase; internal Vector2 pos;

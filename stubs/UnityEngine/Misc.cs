@@ -35,8 +35,7 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
 	public sealed class TooltipAttribute : Attribute {
-		internal readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+		public TooltipAttribute(string tooltip) { }
 	}
 
 	public static class Gizmos {

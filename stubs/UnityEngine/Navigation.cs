@@ -17,13 +17,7 @@ namespace UnityEngine {
 	}
 
 	public struct NavMeshHit {
-		internal Vector3 hitPosition;
-		internal float hitDistance;
 		internal int hitMask;
-		internal bool hitFound;
-		internal Vector3 position { get { return hitPosition; } }
-		internal float distance { get { return hitDistance; } }
-		internal bool hit { get { return hitFound; } }
 		public int mask { get { return hitMask; } }
 	}
 
@@ -54,7 +48,7 @@ namespace UnityEngine {
 				float d = (sourcePosition - c).magnitude;
 				if (d <= maxDistance && d < best) { best = d; mask = a.mask; }
 			}
-			hit = new NavMeshHit { hitPosition = sourcePosition, hitDistance = 0f, hitMask = mask, hitFound = true };
+			hit = new NavMeshHit { hitMask = mask };
 			return true;
 		}
 	}
@@ -73,8 +67,7 @@ namespace UnityEngine {
 	public struct OffMeshLinkData {
 		internal Vector3 start, end;
 		internal OffMeshLink link;
-		internal bool valid, reversed;
-		internal bool activated { get { return link != null && link.activated; } }
+		internal bool reversed;
 		public Vector3 startPos { get { return start; } }
 		public Vector3 endPos { get { return end; } }
 		public OffMeshLink offMeshLink { get { return link; } }
@@ -92,7 +85,7 @@ namespace UnityEngine {
 		// The agent's own position, used while it does not move the transform (updatePosition false); otherwise the
 		// transform's position is the agent's.
 		Vector3 simulated;
-		Vector3 target, lastVelocity;
+		Vector3 target;
 		bool hasTarget, stopped, wasEnabled = true;
 		OffMeshLinkData link;
 		bool onLink;
@@ -100,17 +93,15 @@ namespace UnityEngine {
 		internal Vector3 nextPosition { get { return moveTransform ? transform.position : simulated; } }
 		void Place(Vector3 p) { simulated = p; if (moveTransform) transform.position = p; }
 
-		internal Vector3 destination { get { return hasTarget ? target : nextPosition; } }
 		internal bool isStopped { get { return stopped; } }
 		bool Active { get { return enabled && !destroyed && gameObject.activeInHierarchy; } }
 
 		public float speed { get { return agentSpeed; } set { agentSpeed = value; } }
-		public Vector3 velocity { internal get { return lastVelocity; } set { lastVelocity = value; } }
+		public Vector3 velocity { set { } }
 		public bool updatePosition {
-			internal get { return moveTransform; }
 			set { if (value == moveTransform) return; if (!value) simulated = transform.position; moveTransform = value; }
 		}
-		public bool updateRotation { internal get { return turnTransform; } set { turnTransform = value; } }
+		public bool updateRotation { set { turnTransform = value; } }
 
 		public bool pathPending { get { return false; } }
 		public bool isOnNavMesh { get { return true; } }
@@ -139,15 +130,15 @@ namespace UnityEngine {
 			return true;
 		}
 
-		public void ResetPath() { hasTarget = false; lastVelocity = Vector3.zero; }
-		public void Stop() { stopped = true; lastVelocity = Vector3.zero; }
+		public void ResetPath() { hasTarget = false; }
+		public void Stop() { stopped = true; }
 		public void Resume() { stopped = false; }
 
 		// Moves the agent and its transform, dropping its path and any link it was on.
 		public bool Warp(Vector3 newPosition) {
 			simulated = newPosition;
 			transform.position = newPosition;
-			hasTarget = false; onLink = false; link = default(OffMeshLinkData); lastVelocity = Vector3.zero;
+			hasTarget = false; onLink = false; link = default(OffMeshLinkData);
 			return true;
 		}
 
@@ -163,12 +154,11 @@ namespace UnityEngine {
 
 		internal override void EngineUpdate() {
 			if (!enabled) {
-				if (wasEnabled) { hasTarget = false; onLink = false; link = default(OffMeshLinkData); lastVelocity = Vector3.zero; }
+				if (wasEnabled) { hasTarget = false; onLink = false; link = default(OffMeshLinkData); }
 				wasEnabled = false;
 				return;
 			}
 			wasEnabled = true;
-			lastVelocity = Vector3.zero;
 			if (!hasTarget || stopped || onLink) return;
 			float dt = Time.deltaTime;
 			Vector3 from = nextPosition;
@@ -176,7 +166,6 @@ namespace UnityEngine {
 			OffMeshLinkData reached;
 			if (FindLink(from, to, out reached)) { to = reached.start; link = reached; onLink = true; }
 			Place(to);
-			if (dt > 0f) lastVelocity = (to - from) / dt;
 			Vector3 flat = new Vector3(to.x - from.x, 0f, to.z - from.z);
 			if (turnTransform && flat.sqrMagnitude > 1e-12f) transform.rotation = Quaternion.LookRotation(flat);
 		}
@@ -213,7 +202,7 @@ namespace UnityEngine {
 			t = Mathf.Clamp01(t);
 			if (!Touches(from + d * t, enter) || t >= bestT) return;
 			bestT = t;
-			found = new OffMeshLinkData { start = enter, end = leave, link = l, valid = true, reversed = reversed };
+			found = new OffMeshLinkData { start = enter, end = leave, link = l, reversed = reversed };
 		}
 	}
 }

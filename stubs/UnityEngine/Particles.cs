@@ -6,22 +6,19 @@ using System.Linq;
 
 namespace UnityEngine {
 
-	internal enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+	internal enum ParticleSystemCurveMode { Constant = 0, TwoConstants = 3 }
 
 	public sealed class ParticleSystem : Component {
 		public struct Particle {
-			internal float remaining, startLifetimeValue, size;
-			internal Color color;
-			internal Vector3 position, rotation3D;
+			internal float remaining;
 			public float lifetime { get { return remaining; } set { remaining = value; } }
-			internal float startLifetime { get { return startLifetimeValue; } set { startLifetimeValue = value; } }
 		}
 
 		public struct MinMaxCurve {
 			internal ParticleSystemCurveMode mode;
 			internal float min, max;
 			public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; min = 0f; max = constant; }
-			public float constantMin { internal get { return min; } set { min = value; } }
+			public float constantMin { set { min = value; } }
 			public float constantMax { get { return max; } set { max = value; } }
 			internal float Value { get { return mode == ParticleSystemCurveMode.TwoConstants ? (min + max) * 0.5f : max; } }
 		}
@@ -30,30 +27,27 @@ namespace UnityEngine {
 		public struct EmissionModule {
 			internal ParticleSystem system;
 			internal EmissionModule(ParticleSystem system) { this.system = system; }
-			public bool enabled { internal get { return system.emissionEnabled; } set { system.emissionEnabled = value; } }
+			public bool enabled { set { system.emissionEnabled = value; } }
 			public MinMaxCurve rate { get { return system.emissionRate; } set { system.emissionRate = value; } }
 		}
 
 		internal readonly List<Particle> particles = new List<Particle>();
 		internal bool playing, paused, loop = true, playOnAwake, awakePlayed, emissionEnabled = true;
-		internal float duration = 5f, systemTime, lifetime = 5f, size = 1f, emitAccumulator;
+		internal float duration = 5f, systemTime, lifetime = 5f, emitAccumulator;
 		internal Color colour = Color.white;
-		internal Vector3 rotation3D;
-		internal int max = 1000, emittedCount, playCount, stopCount;
+		internal int max = 1000, playCount;
 		internal MinMaxCurve emissionRate = new MinMaxCurve(10f);
 
 		internal ParticleSystem() { }
 
 		public bool isPlaying { get { return playing; } }
-		internal bool isPaused { get { return paused; } }
-		internal bool isAlive { get { return playing || particles.Count > 0; } }
 		internal int particleCount { get { return particles.Count; } }
-		public int maxParticles { get { return max; } internal set { max = value; } }
+		public int maxParticles { get { return max; } }
 		public float startLifetime { get { return lifetime; } set { lifetime = value; } }
-		public float startSize { internal get { return size; } set { size = value; } }
+		public float startSize { set { } }
 		public Color startColor { internal get { return colour; } set { colour = value; } }
-		public Vector3 startRotation3D { internal get { return rotation3D; } set { rotation3D = value; } }
-		public float time { internal get { return systemTime; } set { systemTime = value; } }
+		public Vector3 startRotation3D { set { } }
+		public float time { set { systemTime = value; } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 
 		// Play, Stop and Simulate act on the child systems too, as Unity's defaults do.
@@ -67,7 +61,7 @@ namespace UnityEngine {
 			playing = true; paused = false; playCount++;
 		}
 
-		public void Stop() { foreach (var p in SelfAndChildren()) { p.playing = false; p.paused = false; p.stopCount++; } }
+		public void Stop() { foreach (var p in SelfAndChildren()) { p.playing = false; p.paused = false; } }
 
 		// Fast-forwards by t seconds from the start, then pauses.
 		public void Simulate(float t) {
@@ -80,10 +74,8 @@ namespace UnityEngine {
 		}
 
 		public void Emit(int count) {
-			for (int i = 0; i < count && particles.Count < max; i++) {
-				particles.Add(new Particle { remaining = lifetime, startLifetimeValue = lifetime, size = size, color = colour, position = transform.position, rotation3D = rotation3D });
-				emittedCount++;
-			}
+			for (int i = 0; i < count && particles.Count < max; i++)
+				particles.Add(new Particle { remaining = lifetime });
 		}
 
 		public int GetParticles(Particle[] particles) {

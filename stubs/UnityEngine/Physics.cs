@@ -24,7 +24,7 @@ namespace UnityEngine {
 	public class BoxCollider : Collider {
 		internal BoxCollider() { }
 		Vector3 boxCenter, boxSize = Vector3.one;
-		public Vector3 center { internal get { return boxCenter; } set { boxCenter = value; } }
+		public Vector3 center { set { boxCenter = value; } }
 		public Vector3 size { get { return boxSize; } set { boxSize = value; } }
 		internal override bool WorldShape(out Shape shape) {
 			Transform t = transform;
@@ -51,7 +51,7 @@ namespace UnityEngine {
 		Vector3 capsuleCenter;
 		float capsuleRadius = 0.5f, capsuleHeight = 2f;
 		internal int direction = 1;
-		public Vector3 center { internal get { return capsuleCenter; } set { capsuleCenter = value; } }
+		public Vector3 center { set { capsuleCenter = value; } }
 		public float radius { internal get { return capsuleRadius; } set { capsuleRadius = value; } }
 		public float height { internal get { return capsuleHeight; } set { capsuleHeight = value; } }
 		internal override bool WorldShape(out Shape shape) {
@@ -260,7 +260,6 @@ namespace UnityEngine {
 	public static class Physics {
 		// Every layer but 2, "Ignore Raycast".
 		internal const int DefaultRaycastLayers = ~(1 << 2);
-		internal const int AllLayers = -1;
 
 		static IEnumerable<Collider> Colliders() {
 			foreach (var go in Engine.AllObjects())

@@ -9,8 +9,5 @@ namespace UnityEngine {
 
 		public Vector3 origin { get { return o; } }
 		internal Vector3 direction { get { return d; } }
-		internal Vector3 GetPoint(float distance) { return o + d * distance; }
-
-		public override string ToString() { return "Origin: " + o + ", Dir: " + d; }
 	}
 }

@@ -48,18 +48,18 @@ namespace UnityEngine {
 	}
 
 	public sealed class TrailRenderer : Renderer {
-		internal float trailTime = 5f, start = 1f, end = 1f;
+		internal float trailTime = 5f, start = 1f;
 		internal TrailRenderer() { }
 		public float time { get { return trailTime; } set { trailTime = value; } }
 		public float startWidth { get { return start; } set { start = value; } }
-		public float endWidth { internal get { return end; } set { end = value; } }
+		public float endWidth { set { } }
 	}
 
 	public sealed class LineRenderer : Renderer {
-		internal float startWidth = 1f, endWidth = 1f;
+		internal float startWidth = 1f;
 		internal Vector3[] positions = new Vector3[0];
 		internal LineRenderer() { }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetWidth(float start, float end) { startWidth = start; }
 		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 	}
@@ -71,12 +71,11 @@ namespace UnityEngine {
 		internal readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		internal readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 		internal int queue = 2000;
-		internal Shader shader;
 		internal Renderer instanceOwner;   // the renderer whose own copy this is
 		internal bool asset;               // made by the host (a material asset), never claimed by a renderer
 
 		public Material(Material source) {
-			name = source.name; shader = source.shader; queue = source.queue;
+			name = source.name; queue = source.queue;
 			colors = new Dictionary<string, Color>(source.colors); floats = new Dictionary<string, float>(source.floats);
 			vectors = new Dictionary<string, Vector4>(source.vectors); textures = new Dictionary<string, Texture>(source.textures);
 			offsets = new Dictionary<string, Vector2>(source.offsets);
@@ -95,7 +94,6 @@ namespace UnityEngine {
 		public float GetFloat(string propertyName) { float f; return floats.TryGetValue(propertyName, out f) ? f : 0f; }
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
 		public void SetInt(string propertyName, int value) { floats[propertyName] = value; }
-		internal int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
 		public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
 		internal Vector4 GetVector(string propertyName) { Vector4 v; return vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero; }
 		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
@@ -133,7 +131,7 @@ namespace UnityEngine {
 		internal Mesh Copy(string newName) { return new Mesh { name = newName, verts = (Vector3[])verts.Clone(), cols = (Color[])cols.Clone() }; }
 
 		// Like Unity, the getters return copies; a colour array must be empty or match the vertex count.
-		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } internal set { verts = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
+		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } }
 		public Color[] colors {
 			get { return (Color[])cols.Clone(); }
 			set {
@@ -146,7 +144,7 @@ namespace UnityEngine {
 	public sealed class MeshFilter : Component {
 		internal Mesh shared;
 		internal MeshFilter() { }
-		internal Mesh sharedMesh { get { return shared; } set { shared = value; } }
+		internal Mesh sharedMesh { set { shared = value; } }
 
 		// This filter's own copy of the mesh, made on first access.
 		public Mesh mesh {
@@ -155,7 +153,6 @@ namespace UnityEngine {
 				else if (!ReferenceEquals(shared.instanceOwner, this)) { var copy = shared.Copy(shared.name + " Instance"); copy.instanceOwner = this; shared = copy; }
 				return shared;
 			}
-			internal set { shared = value; if (value != null && value.instanceOwner == null) value.instanceOwner = this; }
 		}
 	}
 
@@ -170,12 +167,11 @@ namespace UnityEngine {
 
 	public sealed class RenderTexture : Texture {
 		internal static RenderTexture current;
-		internal int depth, aa = 1;
 		internal Color[] pixels;
 
-		public RenderTexture(int width, int height, int depth) { w = width; h = height; this.depth = depth; name = ""; }
-		public static RenderTexture active { internal get { return current; } set { current = value; } }
-		public int antiAliasing { internal get { return aa; } set { aa = value; } }
+		public RenderTexture(int width, int height, int depth) { w = width; h = height; name = ""; }
+		public static RenderTexture active { set { current = value; } }
+		public int antiAliasing { set { } }
 		// Nothing renders into it: its pixels stay blank (clear) unless the stand-in writes them.
 		internal Color[] Pixels { get { return pixels ?? (pixels = new Color[w * h]); } }
 	}
@@ -183,11 +179,10 @@ namespace UnityEngine {
 	public sealed class Texture2D : Texture {
 		internal Color[] pixels;   // row by row from the bottom-left corner, as Unity counts them
 		internal bool alpha;
-		internal bool mipmap;
 		static Texture2D white;
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Init(width, height, format != TextureFormat.RGB24); this.mipmap = mipmap; }
-		internal Texture2D(int width, int height) { Init(width, height, true); this.mipmap = true; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Init(width, height, format != TextureFormat.RGB24); }
+		internal Texture2D(int width, int height) { Init(width, height, true); }
 		void Init(int width, int height, bool hasAlpha) {
 			name = ""; w = Math.Max(1, width); h = Math.Max(1, height); alpha = hasAlpha;
 			pixels = new Color[w * h];
@@ -203,9 +198,6 @@ namespace UnityEngine {
 
 		internal Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
 		internal void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = Stored(c); }
-		internal Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		internal void SetPixels(Color[] colors) { for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = Stored(colors[i]); }
-		internal void Apply() { }
 		Color Stored(Color c) { if (!alpha) c.a = 1f; return c; }
 
 		// Copies a rectangle of the active RenderTexture (the screen when none is active: blank) to (destX, destY).
@@ -234,7 +226,7 @@ namespace UnityEngine {
 		}
 	}
 
-	// A minimal PNG codec: 8-bit greyscale, RGB, palette, grey+alpha and RGBA images, non-interlaced, all five row filters.
+	// A minimal PNG codec for what its encoder writes: 8-bit RGB and RGBA images, non-interlaced, row filter 0.
 	internal static class Png {
 		static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
 		static uint[] crcTable;
@@ -295,7 +287,6 @@ namespace UnityEngine {
 			width = height = 0; alpha = false; pixels = null;
 			if (data == null || data.Length < 8 || !data.Take(8).SequenceEqual(Signature)) return false;
 			int depth = 0, colorType = -1, interlace = 0;
-			byte[] palette = null, paletteAlpha = null;
 			var idat = new MemoryStream();
 			int pos = 8;
 			try {
@@ -307,16 +298,12 @@ namespace UnityEngine {
 					if (type == "IHDR") {
 						width = (int)ReadUInt(data, d); height = (int)ReadUInt(data, d + 4);
 						depth = data[d + 8]; colorType = data[d + 9]; interlace = data[d + 12];
-					} else if (type == "PLTE") palette = data.Skip(d).Take(len).ToArray();
-					else if (type == "tRNS") paletteAlpha = data.Skip(d).Take(len).ToArray();
-					else if (type == "IDAT") idat.Write(data, d, len);
+					} else if (type == "IDAT") idat.Write(data, d, len);
 					else if (type == "IEND") break;
 					pos = d + len + 4;
 				}
-				if (width <= 0 || height <= 0 || depth != 8 || interlace != 0) return false;
-				int channels;
-				switch (colorType) { case 0: channels = 1; break; case 2: channels = 3; break; case 3: channels = 1; break; case 4: channels = 2; break; case 6: channels = 4; break; default: return false; }
-				if (colorType == 3 && palette == null) return false;
+				if (width <= 0 || height <= 0 || depth != 8 || interlace != 0 || (colorType != 2 && colorType != 6)) return false;
+				int channels = colorType == 6 ? 4 : 3;
 				int stride = width * channels;
 				var raw = new byte[(stride + 1) * height];
 				idat.Position = 0;
@@ -325,52 +312,24 @@ namespace UnityEngine {
 					while (read < raw.Length && (n = z.Read(raw, read, raw.Length - read)) > 0) read += n;
 					if (read < raw.Length) return false;
 				}
-				var cur = new byte[stride]; var prev = new byte[stride];
 				pixels = new Color[width * height];
-				alpha = colorType == 4 || colorType == 6 || (colorType == 3 && paletteAlpha != null);
+				alpha = colorType == 6;
 				for (int row = 0; row < height; row++) {
-					int o = row * (stride + 1), filter = raw[o];
-					for (int i = 0; i < stride; i++) {
-						int a = i >= channels ? cur[i - channels] : 0, b = prev[i], c = i >= channels ? prev[i - channels] : 0, x = raw[o + 1 + i];
-						switch (filter) {
-							case 0: break;
-							case 1: x += a; break;
-							case 2: x += b; break;
-							case 3: x += (a + b) / 2; break;
-							case 4: { int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c); x += pa <= pb && pa <= pc ? a : pb <= pc ? b : c; break; }
-							default: return false;
-						}
-						cur[i] = (byte)x;
-					}
+					int o = row * (stride + 1);
+					if (raw[o] != 0) return false;
 					int y = height - 1 - row;
 					for (int px = 0; px < width; px++) {
-						int i = px * channels; Color col;
-						switch (colorType) {
-							case 0: col = Grey(cur[i], 255); break;
-							case 4: col = Grey(cur[i], cur[i + 1]); break;
-							case 2: col = new Color(cur[i] / 255f, cur[i + 1] / 255f, cur[i + 2] / 255f, 1f); break;
-							case 3: {
-								int k = cur[i];
-								if (3 * k + 2 >= palette.Length) return false;
-								col = new Color(palette[3 * k] / 255f, palette[3 * k + 1] / 255f, palette[3 * k + 2] / 255f, paletteAlpha != null && k < paletteAlpha.Length ? paletteAlpha[k] / 255f : 1f);
-								break;
-							}
-							default: col = new Color(cur[i] / 255f, cur[i + 1] / 255f, cur[i + 2] / 255f, cur[i + 3] / 255f); break;
-						}
-						pixels[y * width + px] = col;
+						int i = o + 1 + px * channels;
+						pixels[y * width + px] = new Color(raw[i] / 255f, raw[i + 1] / 255f, raw[i + 2] / 255f, alpha ? raw[i + 3] / 255f : 1f);
 					}
-					var t = prev; prev = cur; cur = t;
 				}
 				return true;
 			} catch (InvalidDataException) { return false; }
 		}
-
-		static Color Grey(byte v, byte a) { return new Color(v / 255f, v / 255f, v / 255f, a / 255f); }
 	}
 
 	public sealed class GUITexture : Behaviour {
 		internal Color tint = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-		internal Texture texture;
 		internal GUITexture() { }
 		public Color color { get { return tint; } set { tint = value; } }
 	}
@@ -400,5 +359,5 @@ namespace UnityEngine {
 
 namespace UnityEngine.Rendering {
 	// Unity's namespace of rendering enums; the game names the namespace (a using directive) but none of its types.
-	internal enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+	internal enum ShadowCastingMode { }
 }

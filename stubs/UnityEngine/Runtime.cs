@@ -22,10 +22,7 @@ namespace UnityEngine {
 		internal static void LogError(object message) { Log("Error: " + message); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 	}
@@ -39,7 +36,6 @@ namespace UnityEngine {
 		public static string version { get { return "1.0"; } }
 		public static int targetFrameRate { set { frameRate = value; } }
 		public static void OpenURL(string url) { openedUrls.Add(url); }
-		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
 		public static void CaptureScreenshot(string filename, int superSize) {
 			var tex = new Texture2D(Screen.width * Math.Max(1, superSize), Screen.height * Math.Max(1, superSize));
 			File.WriteAllBytes(filename, tex.EncodeToPNG());
@@ -60,7 +56,7 @@ namespace UnityEngine {
 			new Resolution { w = 1600, h = 900 }, new Resolution { w = 1920, h = 1080 } };
 		public static int width { get { return w; } }
 		public static int height { get { return h; } }
-		public static bool fullScreen { get { return full; } internal set { full = value; } }
+		public static bool fullScreen { get { return full; } }
 		public static Resolution currentResolution { get { return new Resolution { w = w, h = h }; } }
 		public static Resolution[] resolutions { get { return (Resolution[])all.Clone(); } }
 		public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; full = fullscreen; }
@@ -72,14 +68,14 @@ namespace UnityEngine {
 		public static int vSyncCount { internal get { return vSync; } set { vSync = value; } }
 	}
 
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+	public enum DeviceType { Handheld = 1, Desktop = 3 }
 
 	public static class SystemInfo {
 		internal static DeviceType type = DeviceType.Desktop;
 		public static DeviceType deviceType { get { return type; } }
 	}
 
-	public enum CursorMode { Auto, ForceSoftware }
+	public enum CursorMode { Auto }
 
 	public static class Cursor {
 		internal static Texture2D texture;

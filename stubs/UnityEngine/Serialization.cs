@@ -48,8 +48,6 @@ namespace UnityEngine {
 	}
 
 	internal static class Cloner {
-		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation) {
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject rootGo = original is Component ? ((Component)original).gameObject : original as GameObject;

@@ -85,7 +85,6 @@ namespace UnityEngine {
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers.x, eulers.y, eulers.z); }
 		public void Rotate(float x, float y, float z) { localRotation = localRot * Quaternion.Euler(x, y, z); }
-		public void Rotate(Vector3 axis, float angle) { localRotation = localRot * Quaternion.AngleAxis(angle, axis); }
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
@@ -94,7 +93,6 @@ namespace UnityEngine {
 		}
 
 		public void Translate(Vector3 translation) { position = position + rotation * translation; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
 		internal Transform Root() { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; }
 		internal IEnumerable<Transform> SelfAndDescendants() {

@@ -4,9 +4,7 @@
 namespace UnityEngine.UI {
 
 	public class Graphic : Behaviour {
-		internal Color tint = Color.white;
 		internal Graphic() { }
-		internal Color color { get { return tint; } set { tint = value; } }
 		// The object's RectTransform (a plain Transform is swapped for one on first use).
 		public RectTransform rectTransform { get { return RectTransform.Ensure(gameObject); } }
 	}
@@ -18,7 +16,6 @@ namespace UnityEngine.UI {
 	}
 
 	public class RawImage : Graphic {
-		internal Texture texture;
 		internal RawImage() { }
 	}
 }

@@ -10,13 +10,11 @@ namespace UnityEngine {
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 		internal float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-		internal static Vector2 Add(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		internal static Vector2 Subtract(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 
 		public static float Distance(Vector2 a, Vector2 b) { return Subtract(a, b).magnitude; }
 
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }

@@ -9,7 +9,6 @@ namespace UnityEngine {
 		public float z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
@@ -56,12 +55,6 @@ namespace UnityEngine {
 			if (d < 1e-15) return 0f;
 			return (float)(Math.Acos(Math.Max(-1.0, Math.Min(1.0, Dot(from, to) / d))) * (180.0 / Math.PI));
 		}
-
-		internal static Vector3 Project(Vector3 v, Vector3 onNormal) {
-			float sq = onNormal.sqrMagnitude;
-			return sq < 1e-15f ? zero : onNormal * (Dot(v, onNormal) / sq);
-		}
-		internal static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) { return v - Project(v, planeNormal); }
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
