@@ -27,7 +27,6 @@ namespace UnityEngine {
 		internal float t, spd = 1f, w;
 		internal int lay;
 		internal bool on;
-		internal WrapMode wrap;
 
 		internal AnimationState(AnimationClip clip, string name) { this.clip = clip; stateName = name; }
 
@@ -38,8 +37,8 @@ namespace UnityEngine {
 		public bool enabled { internal get { return on; } set { on = value; } }
 		public float time { internal get { return t; } set { t = value; } }
 		public float normalizedTime { internal get { return length > 0f ? t / length : 0f; } set { t = value * length; } }
-		internal bool looping { get { var m = wrap == WrapMode.Default && clip != null ? clip.wrapMode : wrap; return m == WrapMode.Loop || m == WrapMode.PingPong || m == WrapMode.ClampForever; } }
-		internal bool clampForever { get { return (wrap == WrapMode.Default && clip != null ? clip.wrapMode : wrap) == WrapMode.ClampForever; } }
+		internal bool looping { get { var m = clip != null ? clip.wrapMode : WrapMode.Default; return m == WrapMode.Loop || m == WrapMode.PingPong || m == WrapMode.ClampForever; } }
+		internal bool clampForever { get { return clip != null && clip.wrapMode == WrapMode.ClampForever; } }
 
 		public void AddMixingTransform(Transform mix) { AddMixingTransform(mix, true); }
 		public void AddMixingTransform(Transform mix, bool recursive) { }
@@ -49,7 +48,6 @@ namespace UnityEngine {
 		internal readonly List<AnimationState> states = new List<AnimationState>();
 		internal readonly List<AnimationState> queued = new List<AnimationState>();
 		internal AnimationClip clip;
-		internal bool playAutomatically, autoPlayed;
 
 		internal Animation() { }
 
@@ -118,7 +116,6 @@ namespace UnityEngine {
 
 		internal override void EngineUpdate() {
 			if (!enabled) return;
-			if (playAutomatically && !autoPlayed) { autoPlayed = true; Play(); }
 			Advance(Time.deltaTime);
 		}
 

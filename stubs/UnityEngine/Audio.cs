@@ -29,7 +29,7 @@ namespace UnityEngine {
 
 		internal AudioClip audioClip;
 		internal float vol = 1f, pitchValue = 1f, position, minDist = 1f, maxDist = 500f;
-		internal bool loop, playOnAwake, awakePlayed, playing, seekPending, scheduled;
+		internal bool loop, playing, seekPending, scheduled;
 		internal double scheduledTime;
 		internal AudioMixerGroup mixerGroup;
 
@@ -89,7 +89,6 @@ namespace UnityEngine {
 
 		internal override void EngineUpdate() {
 			if (!isActiveAndEnabled) return;
-			if (playOnAwake && !awakePlayed) { awakePlayed = true; Play(); return; }
 			if (scheduled) {
 				if (AudioSettings.dspTime >= scheduledTime - 1e-4) { StartScheduled(); position = Math.Max(0f, (float)(AudioSettings.dspTime - scheduledTime) * pitchValue); Check(); }
 				return;

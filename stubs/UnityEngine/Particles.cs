@@ -32,7 +32,7 @@ namespace UnityEngine {
 		}
 
 		internal readonly List<Particle> particles = new List<Particle>();
-		internal bool playing, paused, loop = true, playOnAwake, awakePlayed, emissionEnabled = true;
+		internal bool playing, paused, loop = true, emissionEnabled = true;
 		internal float duration = 5f, systemTime, lifetime = 5f, emitAccumulator;
 		internal Color colour = Color.white;
 		internal int max = 1000, playCount;
@@ -92,7 +92,6 @@ namespace UnityEngine {
 		}
 
 		internal override void EngineUpdate() {
-			if (playOnAwake && !awakePlayed) { awakePlayed = true; Play(); }
 			if (!paused) Advance(Time.deltaTime);
 		}
 
