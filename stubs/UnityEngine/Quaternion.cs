@@ -146,7 +146,7 @@ namespace UnityEngine {
 				v.z + q.w * tz + (q.x * ty - q.y * tx));
 		}
 
-		// Equal when they turn the same way to within about 0.2 degrees, as in Unity.
+		// Equal when they turn the same way to within about 0.16 degrees, as in Unity.
 		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - 1e-6f; }
 		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
