@@ -23,14 +23,17 @@ public class BatteryRobotTunnelCrashTrigger : MonoBehaviour {
 	//array of messages to send to the objects (hooks)
 	public string[] funktionName;
 
+	//set once the crash is on its way, so entering again during its wait does nothing
+	bool hasTriggered;
 
 
 	void TriggerEntered () {
 
 		// Only fires between the first tunnel dig and the crash, and only while the player holds
 		// the stick item.
-		if(batteryRobotScript.puzzle1Done && batteryRobotScript.puzzle2Done && !batteryRobotScript.puzzle3Done) {
+		if(batteryRobotScript.puzzle1Done && batteryRobotScript.puzzle2Done && !batteryRobotScript.puzzle3Done && !hasTriggered) {
 			if(playerInfoScript.hasStickItem) {
+				hasTriggered = true;
 				StartCoroutine(TriggerCoroutine());
 			}
 		}

@@ -15,18 +15,17 @@ public class BreakableBlock : MonoBehaviour {
 	int maxNumberOfHits = 2;
 	
 	void Damage (int damage) {
-		if(objectHealth <= maxNumberOfHits){
-			// Damage is added only while health is at most the maximum. With damage 1 it goes 0 ->
-			// 1 (crack), 1 -> 2 (break), then 3, and later hits do nothing.
-			objectHealth+=damage;
+		// A broken block takes no more damage. Health is capped at the maximum, so with damage 1
+		// it goes 0 -> 1 (crack), 1 -> 2 (break), and a hit of damage 2 or 3 breaks it at once.
+		if(objectHealth >= maxNumberOfHits){
+			return;
 		}
+		objectHealth = Mathf.Clamp(objectHealth + damage, 0, maxNumberOfHits);
 		
 		if(objectHealth < maxNumberOfHits){
 			HitObject();
 		}
 		
-		// Only an exact match breaks the block, so a single hit of damage 3 from 0 leaves it
-		// neither hit nor broken.
 		if(objectHealth == maxNumberOfHits){
 			BreakObject();
 		}
@@ -46,6 +45,7 @@ public class BreakableBlock : MonoBehaviour {
 		// rubble.
 		GetComponent<Collider>().enabled = false;
 		navObstacle.enabled = false;
+		blockObject.SetActive(false);
 		blockCrackedObject.SetActive(false);
 		offGroup.SetActive(true);
 	}

@@ -146,7 +146,7 @@ public class CarryCrabCreature : MonoBehaviour
 		// not yet crossed.
 		if( agent.isOnOffMeshLink ) {
 			//if fixed offMeshLink
-			if(agent.currentOffMeshLinkData.offMeshLink.name == "CrabOffMeshLink") {
+			if(agent.currentOffMeshLinkData.offMeshLink != null && agent.currentOffMeshLinkData.offMeshLink.name == "CrabOffMeshLink") {
 				if(!hasCrossedOffMeshLink && isBeingChased) {
 					//ok to cross the link
 					CrossOffMeshLink();

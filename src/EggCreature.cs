@@ -428,10 +428,12 @@ public class EggCreature : MonoBehaviour {
 	IEnumerator WakeUpCorutine() {
 		creatureAnimation.Play("WakeUp");
         // The state stays sleeping until the wake-up clip ends, so Update does not start the chase
-        // early.
+        // early. A hit during the clip leaves the creature smacked.
         yield return new WaitForSeconds(creatureAnimation["WakeUp"].length);
 
-		CurrentBehaviorState = BehaviorState.chasingEgg;
+		if (CurrentBehaviorState == BehaviorState.sleeping) {
+			CurrentBehaviorState = BehaviorState.chasingEgg;
+		}
 	}
     
     

@@ -99,7 +99,7 @@ public class FuelSpore : MonoBehaviour {
 				fuelSeedCollectorScript.AddSeed ();
 				StartCoroutine (FollowCollectedCoroutine (other.transform.position + other.transform.forward * 1 + new Vector3 (0, 0.8f, 0)));
 				StopCoroutine ("FadeOutVolumeCoroutine");
-				StartCoroutine ("FadeOutVolumeCoroutine", 1);
+				StartCoroutine ("FadeOutVolumeCoroutine", 1f);
 			}
 		}
 	}
@@ -125,7 +125,7 @@ public class FuelSpore : MonoBehaviour {
 		if (playerHasSeedBag) {
 			StartCoroutine (SeedPickupCoroutine ());
 			StopCoroutine ("FadeOutVolumeCoroutine");
-			StartCoroutine ("FadeOutVolumeCoroutine", 1);
+			StartCoroutine ("FadeOutVolumeCoroutine", 1f);
 			SoundManager.instance.PlayDelayed3DSound (transform.position, diveIntoCapselSound, 1, 0.1f, 0.52f, SoundManager.AudioMixerGroupType.fxSounds);
 
 		} else {

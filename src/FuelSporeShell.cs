@@ -59,7 +59,7 @@ public class FuelSporeShell : MonoBehaviour {
 				shell.Play ("Start");
 				startPos = transform.position;
 
-				StartCoroutine ("BounceCoroutine", 3);
+				StartCoroutine ("BounceCoroutine", 3f);
 				StartCoroutine ("MoveInstanceCoroutine", 3.2f);
 
 				SoundManager.instance.Play3DSound (transform.position, spawnFromGrassSound, 1, 0.35f, SoundManager.AudioMixerGroupType.fxSounds, 0, 0);

@@ -31,13 +31,22 @@ public class LockedDoor : MonoBehaviour {
 
 	//save & load
 	void Save(string saveId) {
-		// The key is saveId followed by "doorIsOpen", so each door needs its own saveId.
+		// The keys are saveId followed by the field name, so each door needs its own saveId.
 		ES2.Save(doorIsOpen, saveId + "doorIsOpen");
+		ES2.Save(doorIsForcedOpen, saveId + "doorIsForcedOpen");
 	}
 
 	void Load(string saveId) {
 		if (ES2.Exists(saveId + "doorIsOpen")) {
 			doorIsOpen = ES2.Load<bool>(saveId + "doorIsOpen");
+		}
+		if (ES2.Exists(saveId + "doorIsForcedOpen")) {
+			doorIsForcedOpen = ES2.Load<bool>(saveId + "doorIsForcedOpen");
+		}
+		// A door open and not forced had all its elements done. Starting from that count, the
+		// elements' messages after the load keep it open instead of closing it at the first one.
+		if (doorIsOpen && !doorIsForcedOpen) {
+			PuzzleElementsDone = PuzzleElements;
 		}
 	}
 

@@ -533,7 +533,7 @@ public class NavPlayer : MonoBehaviour {
 		}
 		// Ladder links: the player is moved by hand while the agent stops updating the transform.
 		// The agent's position and link are restored in EndClimbingLadder.
-		if(Agent.isOnOffMeshLink && Agent.currentOffMeshLinkData.offMeshLink.tag == "Ladder") {
+		if(Agent.isOnOffMeshLink && Agent.currentOffMeshLinkData.offMeshLink != null && Agent.currentOffMeshLinkData.offMeshLink.tag == "Ladder") {
 			// A carried object must be put down before climbing; this runs the placement search
 			// and either drops it or plays the refusal.
 			if(!IsTraversingLink && isCarryingObject && !inTransition) {
@@ -641,7 +641,7 @@ public class NavPlayer : MonoBehaviour {
 				}
 			}
 
-		} else if(Agent.isOnOffMeshLink && Agent.currentOffMeshLinkData.offMeshLink.tag == "ProtopackJump" && hasProtopack && !IsTraversingLink) {
+		} else if(Agent.isOnOffMeshLink && Agent.currentOffMeshLinkData.offMeshLink != null && Agent.currentOffMeshLinkData.offMeshLink.tag == "ProtopackJump" && hasProtopack && !IsTraversingLink) {
 
 			if(!IsTraversingLink && isCarryingObject && !inTransition) {
 				print("Try to place CarryObject");

@@ -29,7 +29,7 @@ public class OnMessageTriggerAnimation : MonoBehaviour {
 
 	void OnDeserialized() {
 		// Zero means no trigger was ever received, so the animation keeps its default pose.
-		if (lastMessageInt != 0) {
+		if (lastMessageInt != 0 && animationObject != null) {
 			if (lastMessageInt > 0 && triggerOn) {
 				animationObject.Play(onAnimationName);
 				// Setting normalizedTime to 1 shows the end pose without replaying the clip or its

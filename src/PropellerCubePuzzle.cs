@@ -101,9 +101,9 @@ public class PropellerCubePuzzle : MonoBehaviour {
 	void Update() {
 
 		if (isSwimming) {
-			// swimTimer runs from 0 to 1 over swimSpeed seconds per leg; multiplying by timeScale
-			// means pause or slow motion slows it twice over.
-			swimTimer += Time.deltaTime / swimSpeed * Time.timeScale;
+			// swimTimer runs from 0 to 1 over swimSpeed seconds per leg; deltaTime already follows
+			// the time scale.
+			swimTimer += Time.deltaTime / swimSpeed;
 			if (swimTimer >= 1f) {
 				swimTimer = 0;
 				startWaypointPos = underwaterCube.position;

@@ -76,7 +76,7 @@ public class SeedBag : MonoBehaviour {
 	public void FirstSeedAdded () {
 		StopCoroutine ("LerpScaleStencilLightCoroutine");
 		// Started by name so the running scale can be stopped before a new one.
-		StartCoroutine ("LerpScaleStencilLightCoroutine", 1);
+		StartCoroutine ("LerpScaleStencilLightCoroutine", 1f);
 	}
 
 	public void UnloadSeedBag (int numberOfSeedsLeft) {
@@ -85,7 +85,7 @@ public class SeedBag : MonoBehaviour {
 
 		if (numberOfSeedsLeft == 0) {
 			StopCoroutine ("LerpScaleStencilLightCoroutine");
-			StartCoroutine ("LerpScaleStencilLightCoroutine", 0);
+			StartCoroutine ("LerpScaleStencilLightCoroutine", 0f);
 		}
 
 		// All seeds are hidden first, then the first numberOfSeedsLeft shown again.
@@ -127,10 +127,12 @@ public class SeedBag : MonoBehaviour {
 	}
 
 	public void LerpToHandOrHolster (bool toHand) {
+		// Stopping by name first keeps two moves from fighting over the transform.
+		StopCoroutine ("LerpParentCoroutine");
 		if (toHand) {
-			StartCoroutine (LerpParentCoroutine (handTransform));
+			StartCoroutine ("LerpParentCoroutine", handTransform);
 		} else {
-			StartCoroutine (LerpParentCoroutine (holsterTransform));
+			StartCoroutine ("LerpParentCoroutine", holsterTransform);
 		}
 	}
 

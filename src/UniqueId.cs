@@ -68,8 +68,7 @@ public class UniqueId : MonoBehaviour
 		OldUniqueId oldThing = new OldUniqueId();
 		oldThing.id = uniqueId;
         oldThing.timeDateCreated = System.DateTime.Now.ToString();
-		oldUniqueIds.Add(oldThing);
-		oldUniqueIds.Reverse ();
+		oldUniqueIds.Insert(0, oldThing);
 	}
 	
 

@@ -101,6 +101,8 @@ public class WaterTowerCranePuzzle : MonoBehaviour
 
     IEnumerator CraneAction(bool pressedPanelCraneIsRight, float bridgeRot)
     {
+        // Set before the wait, so a second press within it is ignored too.
+        craneIsMoving = true;
         yield return new WaitForSeconds(.5f);
         //if the crane not in the same place as the panel are
         if (!craneIsRight && pressedPanelCraneIsRight)

@@ -19,6 +19,7 @@ public class WaterfallFillableObject : MonoBehaviour {
     public DesertKanalWaterfall desertKanalWaterfallScript;
     AudioSource linkedAudioSource;
     AudioClip lastUsedAudioClip;
+    Coroutine waterStreamCoroutine;
     public AudioClip hitEmptySound;
     public AudioClip hitFilledSound;
     public AudioClip putDownEmptySound;
@@ -70,17 +71,22 @@ public class WaterfallFillableObject : MonoBehaviour {
             // Stopping by name restarts the drain from the current level on repeated hits.
             StopCoroutine("LowerWaterCoroutine");
             StartCoroutine("LowerWaterCoroutine");
+            // A stream still running from an earlier hit is stopped, so it cannot hide the new one.
+            if (waterStreamCoroutine != null)
+            {
+                StopCoroutine(waterStreamCoroutine);
+            }
             // Both branches aim the stream the same way; what differs is streamEndPos, which
             // CanWaterHitGround sets.
             if (CanWaterHitGround(playerTransform))
             {
                 waterStreamTransform.rotation = playerTransform.rotation;
-                StartCoroutine(WaterStreamCoroutine(waterStreamRenderer, waterStreamTransform));
+                waterStreamCoroutine = StartCoroutine(WaterStreamCoroutine(waterStreamRenderer, waterStreamTransform));
             }
             else
             {
                 waterStreamTransform.rotation = playerTransform.rotation;
-                StartCoroutine(WaterStreamCoroutine(waterStreamRenderer, waterStreamTransform));
+                waterStreamCoroutine = StartCoroutine(WaterStreamCoroutine(waterStreamRenderer, waterStreamTransform));
             }
             // Spawn water stream hit ground particle system prefab
             SpawnStreamImpactPrefab();

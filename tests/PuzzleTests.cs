@@ -227,5 +227,17 @@ public class PuzzleTests : GameTest {
 		SaveAndReload(dataFolder, () => door = Door());
 		AssertOpen(door, true);
 		Assert.Equal(1f, door.doorAnimationObject.GetComponent<Animation>()["DoorOpen"].normalizedTime);
+		// An element's message after the load, such as a pad pressed again, keeps it open.
+		door.Tell("PuzzleProgress", 1);
+		AssertOpen(door, true);
+
+		// A forced door is restored forced: progress leaves it open until ForceDoor(-1).
+		door.Tell("ForceDoor", 1);
+		door.Tell("PuzzleProgress", -1, -1);
+		SaveAndReload(dataFolder, () => door = Door());
+		door.Tell("PuzzleProgress", 1);
+		AssertOpen(door, true);
+		door.Tell("ForceDoor", -1);
+		Assert.False(door.doorIsOpen);
 	}
 }

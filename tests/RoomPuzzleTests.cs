@@ -322,10 +322,9 @@ public class RoomPuzzleTests : GameTest {
 		Assert.True(elevator.elevatorAnimation["ElevatorUp"].normalizedTime == 1f && elevator.elevatorNavGround.IsOn());
 	}
 
-	[Fact]
-	public void BreakableBlockCracksOnTheFirstHitAndBreaksOnTheSecond() {
+	static BreakableBlock Block() {
 		var go = Obj("Block", active: false);
-		var collider = Add<BoxCollider>(go);
+		Add<BoxCollider>(go);
 		var block = Add<BreakableBlock>(go);
 		block.blockObject = go.Child("Whole").gameObject;
 		block.blockCrackedObject = go.Child("Cracked", active: false).gameObject;
@@ -333,12 +332,26 @@ public class RoomPuzzleTests : GameTest {
 		block.navObstacle = Add<NavMeshObstacle>(go);
 		block.hitPS = Add<ParticleSystem>(go);
 		go.SetActive(true);
+		return block;
+	}
 
-		go.SendMessage("Damage", 1);
-		Assert.True(!block.blockObject.activeSelf && block.blockCrackedObject.activeSelf && block.hitPS.isPlaying && collider.enabled);
-		go.SendMessage("Damage", 1);
-		Assert.True(!block.blockCrackedObject.activeSelf && block.offGroup.activeSelf);
-		Assert.False(collider.enabled || block.navObstacle.enabled);
+	static void AssertBroken(BreakableBlock block) {
+		Assert.True(!block.blockObject.activeSelf && !block.blockCrackedObject.activeSelf && block.offGroup.activeSelf);
+		Assert.False(block.GetComponent<Collider>().enabled || block.navObstacle.enabled);
+	}
+
+	[Fact]
+	public void BreakableBlockCracksOnTheFirstHitAndBreaksOnTheSecond() {
+		var block = Block();
+		block.SendMessage("Damage", 1);
+		Assert.True(!block.blockObject.activeSelf && block.blockCrackedObject.activeSelf && block.hitPS.isPlaying && block.GetComponent<Collider>().enabled);
+		block.SendMessage("Damage", 1);
+		AssertBroken(block);
+
+		// A hit past the maximum breaks a whole block at once.
+		block = Block();
+		block.SendMessage("Damage", 3);
+		AssertBroken(block);
 	}
 
 	static GlobeDoorPuzzleColliderHandler Globe() {
