@@ -20,6 +20,10 @@ public class BatteryPlate : MonoBehaviour {
 		outCordInstance = Instantiate (outCord, outCord.transform.position, outCord.transform.rotation) as GameObject;
 		outCordInstance.transform.parent = outCord.transform.parent;
 		outCordInstance.GetComponent<Renderer>().material = offMaterial;
+		// A cord that already scrolls its UVs passes that to the copy, and the off copy keeps still.
+		if(outCordInstance.GetComponent<ScrollingUVs>() != null){
+			outCordInstance.GetComponent<ScrollingUVs>().enabled = false;
+		}
 		if(outCord.GetComponent<ScrollingUVs>() == null){
 			// ScrollingUVs is added only if it is missing, so a cord that already has one is not
 			// given a second copy.

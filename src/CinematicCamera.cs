@@ -113,8 +113,9 @@ public class CinematicCamera : MonoBehaviour {
 
 					Gizmos.color = Color.white;
 					Gizmos.matrix = Matrix4x4.TRS(cameraTransforms [i].camera.position, cameraTransforms[i].camera.rotation*Quaternion.Euler(45, 0, 0), Vector3.one);
+					// The matrix already places the frustum at the camera, so its centre is the origin.
 					// Frustum size follows the camera transform's x scale, 7 units at scale 1.
-					Gizmos.DrawFrustum(cameraTransforms [i].camera.position, cameraTransforms [i].camera.localScale.x * 7, 5, 0.01f, 1.5f);
+					Gizmos.DrawFrustum(Vector3.zero, cameraTransforms [i].camera.localScale.x * 7, 5, 0.01f, 1.5f);
 				}
 			}
 		}

@@ -140,9 +140,9 @@ public class EggCreatureMusicManager : MonoBehaviour {
 				transitionMusicSource.PlayScheduled(nextEventTime);
 				
 				cueSourcesIndex = 0;
-				// This delay counts from the current frame, while the transition itself starts at
-				// nextEventTime, up to a second later.
-				StartCoroutine("StartDelayedSleepMusic", transitionToSleepClip.length);
+				// The transition starts at nextEventTime, up to a second from now, so the sleep music
+				// waits for that and then the clip's length.
+				StartCoroutine("StartDelayedSleepMusic", (float)(nextEventTime - time) + transitionToSleepClip.length);
 
 				chaseMusicActive = false;
 				transitionToSleep = false;

@@ -116,6 +116,7 @@ public class FogOfWar : MonoBehaviour
         tempTexture.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
 
         textureByteArray = tempTexture.EncodeToPNG();
+        Destroy(tempTexture);
         // Base64 so the PNG bytes can be saved as a string.
         textureString = Convert.ToBase64String(textureByteArray);
     }

@@ -51,6 +51,7 @@ public class GrabHighResScreenshot : MonoBehaviour {
         RenderTexture.active = null;
         Destroy( rt );
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy( screenShot );
         string filename = ScreenShotName( resWidth, resHeight );
         System.IO.File.WriteAllBytes( filename, bytes );
         Debug.Log( string.Format( "Took screenshot to: {0}", filename ) );

@@ -51,7 +51,7 @@ public class Grass : MonoBehaviour {
 		cutGrassObject.transform.localScale = randScale;
 		grassDestroyPS.startSize = randVal;
 		// Only the y angle gets a random spin of 0 to 360 degrees.
-		transform.localRotation = Quaternion.Euler(transform.localRotation.x, transform.localRotation.y + Random.Range(0f, 360f), transform.localRotation.z);
+		transform.localRotation = Quaternion.Euler(transform.localEulerAngles.x, transform.localEulerAngles.y + Random.Range(0f, 360f), transform.localEulerAngles.z);
 
 		//set color
 		Color grassColor = Color.Lerp(grassColor1, grassColor2, Random.Range(0f, 1f));

@@ -16,8 +16,9 @@ public class ShowEndCinematicSiquenceTransforms : MonoBehaviour {
         	foreach( Transform t1 in transform ){
         		foreach( Transform t2 in t1.transform ){
         			Gizmos.matrix = Matrix4x4.TRS( t2.position, t2.rotation * Quaternion.Euler( 45, 0, 0 ), Vector3.one );
-        			// The grandchild's x scale times 7 sets the field of view shown.
-        			Gizmos.DrawFrustum( t2.position, t2.localScale.x*7, 5, 0.01f, 1.5f );
+        			// The matrix already places the frustum at the grandchild, so its centre is the
+        			// origin. The grandchild's x scale times 7 sets the field of view shown.
+        			Gizmos.DrawFrustum( Vector3.zero, t2.localScale.x*7, 5, 0.01f, 1.5f );
         		}
         	}
         }

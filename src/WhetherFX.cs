@@ -39,11 +39,12 @@ public class WhetherFX : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// true fades rain in from zero to full; false fades out from the current rate, so an
-	/// interrupted fade-in fades out smoothly.
+	/// true fades rain in from zero to full; false fades out from the current rate and volume,
+	/// so an interrupted fade-in fades out smoothly.
 	/// </summary>
 	IEnumerator InOutRainCoroutine(bool setToValue) {
 		float currentLerpStartRate = rainPS.GetEmissionRate();
+		float currentLerpStartVolume = audioSource.volume;
 		float emissionRate;
 
 		if (setToValue) {
@@ -71,7 +72,7 @@ public class WhetherFX : MonoBehaviour {
 				soundVolume = Mathf.Lerp(0, 1, t);
 			} else {
 				emissionRate = Mathf.Lerp(currentLerpStartRate, 0, t);
-				soundVolume = Mathf.Lerp(1, 0, t);
+				soundVolume = Mathf.Lerp(currentLerpStartVolume, 0, t);
 			}
 			rainPS.SetEmissionRate(emissionRate);
 			audioSource.volume = soundVolume;

@@ -319,12 +319,14 @@ public class SoundTests : GameTest {
 		Assert.Equal(woke + 5.9, AudioSettings.dspTime, 1);
 		Assert.Equal(1, cues[1].volume);
 
-		// Back asleep: the sleep transition waits for the next cue boundary, then the sleep layer returns.
+		// Back asleep: the sleep transition waits for the next cue boundary, and the sleep layer returns once the 2 s transition has played.
 		egg.GoToSleep();
 		HeadlessHost.RunUntil(() => egg.transitionMusicSource.isPlaying && egg.transitionMusicSource.clip == egg.transitionToSleepClip, 4);
 		Assert.Equal(woke + 8.9, AudioSettings.dspTime, 1);
 		Assert.False(cues[0].isPlaying);
 		HeadlessHost.Run(1.2f);
+		Assert.False(egg.sleepMusicSource.isPlaying);
+		HeadlessHost.Run(1f);
 		Assert.True(egg.sleepMusicSource.isPlaying);
 		Assert.Equal(1, egg.sleepMusicSource.volume);
 
