@@ -123,8 +123,9 @@ public class FuelSeedCollector : MonoBehaviour {
 
 
 	/// <summary>
-	/// Unlike AddSeed, the count is not capped here. A bag unload that passes the target never
-	/// equals it, and completion is not signalled.
+	/// Unlike AddSeed, the count is not capped here; the player unloads no more than is still
+	/// needed. A spore that fills the collector during the unload has signalled completion already,
+	/// so the unload of nothing that follows does not signal it again.
 	/// </summary>
 	public void AddSeedsFromSeedBag (int unloadAmount) {
 		numberOfseedsCollected += unloadAmount;
@@ -135,7 +136,7 @@ public class FuelSeedCollector : MonoBehaviour {
 		StartCoroutine ("HoleLightCoroutine");
 		StartCoroutine ("SeedEnergyCoroutine");
 
-		if (numberOfseedsCollected == targetNumberOfSeeds) {
+		if (!puzzleDone && numberOfseedsCollected == targetNumberOfSeeds) {
 			puzzleDone = true;
 			listenerObject.SendMessage (funktionName, 1);
 		}

@@ -211,6 +211,16 @@ public class ItemTests : GameTest {
 		Assert.True(HeadlessHost.RunUntil(() => HeadlessHost.Log.Contains("Player has no seeds collected or the collector is full"), 2));
 		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
 		Assert.Equal(2, collector.numberOfseedsCollected);
+
+		// A spore that fills another collector while the bag is unloaded there: its listener is told once.
+		var other = NewListener();
+		collector = ItemRig.Collector(new Vector3(6, 0, 6), 1, other.gameObject, "other");
+		rig.Click(collector.transform.position + new Vector3(0, 0.5f, 0));
+		Assert.True(HeadlessHost.RunUntil(() => HeadlessHost.Log.Count(line => line == "Start to unload the seedbag") == 2, 4));
+		collector.AddSeed();
+		HeadlessHost.Run(3);
+		Assert.Equal(new[] { "PuzzleProgress 1" }, other.got);
+		Assert.Equal(1, rig.infoHolder.numberOfFuelSeeds);
 	}
 
 	[Fact]
