@@ -15,8 +15,8 @@ public class BreakableBlock : MonoBehaviour {
 	int maxNumberOfHits = 2;
 	
 	void Damage (int damage) {
-		// A broken block takes no more damage. Health is capped at the maximum, so with damage 1
-		// it goes 0 -> 1 (crack), 1 -> 2 (break), and a hit of damage 2 or 3 breaks it at once.
+		// A broken block takes no more damage. Health is capped at the maximum: with damage 1 it
+		// goes 0 -> 1 (crack), 1 -> 2 (break), and any hit that reaches or passes 2 breaks it.
 		if(objectHealth >= maxNumberOfHits){
 			return;
 		}
