@@ -549,7 +549,7 @@ public class EggCreature : MonoBehaviour {
 		for (int j = 0; j < landCheckCount; j ++){
 			// Each try turns 360/20 = 18 degrees, so 20 tries sweep a full circle around the
 			// creature.
-			dropCheckRotTrans.localRotation *= Quaternion.Euler(0, (int)(360/landCheckCount), 0);
+			dropCheckRotTrans.localRotation *= Quaternion.Euler(0, 360/landCheckCount, 0);
 			RaycastHit hitGround;
 			
 			// The ray looks at most 4 units down. Only hits on the CollisionGround layer count as
@@ -942,7 +942,7 @@ public class EggCreature : MonoBehaviour {
 	/// which is only written when it changes.
 	/// </summary>
 	void CarryObjectSetActive(bool navColliderStatus, bool inputColliderStatus){
-		NavMeshObstacle objNav = carryObjectTransform.FindChild( "NavObstacle" ).gameObject.GetComponent<NavMeshObstacle>() as NavMeshObstacle;
+		NavMeshObstacle objNav = carryObjectTransform.FindChild( "NavObstacle" ).gameObject.GetComponent<NavMeshObstacle>();
 		objNav.enabled = navColliderStatus;
         
         Collider objInput = carryObjectTransform.GetComponent<Collider> ();
