@@ -22,7 +22,7 @@ public class MimicCreaturePuzzle : MonoBehaviour {
 	float agentMaxSpeed = 10;
 	float agentMaxSpeedAfterDistance = 2;
 	float agentMinSpeed = 2;
-	float playerSpeed;
+	float creatureSpeed;
 	Vector3 previousPosition;
 
 	public OffMeshLink ladderOffMeshLink;
@@ -120,9 +120,8 @@ public class MimicCreaturePuzzle : MonoBehaviour {
 	// NAV MESH 
 	void Update () {
 		Vector3 dif = creatureTransform.position - previousPosition;
-		// Speed from the creature's own movement, despite the name; zero deltaTime would divide by
-		// zero.
-		playerSpeed = dif.magnitude / Time.deltaTime;
+		// Speed from the creature's own movement; zero deltaTime would divide by zero.
+		creatureSpeed = dif.magnitude / Time.deltaTime;
 		previousPosition = creatureTransform.position;
 		
 		float movementMaxSpeed;
@@ -136,8 +135,8 @@ public class MimicCreaturePuzzle : MonoBehaviour {
 		agent.speed = movementMaxSpeed;
 		// Speed 10 or more gives full run weight; the blend approaches the target at rate 20 per
 		// second.
-		float playerRunBlendSpeed = playerSpeed/10;
-		creatureAnimation["Run"].weight = Mathf.Lerp(creatureAnimation["Run"].weight, playerRunBlendSpeed, Time.deltaTime*20f);
+		float runBlendWeight = creatureSpeed/10;
+		creatureAnimation["Run"].weight = Mathf.Lerp(creatureAnimation["Run"].weight, runBlendWeight, Time.deltaTime*20f);
 	}
 	
 	void OnTriggerEnter(Collider other){
