@@ -23,9 +23,9 @@ public class GroundFireFlyMassSpawner : MonoBehaviour {
 				// Only ground on the CollisionGround layer gets a firefly, so some attempts spawn
 				// nothing.
 				if (hit.transform.gameObject.layer == LayerMask.NameToLayer ("CollisionGround")) {
-					GameObject spawner = Instantiate (fireFlyObject, hit.point, Quaternion.Euler (0, Random.Range (0, 360.0f), 0)) as GameObject;
+					GameObject fireFly = Instantiate (fireFlyObject, hit.point, Quaternion.Euler (0, Random.Range (0, 360.0f), 0)) as GameObject;
 					// Parenting keeps the spawned fireflies grouped under the spawner.
-					spawner.transform.parent = transform;
+					fireFly.transform.parent = transform;
 				} 
 			} 
 			else{
