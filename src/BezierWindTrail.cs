@@ -66,10 +66,10 @@ public class BezierWindTrail : MonoBehaviour {
         float t = 0;
         // Duration in seconds is length divided by wind speed; for example a 30 unit curve takes 2
         // seconds at 15.
-        float speed = bezierCurveScripts[randomCurveIndex].length / windSpeed;
+        float duration = bezierCurveScripts[randomCurveIndex].length / windSpeed;
 
         while ( t <= 1f ) {
-            t += Time.deltaTime / speed;
+            t += Time.deltaTime / duration;
 
             trailTransform.position = bezierCurveScripts[randomCurveIndex].GetPointAt( t );
 
