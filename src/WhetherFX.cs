@@ -42,12 +42,12 @@ public class WhetherFX : MonoBehaviour {
 	/// true fades rain in from zero to full; false fades out from the current rate and volume,
 	/// so an interrupted fade-in fades out smoothly.
 	/// </summary>
-	IEnumerator InOutRainCoroutine(bool setToValue) {
+	IEnumerator InOutRainCoroutine(bool fadeIn) {
 		float currentLerpStartRate = rainPS.GetEmissionRate();
 		float currentLerpStartVolume = audioSource.volume;
 		float emissionRate;
 
-		if (setToValue) {
+		if (fadeIn) {
 			emissionRate = 0;
 			audioSource.volume = 0;
 			audioSource.clip = rainAudioClip;
@@ -67,7 +67,7 @@ public class WhetherFX : MonoBehaviour {
 			// Each fade takes 2 seconds.
 			t += Time.deltaTime / 2;
 			float soundVolume;
-			if (setToValue) {
+			if (fadeIn) {
 				emissionRate = Mathf.Lerp(0, rainPSFullEmission, t);
 				soundVolume = Mathf.Lerp(0, 1, t);
 			} else {
@@ -80,7 +80,7 @@ public class WhetherFX : MonoBehaviour {
 		}
 
 		// The particle system and audio stop only after a fade-out.
-		if (!setToValue) {
+		if (!fadeIn) {
 			rainPS.Stop();
 			audioSource.Stop();
 		}
