@@ -107,7 +107,7 @@ public class WorldMusicManager : MonoBehaviour {
 		if (sourceFades.ContainsKey(source)) {
 			StopCoroutine(sourceFades[source]);
 		}
-		sourceFades[source] = StartCoroutine (LerpVolume (source, targetVolume, null, randomStartTime));
+		sourceFades[source] = StartCoroutine (LerpVolume (source, targetVolume, randomStartTime));
 	}
 
 	int GetNextAudioSourceIndex () {
@@ -137,7 +137,7 @@ public class WorldMusicManager : MonoBehaviour {
 	}
 
 
-	IEnumerator LerpVolume (AudioSource currentAudioSource, float targetVolume, AudioSource mainAudioSource=null, bool randomStartTime = false) {
+	IEnumerator LerpVolume (AudioSource currentAudioSource, float targetVolume, bool randomStartTime = false) {
 
 		if (targetVolume > 0) {
 			currentAudioSource.Play();
