@@ -105,10 +105,10 @@ public class SoundManager : MonoBehaviour
 	void FindSceneAudioListener () {
 		print( "Find the active AudioListener in the scene" );
 		currentSceneAudioListener=null;
-		AudioListener[] aaList = FindObjectsOfType<AudioListener>();
-		foreach (AudioListener aaItem in aaList) {
-			if (aaItem.enabled) {
-				currentSceneAudioListener = aaItem;
+		AudioListener[] audioListeners = FindObjectsOfType<AudioListener>();
+		foreach (AudioListener audioListener in audioListeners) {
+			if (audioListener.enabled) {
+				currentSceneAudioListener = audioListener;
 				break;
 			}else{
 				currentSceneAudioListener = null;
