@@ -126,8 +126,6 @@ public class SoundManager : MonoBehaviour
 		if (!mute3dSounds) {
 			AudioSource soundAudioSource = fxSounds3DSources[fxSounds3DSourcesIndex];
 
-			int tempFxSounds3DSourcesindex= fxSounds3DSourcesIndex;
-			
 			// When all sources are busy, the oldest one issued is restarted with the new clip.
 			fxSounds3DSourcesIndex = (fxSounds3DSourcesIndex +1)%fxSounds3DSources.Length;
 			
@@ -139,7 +137,7 @@ public class SoundManager : MonoBehaviour
 			
 			soundAudioSource.Play ();
 			
-			return fxSounds3DSources[tempFxSounds3DSourcesindex];
+			return soundAudioSource;
 		}
 		return null;
 	}	
