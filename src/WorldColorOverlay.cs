@@ -42,8 +42,7 @@ public class WorldColorOverlay : MonoBehaviour {
     /// </summary>
     IEnumerator LerpToNewColorSetCoroutine(OverlayColors endOverlayColors) {
         float coroutineDuration = 3f;
-        OverlayColors startOverlayColors = new OverlayColors();
-        startOverlayColors = GetCurrentColorSetColors();
+        OverlayColors startOverlayColors = GetCurrentColorSetColors();
 
         float t = 0f;
         while ( t <= 1f ) {
@@ -70,8 +69,7 @@ public class WorldColorOverlay : MonoBehaviour {
 	/// entry 0, so overlayColors must not be empty.
 	/// </summary>
 	private OverlayColors GetColorSetAttributes(ColorSet lookForColorSet) {
-		OverlayColors returnOverlayColors = new OverlayColors();
-		returnOverlayColors = null;
+		OverlayColors returnOverlayColors = null;
 		for (int i = 0; i < overlayColors.Length; i ++) {
 			if (lookForColorSet == overlayColors[i].currentColorSet) {
 				returnOverlayColors = overlayColors[i];
