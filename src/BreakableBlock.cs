@@ -11,28 +11,28 @@ public class BreakableBlock : MonoBehaviour {
 	public NavMeshObstacle navObstacle;
 	public ParticleSystem hitPS;
 	
-	int objectHealth;
+	int damageTaken;
 	int maxNumberOfHits = 2;
 	
 	void Damage (int damage) {
-		// A broken block takes no more damage. Health is capped at the maximum: with damage 1 it
+		// A broken block takes no more damage. Damage taken is capped at the maximum: with damage 1 it
 		// goes 0 -> 1 (crack), 1 -> 2 (break), and any hit that reaches or passes 2 breaks it.
-		if(objectHealth >= maxNumberOfHits){
+		if(damageTaken >= maxNumberOfHits){
 			return;
 		}
-		objectHealth = Mathf.Clamp(objectHealth + damage, 0, maxNumberOfHits);
+		damageTaken = Mathf.Clamp(damageTaken + damage, 0, maxNumberOfHits);
 		
-		if(objectHealth < maxNumberOfHits){
+		if(damageTaken < maxNumberOfHits){
 			HitObject();
 		}
 		
-		if(objectHealth == maxNumberOfHits){
+		if(damageTaken == maxNumberOfHits){
 			BreakObject();
 		}
 	}
 	
 	void HitObject(){
-		if(objectHealth == 1){
+		if(damageTaken == 1){
 			blockObject.SetActive(false);
 			blockCrackedObject.SetActive(true);
 		}
