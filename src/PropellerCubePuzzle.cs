@@ -46,7 +46,7 @@ public class PropellerCubePuzzle : MonoBehaviour {
 
 	private float swimTimer = 0;
 
-	private float swimSpeed = 1;
+	private float swimLegDuration = 1;
 	private float swimSpeedMultiplyer = 3f;
 
 	private Vector3 startWaypointPos;
@@ -101,9 +101,9 @@ public class PropellerCubePuzzle : MonoBehaviour {
 	void Update() {
 
 		if (isSwimming) {
-			// swimTimer runs from 0 to 1 over swimSpeed seconds per leg; deltaTime already follows
+			// swimTimer runs from 0 to 1 over swimLegDuration seconds; deltaTime already follows
 			// the time scale.
-			swimTimer += Time.deltaTime / swimSpeed;
+			swimTimer += Time.deltaTime / swimLegDuration;
 			if (swimTimer >= 1f) {
 				swimTimer = 0;
 				startWaypointPos = underwaterCube.position;
@@ -170,7 +170,7 @@ public class PropellerCubePuzzle : MonoBehaviour {
 	void SetSpeedByDistance(Vector3 startPos, Vector3 endPos) {
 		// Seconds per leg equal distance divided by 3, so the speed is a steady 3 units per
 		// second; for example, 6 units takes 2 s. A zero distance gives a zero duration.
-		swimSpeed = Vector3.Distance(startPos, endPos) / swimSpeedMultiplyer;
+		swimLegDuration = Vector3.Distance(startPos, endPos) / swimSpeedMultiplyer;
 	}
 
 	IEnumerator LerpSwimAngle() {
