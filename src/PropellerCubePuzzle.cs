@@ -216,7 +216,7 @@ public class PropellerCubePuzzle : MonoBehaviour {
 	}
 
 	IEnumerator FlipCoroutine() {
-		bool landBool = false;
+		bool hasLanded = false;
 		float flipHeight = 4f;
 		Quaternion startRot = underwaterCube.rotation * Quaternion.Euler(-90, 0, 0);
 		// The launch starts at a fixed height of -0.5 under the cube, whatever the water depth.
@@ -240,8 +240,8 @@ public class PropellerCubePuzzle : MonoBehaviour {
 			propellerCarryCube.position = new Vector3(xzPos.x, yPos.y, xzPos.z);
 			propellerCarryCubeRotGroup.localRotation = Quaternion.Lerp(startRot, Quaternion.identity, t);
 
-			if (t > .9f && !landBool) {
-				landBool = true;
+			if (t > .9f && !hasLanded) {
+				hasLanded = true;
 				landOnBush.Play("LandOn");
 				landOnBushPS.Play();
 			}
