@@ -103,10 +103,9 @@ public class DesertKanalWaterfall : MonoBehaviour {
 	}
 
 	void InitCarryObjectRayHit (Transform hitTransform) {
-		WaterfallFillableObject wv = null;
-		wv = hitTransform.GetComponent<WaterfallFillableObject>();
-		if(wv != null) {
-			wv.FillObject();
+		WaterfallFillableObject fillableObject = hitTransform.GetComponent<WaterfallFillableObject>();
+		if(fillableObject != null) {
+			fillableObject.FillObject();
 		}
 	}
 
