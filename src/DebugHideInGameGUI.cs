@@ -8,14 +8,14 @@ public class DebugHideInGameGUI : MonoBehaviour {
     public UnityEngine.Transform guiGroup;
 
 	/// <summary>
-	/// True means the GUI is shown; the name reads inverted.
+	/// True means the GUI is shown.
 	/// </summary>
-	private bool toggleOff = true;
+	private bool showGui = true;
 
 
     private void Update () {
         if ( Input.GetKeyDown( KeyCode.Space ) ) {
-            SetTo( !toggleOff );
+            SetTo( !showGui );
         }
     }
 
@@ -23,7 +23,7 @@ public class DebugHideInGameGUI : MonoBehaviour {
 	private void OnGUI () {
         GUI.Label( new Rect( Screen.width / 2 - 100, Screen.height - 100, 250, 30 ), "Press space to toggle" );
 
-        if( toggleOff ){
+        if( showGui ){
             GUI.Label( new Rect( Screen.width/2-100, Screen.height-50, 250, 30 ), "GUI = ON" );
         }
         else{
@@ -33,11 +33,11 @@ public class DebugHideInGameGUI : MonoBehaviour {
 
 
     private void SetTo ( bool value ) {
-        toggleOff = value;
+        showGui = value;
 
 
         // When hidden the group is moved 100 units up instead of being deactivated.
-        if( !toggleOff ){
+        if( !showGui ){
 		    guiGroup.localPosition = new Vector3( 0, 100, 0 );
         }
 		else{		    

@@ -8,12 +8,12 @@ public class DebugHideMouseCursor : MonoBehaviour {
     /// <summary>
     /// True means the cursor is visible, matching the label shown in OnGUI.
     /// </summary>
-    private bool toggleOff = true;
+    private bool showCursor = true;
 
 
     private void Update () {
         if ( Input.GetKeyDown( KeyCode.Space ) ) {
-            SetTo( !toggleOff );
+            SetTo( !showCursor );
         }
     }
 
@@ -21,7 +21,7 @@ public class DebugHideMouseCursor : MonoBehaviour {
     private void OnGUI () {
         GUI.Label( new Rect( Screen.width / 2 - 100, Screen.height - 100, 250, 30 ), "Press space to toggle" );
 
-        if ( toggleOff ){
+        if ( showCursor ){
             GUI.Label( new Rect( Screen.width / 2 - 100, Screen.height - 50, 250, 30 ), "Mouse cursor = ON" );
         }
         else{
@@ -31,8 +31,8 @@ public class DebugHideMouseCursor : MonoBehaviour {
 
 
     private void SetTo ( bool value ) {
-        toggleOff = value;
+        showCursor = value;
 
-        Cursor.visible = toggleOff;
+        Cursor.visible = showCursor;
     }
 }
