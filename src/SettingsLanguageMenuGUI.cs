@@ -74,13 +74,13 @@ public class SettingsLanguageMenuGUI : MonoBehaviour
 			// Setup buttons and texts
 			int langBtnIndex = 0;
 			// Assumes the same order as the earlier list so index i matches each button.
-			foreach (SmartCultureInfo levelLanguage in LanguageManager.Instance.GetSupportedLanguages())
+			foreach (SmartCultureInfo supportedLanguage in LanguageManager.Instance.GetSupportedLanguages())
 			{
 				// Set language code on each button object
-				languageButtons[langBtnIndex].sentMessage = levelLanguage.languageCode;
+				languageButtons[langBtnIndex].sentMessage = supportedLanguage.languageCode;
 				
 				// Set UiText value for each language
-				languageUiTexts[langBtnIndex].text = levelLanguage.nativeName;
+				languageUiTexts[langBtnIndex].text = supportedLanguage.nativeName;
 				
 				langBtnIndex++;	
 			}

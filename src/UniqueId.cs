@@ -65,10 +65,10 @@ public class UniqueId : MonoBehaviour
 	}
 
 	void ArciveOldId(){
-		OldUniqueId oldThing = new OldUniqueId();
-		oldThing.id = uniqueId;
-        oldThing.timeDateCreated = System.DateTime.Now.ToString();
-		oldUniqueIds.Insert(0, oldThing);
+		OldUniqueId oldId = new OldUniqueId();
+		oldId.id = uniqueId;
+        oldId.timeDateCreated = System.DateTime.Now.ToString();
+		oldUniqueIds.Insert(0, oldId);
 	}
 	
 
