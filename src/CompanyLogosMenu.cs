@@ -52,7 +52,7 @@ public class CompanyLogosMenu : MonoBehaviour {
 		collaborationText.gameObject.SetActive(!isStandAlone);
 
 		// scale down logo if on a portrait screen
-		float aspect = (float)Screen.width/(float)Screen.height;
+		float aspect = (float)Screen.width/Screen.height;
 		// Aspect below 0.75 means a portrait-like screen; 1080x1920 gives 0.5625, so the logo is
 		// shrunk to a quarter of its size.
 		if (aspect < 0.75f) {
