@@ -82,7 +82,7 @@ public class NavPlayer : MonoBehaviour {
 	public JiggleBone hairJiggleBoneScript;
 	private float startHairJiggleBoneAxisY;
 	private LayerMask moveToLocationLayerMask;
-	private LayerMask dropAtLocationLayerMask;
+	private LayerMask dropAtLocationLayer;
 	[HideInInspector]public Transform moveToLocationTransform;
 	private Transform lockedMoveToLocationTransform;
 	private float triggerDistance = 0.0f;
@@ -160,7 +160,7 @@ public class NavPlayer : MonoBehaviour {
 		gameCameraScript = playerCameraGroup.GetComponent<GameCamera>();
 		moveToLocationLayerMask =  (1 << LayerMask.NameToLayer("MoveHere(Object)")) | (1 << LayerMask.NameToLayer("MoveHere(ExactPos)"));
 		// Holds a layer index, not a bit mask, and is compared to object layers directly.
-		dropAtLocationLayerMask = LayerMask.NameToLayer("DropAtLocation");
+		dropAtLocationLayer = LayerMask.NameToLayer("DropAtLocation");
 
 		playerAnimation["Idle"].weight = 1.0f;
 		playerAnimation["Idle"].layer = 0;
@@ -263,7 +263,7 @@ public class NavPlayer : MonoBehaviour {
 						carryObjectTransform = hit.transform;
 					}
 				}
-			} else if (hit.transform.gameObject.layer == dropAtLocationLayerMask) {
+			} else if (hit.transform.gameObject.layer == dropAtLocationLayer) {
 				GroundHitUpdate(hit.point);
 			} else if (hit.transform.gameObject.layer == LayerMask.NameToLayer("LadderCollider") && initInput) {
 				LadderColliderHit(hit.transform, hit.point);
@@ -305,7 +305,7 @@ public class NavPlayer : MonoBehaviour {
 		RaycastHit hit;
 		if(Physics.Raycast(ray, out hit, Mathf.Infinity, inputCompatibleLayerMask) && !GUICollisionHit) {
 			// Drop-at-location targets are chosen on release, and only while carrying.
-			if(hit.transform.gameObject.layer == dropAtLocationLayerMask && isCarryingObject) {
+			if(hit.transform.gameObject.layer == dropAtLocationLayer && isCarryingObject) {
 				if(moveToLocationTransform == null){
 					SetMoveToLocationTransformTo(hit.transform);
 					//spawn gui
