@@ -849,13 +849,13 @@ public class NavPlayer : MonoBehaviour {
 		Agent.updatePosition = false;
 		Agent.updateRotation = false;
 
-		StartCoroutine(ProtopackJumpCoroutine((float)1.30, (float)0.54));
+		StartCoroutine(ProtopackJumpCoroutine(1.30f, 0.54f));
 		PlayAnimation (protopackJumpAnimation, true, false);
 
 		Vector3 lookRotationVec = offmeshLinkData.endPos - offmeshLinkData.startPos;
 		lookRotationVec.y = 0;
 		Quaternion rotLookDir = Quaternion.LookRotation (lookRotationVec);
-		LerpManager.instance.LerpRotation (transform, transform.rotation, rotLookDir, (float)0.3, 1, LerpManager.instance.LerpWorldRotation);
+		LerpManager.instance.LerpRotation (transform, transform.rotation, rotLookDir, 0.3f, 1, LerpManager.instance.LerpWorldRotation);
 
 		protopackScript.Jump();
 		SoundManager.instance.Play3DSound(transform.position, soundFxScript.protopackJump, 1f, 0.7f, SoundManager.AudioMixerGroupType.fxSounds, 0f, 0f);
@@ -898,7 +898,7 @@ public class NavPlayer : MonoBehaviour {
 
 	IEnumerator PressStandingButton(Transform targetTransform) {
 		inTransition = true;
-		LerpManager.instance.LerpRotation (transform, transform.rotation, targetTransform.rotation, (float)0.3, 1, LerpManager.instance.LerpWorldRotation);
+		LerpManager.instance.LerpRotation (transform, transform.rotation, targetTransform.rotation, 0.3f, 1, LerpManager.instance.LerpWorldRotation);
 		playerAnimation.Rewind("StandingButtonPress");
 		playerAnimation.Play("StandingButtonPress");
 		RestartOrPauseIdleAnimation(false);
