@@ -1707,13 +1707,11 @@ public class NavPlayer : MonoBehaviour {
 
 	private void SetNextNavCorner() {
 		UnityEngine.NavMeshPath navMeshPath = Agent.path;
-		int arrayIndex = 1;
 		bool nextCornerIsClose = false;
 		// corners[1] is the next waypoint. If it lies within 0.5 m of the start, corners[2] is
 		// used instead, so ladder direction checks look past a near-coincident corner.
 		for (int i = 0; i < navMeshPath.corners.Length-1 ; i++) {
 			Debug.DrawLine(navMeshPath.corners[i], navMeshPath.corners[i+1], Color.red);
-			arrayIndex++;
 			if(i == 0) {
 				Debug.DrawRay(navMeshPath.corners[i], Vector3.up, Color.cyan, 0f);
 			}
