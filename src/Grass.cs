@@ -68,13 +68,13 @@ public class Grass : MonoBehaviour {
 		mesh.colors = colors;
 
 		//set color on sub mesh(cutted grass)
-		Mesh mesh2 = cutGrassObject.GetComponent<MeshFilter>().mesh;
-		Vector3[] verticies2 = mesh2.vertices;
-		Color[] colors2 = new Color[verticies2.Length];
-		for (int i= 0; i < verticies2.Length; i++) {
-			colors2[i] = mesh2.colors[i] * grassColor;
+		Mesh cutGrassMesh = cutGrassObject.GetComponent<MeshFilter>().mesh;
+		Vector3[] cutGrassVerticies = cutGrassMesh.vertices;
+		Color[] cutGrassColors = new Color[cutGrassVerticies.Length];
+		for (int i= 0; i < cutGrassVerticies.Length; i++) {
+			cutGrassColors[i] = cutGrassMesh.colors[i] * grassColor;
 		}
-		mesh2.colors = colors2;
+		cutGrassMesh.colors = cutGrassColors;
 
 		//set particle color
 		grassDestroyPS.startColor = grassColor;
@@ -162,12 +162,12 @@ public class Grass : MonoBehaviour {
 
 
 	void TryToSpawnSporeShell() {
-		int num = 3;
+		int drawRange = 3;
 		// Two draws from 0 to 2 match with a chance of one in three.
-		int rand = Random.Range(0, num);
-		int rand2 = Random.Range(0, num);
+		int firstDraw = Random.Range(0, drawRange);
+		int secondDraw = Random.Range(0, drawRange);
 
-		if (rand == rand2) {
+		if (firstDraw == secondDraw) {
 			GameObject go = Instantiate(Resources.Load("FuelSporeShell")) as GameObject;
 			go.transform.position = transform.position;
 		}
