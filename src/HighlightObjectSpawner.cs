@@ -123,7 +123,7 @@ public class HighlightObjectSpawner : MonoBehaviour
 
 	private IEnumerator SpawnOutCoroutine ()
 	{
-		float startXyScale = highlightObjectData.artGroup.transform.localScale.x;
+		float startXzScale = highlightObjectData.artGroup.transform.localScale.x;
 		float startYScale = highlightObjectData.artGroup.transform.localScale.y;
 
 		float interpolationValue = 0;
@@ -132,7 +132,7 @@ public class HighlightObjectSpawner : MonoBehaviour
 			interpolationValue += Time.deltaTime / 0.5f; // run animation with duration of 0.5 sec
 			// Width and depth shrink twice as fast as height, reaching zero after 0.25 s while
 			// height takes the full 0.5 s.
-			float xzScale = Mathf.Lerp (startXyScale, 0, Mathf.Clamp01(interpolationValue * 2f));
+			float xzScale = Mathf.Lerp (startXzScale, 0, Mathf.Clamp01(interpolationValue * 2f));
 			float yScale = Mathf.Lerp (startYScale, 0, interpolationValue);
 			
 			Vector3 currentLocalScale = new Vector3(xzScale, yScale, xzScale);
