@@ -82,7 +82,7 @@ public class NavPlayer : MonoBehaviour {
 	public JiggleBone hairJiggleBoneScript;
 	private float startHairJiggleBoneAxisY;
 	private LayerMask moveToLocationLayerMask;
-	private LayerMask dropAtLocationLayerMask;
+	private LayerMask dropAtLocationLayer;
 	[HideInInspector]public Transform moveToLocationTransform;
 	private Transform lockedMoveToLocationTransform;
 	private float triggerDistance = 0.0f;
@@ -160,7 +160,7 @@ public class NavPlayer : MonoBehaviour {
 		gameCameraScript = playerCameraGroup.GetComponent<GameCamera>();
 		moveToLocationLayerMask =  (1 << LayerMask.NameToLayer("MoveHere(Object)")) | (1 << LayerMask.NameToLayer("MoveHere(ExactPos)"));
 		// Holds a layer index, not a bit mask, and is compared to object layers directly.
-		dropAtLocationLayerMask = LayerMask.NameToLayer("DropAtLocation");
+		dropAtLocationLayer = LayerMask.NameToLayer("DropAtLocation");
 
 		playerAnimation["Idle"].weight = 1.0f;
 		playerAnimation["Idle"].layer = 0;
@@ -263,7 +263,7 @@ public class NavPlayer : MonoBehaviour {
 						carryObjectTransform = hit.transform;
 					}
 				}
-			} else if (hit.transform.gameObject.layer == dropAtLocationLayerMask) {
+			} else if (hit.transform.gameObject.layer == dropAtLocationLayer) {
 				GroundHitUpdate(hit.point);
 			} else if (hit.transform.gameObject.layer == LayerMask.NameToLayer("LadderCollider") && initInput) {
 				LadderColliderHit(hit.transform, hit.point);
@@ -305,7 +305,7 @@ public class NavPlayer : MonoBehaviour {
 		RaycastHit hit;
 		if(Physics.Raycast(ray, out hit, Mathf.Infinity, inputCompatibleLayerMask) && !GUICollisionHit) {
 			// Drop-at-location targets are chosen on release, and only while carrying.
-			if(hit.transform.gameObject.layer == dropAtLocationLayerMask && isCarryingObject) {
+			if(hit.transform.gameObject.layer == dropAtLocationLayer && isCarryingObject) {
 				if(moveToLocationTransform == null){
 					SetMoveToLocationTransformTo(hit.transform);
 					//spawn gui
@@ -849,13 +849,13 @@ public class NavPlayer : MonoBehaviour {
 		Agent.updatePosition = false;
 		Agent.updateRotation = false;
 
-		StartCoroutine(ProtopackJumpCoroutine((float)1.30, (float)0.54));
+		StartCoroutine(ProtopackJumpCoroutine(1.30f, 0.54f));
 		PlayAnimation (protopackJumpAnimation, true, false);
 
 		Vector3 lookRotationVec = offmeshLinkData.endPos - offmeshLinkData.startPos;
 		lookRotationVec.y = 0;
 		Quaternion rotLookDir = Quaternion.LookRotation (lookRotationVec);
-		LerpManager.instance.LerpRotation (transform, transform.rotation, rotLookDir, (float)0.3, 1, LerpManager.instance.LerpWorldRotation);
+		LerpManager.instance.LerpRotation (transform, transform.rotation, rotLookDir, 0.3f, 1, LerpManager.instance.LerpWorldRotation);
 
 		protopackScript.Jump();
 		SoundManager.instance.Play3DSound(transform.position, soundFxScript.protopackJump, 1f, 0.7f, SoundManager.AudioMixerGroupType.fxSounds, 0f, 0f);
@@ -898,7 +898,7 @@ public class NavPlayer : MonoBehaviour {
 
 	IEnumerator PressStandingButton(Transform targetTransform) {
 		inTransition = true;
-		LerpManager.instance.LerpRotation (transform, transform.rotation, targetTransform.rotation, (float)0.3, 1, LerpManager.instance.LerpWorldRotation);
+		LerpManager.instance.LerpRotation (transform, transform.rotation, targetTransform.rotation, 0.3f, 1, LerpManager.instance.LerpWorldRotation);
 		playerAnimation.Rewind("StandingButtonPress");
 		playerAnimation.Play("StandingButtonPress");
 		RestartOrPauseIdleAnimation(false);
@@ -1707,13 +1707,11 @@ public class NavPlayer : MonoBehaviour {
 
 	private void SetNextNavCorner() {
 		UnityEngine.NavMeshPath navMeshPath = Agent.path;
-		int arrayIndex = 1;
 		bool nextCornerIsClose = false;
 		// corners[1] is the next waypoint. If it lies within 0.5 m of the start, corners[2] is
 		// used instead, so ladder direction checks look past a near-coincident corner.
 		for (int i = 0; i < navMeshPath.corners.Length-1 ; i++) {
 			Debug.DrawLine(navMeshPath.corners[i], navMeshPath.corners[i+1], Color.red);
-			arrayIndex++;
 			if(i == 0) {
 				Debug.DrawRay(navMeshPath.corners[i], Vector3.up, Color.cyan, 0f);
 			}
