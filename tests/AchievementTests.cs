@@ -3,7 +3,7 @@ using Steamworks;
 using Xunit;
 using A = SteamAchievementsManager.SteamAchievements;
 
-/// <summary>J25: achievements and stats reported to the Steam client, and the detectors that set them.</summary>
+/// <summary>Achievements and stats reported to the Steam client, and the detectors that set them.</summary>
 public class AchievementTests : GameTest {
 
 	static SteamAchievementsManager Steam() { return Add<SteamAchievementsManager>(Obj("SteamAchievementsManager")); }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J19 (camera follow, rotate and zoom, zoom button, 3D cursor) and J20 (cinematics, shakes, letterbox).</summary>
+/// <summary>Camera follow, rotate and zoom, zoom button, 3D cursor; cinematics, shakes, letterbox.</summary>
 public class CameraTests : GameTest {
 
 	static float Yaw(GameObject go) { return go.transform.rotation.eulerAngles.y; }

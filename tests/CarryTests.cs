@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13 (carry and put down).</summary>
+/// <summary>Carry and put down.</summary>
 public class CarryTests : GameTest {
 
 	// A drop spot as the world places them, on DropAtLocation; a precise one holds a floor button listening for an ID.

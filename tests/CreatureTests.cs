@@ -4,7 +4,7 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J43 (egg guardian), J44 (ship-repair creature), J45 (seed-bag creature), J46 (battery robot).</summary>
+/// <summary>Egg guardian, ship-repair creature, seed-bag creature, battery robot.</summary>
 public class CreatureTests : GameTest {
 
 	[Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J15 (stick container, stick and item button), J16 (fuel spores, seed bag, seed collector) and J50 (grass).</summary>
+/// <summary>Stick container, stick and item button; fuel spores, seed bag, seed collector; grass.</summary>
 public class ItemTests : GameTest {
 
 	static MessageLog NewListener() { return Add<MessageLog>(Obj("Listener")); }

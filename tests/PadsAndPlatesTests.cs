@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J26 (floor button to door) and J28 (gem plate, gem sign, battery plate and cord, gas tank indicator).</summary>
+/// <summary>Floor button to door; gem plate, gem sign, battery plate and cord, gas tank indicator.</summary>
 public class PadsAndPlatesTests : GameTest {
 
 	static DoorPuzzle Door(int elements) {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 (walk where clicked), J12 (act on what was clicked), J14 (ladders and protopack jumps), J17 (looking at things), J18 (footsteps).</summary>
+/// <summary>Walk where clicked, act on what was clicked, ladders and protopack jumps, looking at things, footsteps.</summary>
 public class PlayerTests : GameTest {
 
 	[Fact]

@@ -2,7 +2,7 @@ using UnityEngine;
 using static PuzzleRig;
 using Xunit;
 
-/// <summary>J26 (standing buttons, links, message triggers, resets) and J27 (locked door).</summary>
+/// <summary>Standing buttons, links, message triggers, resets; locked door.</summary>
 public class PuzzleTests : GameTest {
 
 	static StandingButton Button(string id, Component listener, bool toggle) {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J36-J41 (issue 13): fruit tree and frog, gas-tank raft, water-tower crane, propeller cube, mimic creatures, carry crab.</summary>
+/// <summary>Fruit tree and frog, gas-tank raft, water-tower crane, propeller cube, mimic creatures, carry crab.</summary>
 public class PuzzleTwoTests : GameTest {
 
 	static bool Near(Transform t, Vector3 point, float within = 0.1f) { return Vector3.Distance(t.position, point) < within; }

@@ -3,7 +3,7 @@ using UnityEngine;
 using static PuzzleRig;
 using Xunit;
 
-/// <summary>J29 eye maze, J30 mouthpiece, J31 room-1 drain, J32 canal and pot, J33 pit elevator, J34 breakables, J35 globe door, J42 rock colours.</summary>
+/// <summary>Eye maze, mouthpiece, room-1 drain, canal and pot, pit elevator, breakables, globe door, rock colours.</summary>
 public class RoomPuzzleTests : GameTest {
 
 	static void Near(Vector3 expected, Vector3 actual) { Assert.True(expected == actual, "expected " + expected + ", got " + actual); }

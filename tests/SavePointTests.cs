@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J06 in part (the player's saved info, the test menu's save, load, slot and delete buttons) and J07 (save points).</summary>
+/// <summary>The player's saved info, the test menu's save, load, slot and delete buttons; save points.</summary>
 public class SavePointTests : GameTest {
 
 	static void SaveId(Component script, string id) {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J06 in part: UniqueId transform and script saves through SaveLoadManager and the real file store.</summary>
+/// <summary>UniqueId transform and script saves through SaveLoadManager and the real file store.</summary>
 public class SavingTests : GameTest {
 
 	class DeserializedProbe : MonoBehaviour {

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J03 stored settings at start, J04 settings menu, J05 platform layout, J53 in part (debug language buttons).</summary>
+/// <summary>Stored settings at start, settings menu, platform layout, debug language buttons.</summary>
 public class SettingsTests : GameTest {
 
 	// Runs start with the device's UI language set to culture (the host's part), then puts the host's back.

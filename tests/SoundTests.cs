@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using M = WorldMusicManager.MusicType;
 
-/// <summary>J21 (pooled sounds), J22 (area music), J23 (ambience and reverb), J24 (egg-creature music).</summary>
+/// <summary>Pooled sounds, area music, ambience and reverb, egg-creature music.</summary>
 public class SoundTests : GameTest {
 
 	static AudioSource[] Pool(SoundManager sounds, string group) {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J01 (splash to start menu) and J02 (start-menu labels), through the start's own scene builders.</summary>
+/// <summary>Splash to start menu and start-menu labels, through the start's own scene builders.</summary>
 public class StartTests : GameTest {
 
 	// Reads the overlay after each frame's scripts and coroutines, the last time in the frame that loads the next scene.

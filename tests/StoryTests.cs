@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J08 (in-game menus), J09 (world start and crash intro), J10 (ship repair, fly-away and credits).</summary>
+/// <summary>In-game menus; world start and crash intro; ship repair, fly-away and credits.</summary>
 public class StoryTests : GameTest {
 
 	static float Db(PlayerRig rig) { float db; rig.mixer.GetFloat("masterMusicVolume", out db); return db; }

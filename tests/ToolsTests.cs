@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J53 (debug menu and tools), J54 (screenshots), J55 (cursor and promo tools).</summary>
+/// <summary>Debug menu and tools, screenshots, cursor and promo tools.</summary>
 public class ToolsTests : GameTest {
 
 	static void Press(KeyCode key) {

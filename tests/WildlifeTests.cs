@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J47 (birds, owl, worms, cave cones, fireflies) and J18 for the creatures' animation-event relays.</summary>
+/// <summary>Birds, owl, worms, cave cones, fireflies, and footsteps through the creatures' animation-event relays.</summary>
 public class WildlifeTests : GameTest {
 
 	static bool Played(AudioClip clip) { return HeadlessHost.PlayedSounds.Contains(clip); }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J48 (colour overlay, day and night, rain), J49 (fog of war), J51 (blob shadows), J52 (small motions and looks).</summary>
+/// <summary>Colour overlay, day and night, rain; fog of war; blob shadows; small motions and looks.</summary>
 public class WorldLookTests : GameTest {
 
 	static AnimationCurve Linear() {

@@ -19,7 +19,7 @@ public static class ItemRig {
 	}
 
 	/// <summary>
-	/// What the item jobs need on the player beyond the rig: the item button, the sounds the item actions play (grass
+	/// What the item tests need on the player beyond the rig: the item button, the sounds the item actions play (grass
 	/// cut, deny) and the stick collect clip as long as the game's (the stick goes to the holster 9 s into it).
 	/// </summary>
 	public static void Items(PlayerRig rig) {

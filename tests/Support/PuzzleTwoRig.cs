@@ -2,7 +2,7 @@ using UnityEngine;
 using static GameTest;
 
 /// <summary>
-/// Issue 13's puzzles as the world scene wires them (placeholder art, clips with lengths), each saved through a UniqueId
+/// The puzzles as the world scene wires them (placeholder art, clips with lengths), each saved through a UniqueId
 /// and telling "PuzzleProgress" to the listener given. Load and save across a restart with PuzzleRig's (PlayerRig.Load where
 /// the player is built).
 /// </summary>
@@ -32,7 +32,7 @@ public static class PuzzleTwoRig {
 		return carried;
 	}
 
-	// J36: the fruit tree at (10, 0, 0) with its fruit (a carry object) falling to (12, 0, 0), and the frog at (0, 0, 10)
+	// The fruit tree at (10, 0, 0) with its fruit (a carry object) falling to (12, 0, 0), and the frog at (0, 0, 10)
 	// with its feeding spot (a pad listening for the fruit) at (-3, 0, 8).
 	public static (FrogFruitTreePuzzle tree, FrogMonster frog, Transform fruit) FrogScene(PlayerRig rig, GameObject listener) {
 		var fruit = CarryObject("Fruit", new Vector3(10, 3, 0), rig.carryObjectsGroup);
@@ -76,7 +76,7 @@ public static class PuzzleTwoRig {
 		return (tree, frog, fruit);
 	}
 
-	// J37: the raft at the origin, floating to (0, 0, 40) turned a quarter, with the tank's spot (a pad listening for the
+	// The raft at the origin, floating to (0, 0, 40) turned a quarter, with the tank's spot (a pad listening for the
 	// gas tank) at (0, 0, 1.5) and the step-on trigger at (0, 0, -1.5) on board; the tank waits ashore at (6, 0, 0).
 	public static GasTankRaftPuzzle Raft(GameObject listener) {
 		var go = Obj("GasTankRaftPuzzle", active: false);
@@ -102,7 +102,7 @@ public static class PuzzleTwoRig {
 		return raft;
 	}
 
-	// J38: the crane (its turns take 2 s) with its bridge and the bridge's reflection, the nav stops at both bridge ends,
+	// The crane (its turns take 2 s) with its bridge and the bridge's reflection, the nav stops at both bridge ends,
 	// and a panel on each side whose model crane and bridge show the panel's state.
 	public static WaterTowerCranePuzzle Crane() {
 		var go = Obj("WaterTowerCranePuzzle", active: false);
@@ -130,10 +130,10 @@ public static class PuzzleTwoRig {
 		return panel;
 	}
 
-	/// <summary>J39's waypoints: a 6 m square 1 m under water and a fifth point; the detour point is the square's middle.</summary>
+	/// <summary>The propeller cube's waypoints: a 6 m square 1 m under water and a fifth point; the detour point is the square's middle.</summary>
 	public static readonly Vector3[] SwimPoints = { new Vector3(0, -1, 0), new Vector3(6, -1, 0), new Vector3(6, -1, 6), new Vector3(0, -1, 6), new Vector3(-3, -1, 3) };
 
-	// J39: the underwater cube with its propeller, its two water platforms, and the carry cube it becomes, flung onto the
+	// The underwater cube with its propeller, its two water platforms, and the carry cube it becomes, flung onto the
 	// bush ashore at (12, 0, 3).
 	public static PropellerCubePuzzle PropellerCube(GameObject listener) {
 		var go = Obj("PropellerCubePuzzle", active: false);
@@ -198,7 +198,7 @@ public static class PuzzleTwoRig {
 		return forest;
 	}
 
-	// J40: the mimic's area (a 16 m trigger round the origin) with its pads at (-4, 0, -4) and (4, 0, 4), each relayed to the
+	// The mimic's area (a 16 m trigger round the origin) with its pads at (-4, 0, -4) and (4, 0, 4), each relayed to the
 	// link that solves it; the ladder it opens; the creature (tagged NPC, so it presses pads) fleeing to (0, 0, 6), then
 	// (10, 0, 10), hiding at (12, 0, 12); and the hidden creature at (14, 0, -4), clickable, with the protopack it hands
 	// over (and the player's item button, which its reveal presses).
@@ -262,7 +262,7 @@ public static class PuzzleTwoRig {
 		return (mimic, hidden);
 	}
 
-	// J41: the crab puzzle with one crab (id 0) at the origin, the crab's scare zone (radius 5, its move collider) and hide
+	// The crab puzzle with one crab (id 0) at the origin, the crab's scare zone (radius 5, its move collider) and hide
 	// zone (radius 1.5) round it, each telling it who came, and its link "CrabOffMeshLink" from (0, 0, 5) to (0, 0, 12).
 	public static (CarryCrabPuzzle puzzle, CarryCrabCreature crab) CrabScene() {
 		var go = Obj("CarryCrabPuzzle", active: false);
