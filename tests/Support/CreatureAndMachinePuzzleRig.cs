@@ -6,7 +6,7 @@ using static GameTest;
 /// and telling "PuzzleProgress" to the listener given. Load and save across a restart with PuzzleRig's (PlayerRig.Load where
 /// the player is built).
 /// </summary>
-public static class PuzzleTwoRig {
+public static class CreatureAndMachinePuzzleRig {
 
 	static AudioClip Clip(string name) { return HeadlessHost.Sound(name, 1); }
 	static AudioSource Source(GameObject go, string clip) { var source = Add<AudioSource>(go); source.clip = HeadlessHost.Sound(clip, 600); return source; }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Fruit tree and frog, gas-tank raft, water-tower crane, propeller cube, mimic creatures, carry crab.</summary>
-public class PuzzleTwoTests : GameTest {
+public class CreatureAndMachinePuzzleTests : GameTest {
 
 	static bool Near(Transform t, Vector3 point, float within = 0.1f) { return Vector3.Distance(t.position, point) < within; }
 	static float Yaw(Transform t) { return Mathf.Round(t.localEulerAngles.y); }
@@ -13,7 +13,7 @@ public class PuzzleTwoTests : GameTest {
 	public void WateredTreeDropsItsFruitWhenHitAndTheFrogEatsItAndOpensThePath() {
 		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
 		var told = PuzzleRig.Log();
-		var (tree, frog, fruit) = PuzzleTwoRig.FrogScene(rig, told.gameObject);
+		var (tree, frog, fruit) = CreatureAndMachinePuzzleRig.FrogScene(rig, told.gameObject);
 		rig.Load();
 
 		// A dry tree only shakes when hit (as the stick's swing sends).
@@ -57,7 +57,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.Equal(0, angry.weight);
 
 		// Both saved: a new run shows the bare tree and the fed frog.
-		PuzzleRig.SaveAndReload(dataFolder, () => (tree, frog, fruit) = PuzzleTwoRig.FrogScene(PlayerRig.Build(new Vector3(0, 0, 7)), PuzzleRig.Log().gameObject));
+		PuzzleRig.SaveAndReload(dataFolder, () => (tree, frog, fruit) = CreatureAndMachinePuzzleRig.FrogScene(PlayerRig.Build(new Vector3(0, 0, 7)), PuzzleRig.Log().gameObject));
 		Assert.False(tree.appleAnimation.IsOn() || tree.dropLocationPlaceBlocker.IsOn());
 		Assert.Equal(1, tree.treeAnimation["AppleTreeSmackDrop2"].normalizedTime);
 		Assert.False(frog.frogObject.activeSelf || frog.growlAudioSource.isPlaying);
@@ -68,7 +68,7 @@ public class PuzzleTwoTests : GameTest {
 	public void RaftWithTheTankOnBoardFloatsAcrossWhenThePlayerStepsOn() {
 		Sounds();
 		var told = PuzzleRig.Log();
-		var raft = PuzzleTwoRig.Raft(told.gameObject);
+		var raft = CreatureAndMachinePuzzleRig.Raft(told.gameObject);
 		PuzzleRig.Load();
 		Assert.True(raft.raftStartCollisionGround.IsOn() && raft.bubblesPS.isPlaying);
 		var player = Body("Player", "Player", new Vector3(0, 0, -1.5f));
@@ -100,7 +100,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.False(raft.raftShadowColliderTransform.IsOn() || raft.bubblesAudioSource.isPlaying);
 
 		// Saved: a new run finds the raft across.
-		PuzzleRig.SaveAndReload(dataFolder, () => raft = PuzzleTwoRig.Raft(PuzzleRig.Log().gameObject));
+		PuzzleRig.SaveAndReload(dataFolder, () => raft = CreatureAndMachinePuzzleRig.Raft(PuzzleRig.Log().gameObject));
 		Assert.Equal(new Vector3(0, 0, 40), raft.raftGroup.position);
 		Assert.True(raft.raftEndCollisionGround.IsOn() && !raft.raftStartCollisionGround.IsOn());
 	}
@@ -108,7 +108,7 @@ public class PuzzleTwoTests : GameTest {
 	[Fact]
 	public void CranePanelCyclesItsStatesAndTheCallTurnsCraneAndBridgeToIt() {
 		Sounds();
-		var crane = PuzzleTwoRig.Crane();
+		var crane = CreatureAndMachinePuzzleRig.Crane();
 		var panel = crane.rightWaterTowerCranePanelScript;
 		PuzzleRig.Load();
 		Assert.True(crane.leftBridgeNavStop.IsOn() && crane.rightBridgeNavStop.IsOn());
@@ -134,7 +134,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(crane.leftBridgeNavStop.IsOn());
 
 		// Saved: a new run shows the panel's models, the crane right and the bridge open to the right.
-		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); crane = PuzzleTwoRig.Crane(); });
+		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); crane = CreatureAndMachinePuzzleRig.Crane(); });
 		panel = crane.rightWaterTowerCranePanelScript;
 		Assert.Equal(0, panel.panelState);
 		Assert.Equal(new[] { 180f, 90f, 90f }, new[] { Yaw(panel.craneRotGroup), Yaw(panel.bridgeRotGroup), Yaw(crane.craneBridgeTransform) });
@@ -145,7 +145,7 @@ public class PuzzleTwoTests : GameTest {
 	[Fact]
 	public void CraneIgnoresCallsWhileTurningAndOpensTheLeftEndOnlyWithCraneLeftAndBridgeAtZero() {
 		Sounds();
-		var crane = PuzzleTwoRig.Crane();
+		var crane = CreatureAndMachinePuzzleRig.Crane();
 		PuzzleRig.Load();
 		var right = crane.rightWaterTowerCranePanelScript;
 		right.SendMessage("ButtonInput", 1);
@@ -173,7 +173,7 @@ public class PuzzleTwoTests : GameTest {
 	public void PropellerCubeSwimsItsRoundAndPlatformTwoOpenedInItsWindowFlingsItAshore() {
 		Sounds();
 		var told = PuzzleRig.Log();
-		var cube = PuzzleTwoRig.PropellerCube(told.gameObject);
+		var cube = CreatureAndMachinePuzzleRig.PropellerCube(told.gameObject);
 		PuzzleRig.Load();
 		var swimmer = cube.underwaterCube;
 		var landed = cube.propellerCarryCube;
@@ -195,7 +195,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.Equal(new[] { "PlatformUp", "PlatformDown" }, Played("Platform"));
 
 		// Platform 2 opened just as the cube leaves waypoint 2: it flies out onto the bush ashore.
-		Assert.True(HeadlessHost.RunUntil(() => Near(swimmer, PuzzleTwoRig.SwimPoints[2]), 4));
+		Assert.True(HeadlessHost.RunUntil(() => Near(swimmer, CreatureAndMachinePuzzleRig.SwimPoints[2]), 4));
 		HeadlessHost.Run(0.5f);
 		cube.SendMessage("WaterPlatformButton", 2);
 		Assert.Equal(new[] { "PuzzleProgress 1" }, told.got);
@@ -208,7 +208,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(cube.landOnBush.IsPlaying("LandOn"));
 
 		// Saved: a new run finds it ashore and platform 2 up, set up without a sound.
-		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); cube = PuzzleTwoRig.PropellerCube(PuzzleRig.Log().gameObject); });
+		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); cube = CreatureAndMachinePuzzleRig.PropellerCube(PuzzleRig.Log().gameObject); });
 		Assert.False(cube.underwaterCube.IsOn());
 		Assert.Equal(1, cube.landOnBush["LandOn"].normalizedTime);
 		Assert.True(cube.propellerCarryCubeAudioSource.isPlaying);
@@ -220,26 +220,26 @@ public class PuzzleTwoTests : GameTest {
 	public void PlatformTwoOpenedOutsideTheWindowLeavesTheCubeSwimmingAndSendsItRoundTheDetour() {
 		Sounds();
 		var told = PuzzleRig.Log();
-		var cube = PuzzleTwoRig.PropellerCube(told.gameObject);
+		var cube = CreatureAndMachinePuzzleRig.PropellerCube(told.gameObject);
 		PuzzleRig.Load();
-		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[2]), 5));
+		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, CreatureAndMachinePuzzleRig.SwimPoints[2]), 5));
 		HeadlessHost.Run(2);
 		cube.SendMessage("WaterPlatformButton", 2);
 		Assert.True(cube.platformScript2.collisionGround.IsOn() && cube.isSwimming);
 
 		// Next round, with platform 2 up, the cube goes from waypoint 1 round the detour point to waypoint 4.
-		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[1]), 10));
+		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, CreatureAndMachinePuzzleRig.SwimPoints[1]), 10));
 		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, cube.detourPoint.position), 2));
-		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, PuzzleTwoRig.SwimPoints[4]), 3));
+		Assert.True(HeadlessHost.RunUntil(() => Near(cube.underwaterCube, CreatureAndMachinePuzzleRig.SwimPoints[4]), 3));
 		Assert.Empty(told.got);
 	}
 
 	[Fact]
 	public void MimicKeepsAwayTillThePadsAreHeldThenHidesAndHitItHandsOverTheProtopack() {
 		var rig = PlayerRig.Build(new Vector3(0, 0, -20));
-		var forest = PuzzleTwoRig.HiddenForest();
+		var forest = CreatureAndMachinePuzzleRig.HiddenForest();
 		var told = PuzzleRig.Log();
-		var (mimic, hidden) = PuzzleTwoRig.MimicScene(rig, told.gameObject);
+		var (mimic, hidden) = CreatureAndMachinePuzzleRig.MimicScene(rig, told.gameObject);
 		rig.Load();
 		hidden.SendMessage("Damage", 1); // before the mimic has fled, a hit finds nothing
 		Assert.False(hidden.creatureTransform.IsOn() || hidden.isPuzzleDone);
@@ -281,8 +281,8 @@ public class PuzzleTwoTests : GameTest {
 
 		// Saved: a new run finds the ladder open, the creature hidden and its hidden self found.
 		PuzzleRig.SaveAndReload(dataFolder, () => {
-			forest = PuzzleTwoRig.HiddenForest();
-			(mimic, hidden) = PuzzleTwoRig.MimicScene(PlayerRig.Build(new Vector3(0, 0, -20)), PuzzleRig.Log().gameObject);
+			forest = CreatureAndMachinePuzzleRig.HiddenForest();
+			(mimic, hidden) = CreatureAndMachinePuzzleRig.MimicScene(PlayerRig.Build(new Vector3(0, 0, -20)), PuzzleRig.Log().gameObject);
 		});
 		Assert.Equal(1, mimic.ladderAnimation["LadderOpen"].normalizedTime);
 		Assert.True(mimic.ladderOffMeshLink.activated);
@@ -297,7 +297,7 @@ public class PuzzleTwoTests : GameTest {
 	public void CrabWandersHidesAndChasedAcrossItsLinkTellsThePuzzleWhichRestoresItThere() {
 		Sounds();
 		Add<LerpManager>(Obj("LerpManager"));
-		var (puzzle, crab) = PuzzleTwoRig.CrabScene();
+		var (puzzle, crab) = CreatureAndMachinePuzzleRig.CrabScene();
 		PuzzleRig.Load();
 		HeadlessHost.Run(6);
 		Assert.True(crab.transform.position.magnitude > 2);
@@ -324,7 +324,7 @@ public class PuzzleTwoTests : GameTest {
 		Assert.True(Near(crab.transform, link.endTransform.position, 0.3f));
 
 		// Saved: a new run puts it across at once and keeps the link shut.
-		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); (puzzle, crab) = PuzzleTwoRig.CrabScene(); });
+		PuzzleRig.SaveAndReload(dataFolder, () => { Sounds(); (puzzle, crab) = CreatureAndMachinePuzzleRig.CrabScene(); });
 		Assert.Equal(puzzle.offMeshLink.endTransform.position, crab.transform.position);
 		Assert.False(puzzle.offMeshLink.activated);
 		HeadlessHost.Run(6);
@@ -334,7 +334,7 @@ public class PuzzleTwoTests : GameTest {
 	[Fact]
 	public void CrabTakesItsLinkOnlyWhenChasedAndNoOtherLinkAtAll() {
 		Sounds();
-		var (puzzle, crab) = PuzzleTwoRig.CrabScene();
+		var (puzzle, crab) = CreatureAndMachinePuzzleRig.CrabScene();
 		PuzzleRig.Load();
 		const string turnsBack = "crab Ignores Unsuported Off Mesh Link!";
 
