@@ -209,7 +209,7 @@ namespace UnityEngine {
 				for (int x = 0; x < rw; x++) {
 					int px = sx + x, py = sy + y;
 					if (px < 0 || py < 0 || px >= sw || py >= sh) continue;
-					Color c = rt != null ? rt.Pixels[py * sw + px] : new Color(0f, 0f, 0f, 1f);
+					Color c = rt != null ? rt.Pixels[py * sw + px] : Color.black;
 					SetPixel(destX + x, destY + y, c);
 				}
 		}
